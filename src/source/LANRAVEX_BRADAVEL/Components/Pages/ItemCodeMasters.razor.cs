@@ -1,0 +1,168 @@
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text.Json;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Routing;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
+using Radzen;
+using Radzen.Blazor;
+using BriviTro.Data;
+using BriviTro.Models.LANRAVEX_Inventory;
+
+namespace BriviTro.Components.Pages
+{
+    [Authorize]
+    [Route("/item-code-masters")]
+    public partial class ItemCodeMasters
+    {
+        [Inject]
+        protected IJSRuntime JSRuntime { get; set; }
+
+        [Inject]
+        protected NavigationManager NavigationManager { get; set; }
+
+        [Inject]
+        protected DialogService DialogService { get; set; }
+
+        [Inject]
+        protected TooltipService TooltipService { get; set; }
+
+        [Inject]
+        protected ContextMenuService ContextMenuService { get; set; }
+
+        [Inject]
+        protected NotificationService NotificationService { get; set; }
+
+        [Inject]
+        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+
+        [Parameter]
+        [SupplyParameterFromQuery]
+        public string filter { get; set; }
+        [Inject]
+        protected SecurityService Security { get; set; }
+
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> itemCodeMasters;
+
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> grid0;
+        protected string search = "";
+
+        protected async Task Search(ChangeEventArgs args)
+        {
+            search = $"{args.Value}";
+
+            await grid0.GoToPage(0);
+
+            var lanraVex_InventoryServiceGetItemCodeMastersResult = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query
+            {
+                Filter = $@"i => i.ItemCode.Contains(@0) || i.ItemName.Contains(@0) || i.Category.Contains(@0) || i.SubCategory.Contains(@0) || i.WarehouseLocation.Contains(@0) || i.Make.Contains(@0) || i.ModelNumber.Contains(@0) || i.Specification.Contains(@0) || i.Uom.Contains(@0) || i.Vendor.Contains(@0) || i.ServiceLife.Contains(@0) || i.WarrantyPeriod.Contains(@0) || i.Criticality.Contains(@0) || i.Barcode.Contains(@0) || i.QrCode.Contains(@0) || i.ItemStatus.Contains(@0) || i.IsActive.Contains(@0) || i.CustomField1.Contains(@0) || i.CustomField2.Contains(@0) || i.CustomField3.Contains(@0) || i.CustomField4.Contains(@0) || i.CustomField5.Contains(@0) || i.Plant.Contains(@0) || i.Department.Contains(@0) || i.LastPo.Contains(@0) || i.Remarks.Contains(@0)",
+                FilterParameters = new object[] { search },
+            });
+            itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult;
+        }
+        protected override async Task OnInitializedAsync()
+        {
+            string _filter = null;
+
+            switch (filter)
+            {
+                case "instock":
+                    _filter = "instock";
+                    break;
+                case "lowstock":
+                    _filter = "lowstock";
+                    break;
+                case "outofstock":
+                    _filter = "outofstock";
+                    break;
+                default:
+                    _filter = null;
+                    break;
+            }
+
+            if (string.IsNullOrEmpty(_filter))
+            {
+                var lanraVex_InventoryServiceGetItemCodeMastersResult = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"true" });
+                itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult;
+            }
+            else
+            {
+                switch (_filter)
+                {
+                    case "instock":
+                        var lanraVex_InventoryServiceGetItemCodeMastersResult0 = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > (i.MinStock ?? 0)" });
+                        itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult0;
+                        break;
+                    case "lowstock":
+                        var lanraVex_InventoryServiceGetItemCodeMastersResult1 = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > 0 && (i.StockQuantity ?? 0) <= (i.MinStock ?? 0)" });
+                        itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult1;
+                        break;
+                    case "outofstock":
+                        var lanraVex_InventoryServiceGetItemCodeMastersResult2 = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) == 0" });
+                        itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult2;
+                        break;
+                }
+            }
+        }
+        protected async Task AddButtonClick(MouseEventArgs args)
+        {
+            await DialogService.OpenAsync<AddItemCodeMaster>("Add ItemCodeMaster", null, new DialogOptions { Resizable = false, Draggable = false });
+            await grid0.Reload();
+        }
+
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> args)
+        {
+            await DialogService.OpenAsync<EditItemCodeMaster>("Edit ItemCodeMaster", new Dictionary<string, object>() { {"Id", args.Data.Id} }, new DialogOptions { Resizable = false, Draggable = false });
+        }
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster itemCodeMaster)
+        {
+            try
+            {
+                if (await DialogService.Confirm("Are you sure you want to delete this record?") == true)
+                {
+                    var lanraVex_InventoryServiceDeleteItemCodeMasterResult = await LANRAVEX_InventoryService.DeleteItemCodeMaster(itemCodeMaster.Id);
+                    if (lanraVex_InventoryServiceDeleteItemCodeMasterResult != null)
+                    {
+                        await grid0.Reload();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                NotificationService.Notify(new NotificationMessage
+                {
+                    Severity = NotificationSeverity.Error,
+                    Summary = "Error",
+                    Detail = "Unable to delete ItemCodeMaster"
+                });
+            }
+        }
+        protected async Task ExportClick(RadzenSplitButtonItem args)
+        {
+            if (args?.Value == "csv")
+            {
+                await LANRAVEX_InventoryService.ExportItemCodeMastersToCSV(new Query
+                {
+                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    OrderBy = $@"{grid0.Query.OrderBy}",
+                    Expand = "",
+                    Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
+                }, "ItemCodeMasters");
+            }
+
+            if (args == null || args.Value == "xlsx")
+            {
+                await LANRAVEX_InventoryService.ExportItemCodeMastersToExcel(new Query
+                {
+                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    OrderBy = $@"{grid0.Query.OrderBy}",
+                    Expand = "",
+                    Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
+                }, "ItemCodeMasters");
+            }
+        }
+    }
+}
