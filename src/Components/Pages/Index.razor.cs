@@ -2,6 +2,8 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Radzen;
+using BriviTro.Services;
+using Microsoft.Extensions.Configuration;
 
 namespace BriviTro.Components.Pages
 {
@@ -29,6 +31,8 @@ namespace BriviTro.Components.Pages
         private LoadingService LoadingService { get; set; }
         [Inject]
         protected SecurityService Security { get; set; }
+        [Inject]
+        protected IConfiguration Configuration { get; set; }
 
         protected void TicketsAnalytical()
         {
@@ -154,7 +158,7 @@ namespace BriviTro.Components.Pages
         {
             if (Security.IsInRole("TRAC_Admin") || Security.IsInRole("TRAC_Manager") || Security.IsInRole("TRAC_Engineer") || Security.IsInRole("TRAC_SMT"))
             {
-                await this.JSRuntime.InvokeVoidAsync("open", "http://192.168.6.79:5000/", "_blank");
+                await this.JSRuntime.InvokeVoidAsync("open", Configuration["Intranet:ScadaUrl"], "_blank");
             }
             else
             {
@@ -166,7 +170,7 @@ namespace BriviTro.Components.Pages
         {
             if (Security.IsInRole("TRAC_Admin") || Security.IsInRole("TRAC_Manager") || Security.IsInRole("TRAC_Engineer") || Security.IsInRole("TRAC_SMT"))
             {
-                await this.JSRuntime.InvokeVoidAsync("open", "http://10.0.109.249/#/login", "_blank");
+                await this.JSRuntime.InvokeVoidAsync("open", Configuration["Intranet:EmsUrl"], "_blank");
             }
             else
             {

@@ -7,7 +7,7 @@ using Radzen;
 using Radzen.Blazor;
 using Radzen;
 using System.Security.Claims;
-using BriviTro.Components.Account;
+using BriviTro.Services;
 using Microsoft.AspNetCore.Components.Authorization;
 
 

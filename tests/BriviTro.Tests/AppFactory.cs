@@ -1,0 +1,46 @@
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Npgsql;
+
+namespace BriviTro.Tests;
+
+// Starts the program's own host on the local PostgreSQL, with databases of its own ("brivitro_test_{name}_…"),
+// dropped again when the test class is done.
+public class AppFactory : WebApplicationFactory<Program>
+{
+    private readonly string name;
+    private readonly List<string> connectionStrings = new();
+
+    public AppFactory(string name) => this.name = name;
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseEnvironment("Development");
+        builder.ConfigureAppConfiguration((context, config) =>
+        {
+            var overrides = new Dictionary<string, string>();
+            foreach (var item in config.Build().GetSection("ConnectionStrings").GetChildren())
+            {
+                var value = item.Value.Replace("Database=brivitro_", $"Database=brivitro_test_{name}_");
+                connectionStrings.Add(value);
+                overrides[$"ConnectionStrings:{item.Key}"] = value;
+            }
+            config.AddInMemoryCollection(overrides);
+        });
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        foreach (var connectionString in connectionStrings.Distinct())
+        {
+            var database = new NpgsqlConnectionStringBuilder(connectionString).Database;
+            using var connection = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(connectionString) { Database = "postgres", Pooling = false }.ConnectionString);
+            connection.Open();
+            using var command = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{database}\" WITH (FORCE)", connection);
+            command.ExecuteNonQuery();
+        }
+        connectionStrings.Clear();
+    }
+}
