@@ -1,19 +1,9 @@
 #!/usr/bin/env bash
-# Starts BriviTro on this machine with its stand-ins: PostgreSQL for SQL Server (stubs/postgres) and the
-# Azure AD / Microsoft Graph stand-in (stubs/AzureAd). Then open https://localhost:7001 and pick a user.
+# Starts BriviTro on this machine with its stand-ins (stubs/services.sh). Then open https://localhost:7001 and pick a user.
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 
-bash "$root/stubs/postgres/setup.sh"
-bash "$root/stubs/AzureAd/setup.sh"
-
-if ! curl -sf https://localhost:5100/brivitro-local/v2.0/.well-known/openid-configuration >/dev/null; then
-    (cd "$root" && nohup dotnet run --project stubs/AzureAd > /tmp/brivitro-azuread.log 2>&1 &)
-    for i in $(seq 1 60); do
-        curl -sf https://localhost:5100/brivitro-local/v2.0/.well-known/openid-configuration >/dev/null && break
-        sleep 1
-    done
-fi
+bash "$root/stubs/services.sh"
 
 cd "$root/src"
 export ASPNETCORE_URLS=https://localhost:7001

@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Sets up and starts what BriviTro needs on this machine in place of its production hosts:
+# PostgreSQL for SQL Server (stubs/postgres) and the Azure AD / Microsoft Graph stand-in (stubs/AzureAd).
+# Used by stubs/start.sh and .ci/run; idempotent.
+set -euo pipefail
+root=$(cd "$(dirname "$0")/.." && pwd)
+
+bash "$root/stubs/postgres/setup.sh"
+bash "$root/stubs/AzureAd/setup.sh"
+
+discovery=https://localhost:5100/brivitro-local/v2.0/.well-known/openid-configuration
+if ! curl -sf "$discovery" >/dev/null; then
+    (cd "$root" && nohup dotnet run --project stubs/AzureAd > /tmp/brivitro-azuread.log 2>&1 &)
+    for i in $(seq 1 90); do
+        curl -sf "$discovery" >/dev/null && break
+        sleep 1
+    done
+    curl -sf "$discovery" >/dev/null || { cat /tmp/brivitro-azuread.log; exit 1; }
+fi
+echo "Azure AD stand-in is up on https://localhost:5100"
