@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Azure_User;
+using BriviTro.Models.LANRAVEX_Azure_User;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata.Conventions;
@@ -20,12 +20,12 @@ namespace BriviTro.Data
         {
             base.OnModelCreating(builder);
 
-            builder.Entity<BriviTro.Models.AOL_Azure_User.AzureAdUser>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Azure_User.AzureAdUser>(
                 b => {
                     b.Property(p => p.SyncedOn).HasColumnType("datetime2").HasDefaultValueSql("(sysutcdatetime())");
                 });
         }
-        public DbSet<BriviTro.Models.AOL_Azure_User.AzureAdUser> AzureAdUsers { get; set; }
+        public DbSet<BriviTro.Models.LANRAVEX_Azure_User.AzureAdUser> AzureAdUsers { get; set; }
 
 
         protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)

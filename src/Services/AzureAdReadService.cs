@@ -36,9 +36,9 @@ public class AzureAdReadService
         var credential = new ClientSecretCredential(
             _config["AzureAd:TenantId"],
             _config["AzureAd:ClientId"],
-            _config["AzureAd:ClientSecret"]);
+            _config["AzureAd:ClientSecret"], new ClientSecretCredentialOptions { AuthorityHost = new Uri(_config["AzureAd:Instance"]), DisableInstanceDiscovery = true });
 
-        _graphClient = new GraphServiceClient(credential);
+        _graphClient = new GraphServiceClient(new Microsoft.Graph.Authentication.AzureIdentityAuthenticationProvider(credential, new[] { new Uri(_config["AzureAd:GraphBaseUrl"]).Host }, null, true, "https://graph.microsoft.com/.default"), _config["AzureAd:GraphBaseUrl"]);
         return _graphClient;
     }
 

@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Azure_User;
+using BriviTro.Models.LANRAVEX_Azure_User;
 using BriviTro.Data;
 using BriviTro.Services;
 using ClosedXML;
