@@ -69,6 +69,12 @@ builder.Services.AddScoped<LoadingService>();
 
 // Modules: each adds its contexts (AddDatabase) and services under its own line.
 // issue 3: Audit trail and Azure AD users
+AddDatabase<BriviTro.Data.Audit_TrailContext>();
+AddDatabase<BriviTro.Data.AOL_Azure_UserContext>();
+builder.Services.AddScoped<Audit_TrailService>();
+builder.Services.AddScoped<AOL_Azure_UserService>();
+builder.Services.AddScoped<AzureAdReadService>();
+builder.Services.AddHostedService<AzureAdSyncService>();
 
 // issue 4: Daily logbooks
 
