@@ -89,6 +89,9 @@ builder.Services.AddScoped<LoadingService>();
 // issue 12: Projects
 
 // issue 13: Safety audit actions
+AddDatabase<BriviTro.Data.AOL_AuditActionsContext>();
+builder.Services.AddScoped<AOL_AuditActionsService>();
+builder.Services.AddScoped<AuditUploadService>();
 
 // issue 14: Deviations
 
