@@ -9,6 +9,7 @@ namespace BriviTro.Models.AOL_AuditActions
     public class AuditAction
     {
         [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
         [Required]
         public int Id { get; set; }
 
