@@ -95,6 +95,9 @@ builder.Services.AddHostedService<AzureAdSyncService>();
 // issue 12: Projects
 
 // issue 13: Safety audit actions
+AddDatabase<BriviTro.Data.AOL_AuditActionsContext>();
+builder.Services.AddScoped<AOL_AuditActionsService>();
+builder.Services.AddScoped<AuditUploadService>();
 
 // issue 14: Deviations
 
