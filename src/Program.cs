@@ -71,6 +71,8 @@ builder.Services.AddScoped<LoadingService>();
 // issue 3: Audit trail and Azure AD users
 
 // issue 4: Daily logbooks
+AddDatabase<BriviTro.Data.AOL_EQUIPMENT_MASTERContext>();
+builder.Services.AddScoped<LANRAVEX_EQUIPMENT_MASTERService>();
 
 // issue 5: Daily checklists
 

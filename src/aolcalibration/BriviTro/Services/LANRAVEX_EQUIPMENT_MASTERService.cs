@@ -13,7 +13,7 @@ using BriviTro.Data;
 using ClosedXML.Excel;
 using System.IO;
 using System.Reflection;
-using BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER;
+using BriviTro.Models.AOL_EQUIPMENT_MASTER;
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Pdf;
 
@@ -21,10 +21,10 @@ namespace BriviTro
 {
     public class LANRAVEX_EQUIPMENT_MASTERService
     {
-        private readonly LANRAVEX_EQUIPMENT_MASTERContext context;
+        private readonly AOL_EQUIPMENT_MASTERContext context;
         private readonly NavigationManager navigationManager;
 
-        private LANRAVEX_EQUIPMENT_MASTERContext Context
+        private AOL_EQUIPMENT_MASTERContext Context
         {
             get
             {
@@ -32,7 +32,7 @@ namespace BriviTro
             }
         }
 
-        public LANRAVEX_EQUIPMENT_MASTERService(LANRAVEX_EQUIPMENT_MASTERContext context, NavigationManager navigationManager)
+        public LANRAVEX_EQUIPMENT_MASTERService(AOL_EQUIPMENT_MASTERContext context, NavigationManager navigationManager)
         {
             this.context = context;
             this.navigationManager = navigationManager;
@@ -333,7 +333,7 @@ namespace BriviTro
             navigationManager.NavigateTo(query != null ? query.ToUrl($"export/lanravex_equipment_master/equipmentmasters/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/lanravex_equipment_master/equipmentmasters/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
         }
 
-        public async Task<IQueryable<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster>> GetEquipmentMasters(Query query = null)
+        public async Task<IQueryable<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster>> GetEquipmentMasters(Query query = null)
         {
             var items = Context.EquipmentMasters.AsQueryable();
 
@@ -524,7 +524,7 @@ namespace BriviTro
             return stream.ToArray();
         }
 
-        public async Task<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> GetEquipmentMasterById(int id)
+        public async Task<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> GetEquipmentMasterById(int id)
         {
             var items = Context.EquipmentMasters
                               .AsNoTracking()
@@ -536,7 +536,7 @@ namespace BriviTro
             return await Task.FromResult( itemToReturn );
         }
 
-        public async Task<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> CreateEquipmentMaster(BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster equipmentmaster)
+        public async Task<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> CreateEquipmentMaster(BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster equipmentmaster)
         {
             var existingItem = Context.EquipmentMasters
                               .Where(i => i.Id == equipmentmaster.Id)
@@ -561,7 +561,7 @@ namespace BriviTro
             return equipmentmaster;
         }
 
-        public async Task<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> CancelEquipmentMasterChanges(BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster item)
+        public async Task<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> CancelEquipmentMasterChanges(BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster item)
         {
             var entityToCancel = Context.Entry(item);
             if (entityToCancel.State == EntityState.Modified)
@@ -573,7 +573,7 @@ namespace BriviTro
             return item;
         }
 
-        public async Task<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> UpdateEquipmentMaster(int id, BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster equipmentmaster)
+        public async Task<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> UpdateEquipmentMaster(int id, BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster equipmentmaster)
         {
             var itemToUpdate = Context.EquipmentMasters
                               .Where(i => i.Id == equipmentmaster.Id)
@@ -593,7 +593,7 @@ namespace BriviTro
             return equipmentmaster;
         }
 
-        public async Task<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> DeleteEquipmentMaster(int id)
+        public async Task<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> DeleteEquipmentMaster(int id)
         {
             var itemToDelete = Context.EquipmentMasters
                               .Where(i => i.Id == id)
