@@ -71,7 +71,11 @@ builder.Services.AddScoped<LoadingService>();
 // issue 3: Audit trail and Azure AD users
 
 // issue 4: Daily logbooks
+AddDatabase<BriviTro.Data.LANRAVEX_ChecklistContext>();
+AddDatabase<BriviTro.Data.LANRAVEX_Checklist3Context>();
 AddDatabase<BriviTro.Data.AOL_EQUIPMENT_MASTERContext>();
+builder.Services.AddScoped<LANRAVEX_ChecklistService>();
+builder.Services.AddScoped<LANRAVEX_Checklist3Service>();
 builder.Services.AddScoped<LANRAVEX_EQUIPMENT_MASTERService>();
 
 // issue 5: Daily checklists

@@ -1,5 +1,5 @@
 using System.Linq.Expressions;
-using BriviTro.Models.AOL_Checklist;
+using BriviTro.Models.LANRAVEX_Checklist;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -35,14 +35,14 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
         protected bool errorVisible;
         protected RoomMonitoringLog roomMonitoringLog;
 
         protected override async Task OnInitializedAsync()
         {
-            roomMonitoringLog = new BriviTro.Models.AOL_Checklist.RoomMonitoringLog();
+            roomMonitoringLog = new BriviTro.Models.LANRAVEX_Checklist.RoomMonitoringLog();
             roomMonitoringLog.LogDate = DateTime.Now;
             roomMonitoringLog.DoneDate = DateTime.Now;
             roomMonitoringLog.ReadingTime = TimeOnly.FromDateTime(DateTime.Now);

@@ -10,7 +10,6 @@ using Radzen.Blazor;
 using System.Linq.Expressions;
 using BriviTro;
 using BriviTro.Data;
-using BriviTro.Helpers;
 
 namespace BriviTro.Components.Pages
 {
@@ -38,11 +37,11 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
         protected override async Task OnInitializedAsync()
         {
-            staticSwitchChecklist = new BriviTro.Models.AOL_Checklist.StaticSwitchChecklist();
+            staticSwitchChecklist = new BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist();
             staticSwitchChecklist.ChecklistDate = DateTime.Now;
             staticSwitchChecklist.TechnicianDateTime = DateTime.Now;
             staticSwitchChecklist.TimeSlot = DateTime.Now.ToString("HH:mm");
@@ -51,7 +50,7 @@ namespace BriviTro.Components.Pages
             staticSwitchChecklist.Remark = "Pending";
         }
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_Checklist.StaticSwitchChecklist staticSwitchChecklist;
+        protected BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist staticSwitchChecklist;
 
         [Inject]
         protected SecurityService Security { get; set; }
@@ -112,10 +111,10 @@ namespace BriviTro.Components.Pages
                 column.AddAttribute(13, "ChildContent", (RenderFragment)(alert => alert.AddContent(14, "Cannot save StaticSwitchChecklist")));
                 column.CloseComponent();
 
-                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>>(16);
+                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>>(16);
                 column.AddComponentParameter(17, "Data", staticSwitchChecklist);
                 column.AddComponentParameter(18, "Visible", staticSwitchChecklist != null);
-                column.AddComponentParameter(19, "Submit", EventCallback.Factory.Create<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>(this, FormSubmit));
+                column.AddComponentParameter(19, "Submit", EventCallback.Factory.Create<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>(this, FormSubmit));
                 column.AddAttribute(20, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                 {
                     form.OpenComponent<RadzenStack>(21);

@@ -11,7 +11,6 @@ using Radzen;
 using Radzen.Blazor;
 using System.Security.Claims;
 using BriviTro.Data;
-using BriviTro.Models.Identity;
 using System.Net.Http;
 using Microsoft.JSInterop;
 using Microsoft.AspNetCore.Components.Forms;
@@ -19,8 +18,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Infrastructure;
-using BriviTro.Models.AOL_Checklist;
-using BriviTro.Models.AOLChecklist;
+using BriviTro.Models.LANRAVEX_Checklist;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Drawing;
 using Microsoft.Data.SqlClient;
@@ -51,7 +49,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
         [Inject]
         protected SecurityService Security { get; set; }
@@ -65,9 +63,9 @@ namespace BriviTro.Components.Pages
 
             staticSwitchChecklists = await AOL_ChecklistService.GetStaticSwitchChecklists(new Query { Filter = $@"i => i.ChecklistId.Contains(@0) || i.Frequency.Contains(@0) || i.TimeSlot.Contains(@0) || i.EquipmentName.Contains(@0) || i.Location.Contains(@0) || i.Input1Status.Contains(@0) || i.Input2Status.Contains(@0) || i.OutputSource.Contains(@0) || i.Remark.Contains(@0) || i.TechnicianName.Contains(@0) || i.ReviewedName.Contains(@0)", FilterParameters = new object[] { search } });
         }
-        protected IEnumerable<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist> staticSwitchChecklists;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist> staticSwitchChecklists;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist> grid0;
         protected override async Task OnInitializedAsync()
         {
             staticSwitchChecklists = await AOL_ChecklistService.GetStaticSwitchChecklists(new Query { Filter = $@"i => i.ChecklistId.Contains(@0) || i.Frequency.Contains(@0) || i.TimeSlot.Contains(@0) || i.EquipmentName.Contains(@0) || i.Location.Contains(@0) || i.Input1Status.Contains(@0) || i.Input2Status.Contains(@0) || i.OutputSource.Contains(@0) || i.Remark.Contains(@0) || i.TechnicianName.Contains(@0) || i.ReviewedName.Contains(@0)", FilterParameters = new object[] { search } });
@@ -86,12 +84,12 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist> args)
         {
 
             var dialogResult = await DialogService.OpenAsync<EditStaticSwitchChecklist>("Edit StaticSwitchChecklist", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions() { Resizable = false, Draggable = false });
         }
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist.StaticSwitchChecklist staticSwitchChecklist)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist staticSwitchChecklist)
         {
             try
             {
@@ -230,7 +228,7 @@ namespace BriviTro.Components.Pages
 
         private void BuildGrid(RenderTreeBuilder column)
         {
-            column.OpenComponent<RadzenDataGrid<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>>(0);
+            column.OpenComponent<RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>>(0);
             column.AddAttribute(1, "Style", "--rz-grid-header-background-color: #e3f2fd; border-radius: 20px");
             column.AddAttribute(2, "ColumnWidth", "200px");
             column.AddAttribute(3, "AllowFiltering", true);
@@ -239,9 +237,9 @@ namespace BriviTro.Components.Pages
             column.AddAttribute(6, "ShowPagingSummary", true);
             column.AddAttribute(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
             column.AddAttribute(8, "Data", staticSwitchChecklists);
-            column.AddAttribute(9, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>>(this, EditRow));
+            column.AddAttribute(9, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>>(this, EditRow));
             column.AddAttribute(10, "Columns", (RenderFragment)BuildColumns);
-            column.AddComponentReferenceCapture(11, value => grid0 = (RadzenDataGrid<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>)value);
+            column.AddComponentReferenceCapture(11, value => grid0 = (RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>)value);
             column.CloseComponent();
         }
 
@@ -263,12 +261,12 @@ namespace BriviTro.Components.Pages
             AddColumn(columns, "ReviewedName", "Reviewed Name", true);
             AddColumn(columns, "ReviewedDateTime", "Reviewed Date Time", true);
 
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>>(10);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>>(10);
             columns.AddAttribute(11, "Filterable", false);
             columns.AddAttribute(12, "Sortable", false);
             columns.AddAttribute(13, "Width", "70px");
             columns.AddAttribute(14, "TextAlign", TextAlign.Center);
-            columns.AddAttribute(15, "Template", (RenderFragment<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>)(staticSwitchChecklist => button =>
+            columns.AddAttribute(15, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>)(staticSwitchChecklist => button =>
             {
                 button.OpenComponent<RadzenButton>(16);
                 button.AddAttribute(17, "ButtonStyle", ButtonStyle.Danger);
@@ -285,7 +283,7 @@ namespace BriviTro.Components.Pages
 
         private static void AddColumn(RenderTreeBuilder columns, string property, string title, bool visible)
         {
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Checklist.StaticSwitchChecklist>>(0);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>>(0);
             columns.AddAttribute(1, "Property", property);
             columns.AddAttribute(2, "Title", title);
             if (!visible)

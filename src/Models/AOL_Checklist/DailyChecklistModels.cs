@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-namespace BriviTro.Models.AOL_Checklist
+namespace BriviTro.Models.LANRAVEX_Checklist
 {
     [Table("Daily_Checklist_Detector", Schema = "dbo")]
     public class DailyChecklistDetector

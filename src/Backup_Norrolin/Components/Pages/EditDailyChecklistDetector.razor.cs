@@ -1,5 +1,4 @@
-using BriviTro.Components.VesselTank;
-using BriviTro.Models.AOL_Checklist;
+using BriviTro.Models.LANRAVEX_Checklist;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -42,7 +41,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Microsoft.AspNetCore.Components.Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
         [Parameter]
         public int Id { get; set; }
 

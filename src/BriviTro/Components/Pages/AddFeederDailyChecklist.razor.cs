@@ -1,6 +1,5 @@
 using BriviTro.Components;
 using BriviTro.Models.LANRAVEX_Checklist;
-using BriviTro.Models.MachineStops;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

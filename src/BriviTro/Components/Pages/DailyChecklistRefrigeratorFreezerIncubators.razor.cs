@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Checklist;
+using BriviTro.Models.LANRAVEX_Checklist;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -32,14 +32,14 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
-        protected IEnumerable<BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator> dailyChecklistRefrigeratorFreezerIncubators;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator> dailyChecklistRefrigeratorFreezerIncubators;
 
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator> grid0;
         protected string search = "";
 
         protected async Task Search(ChangeEventArgs args)
@@ -66,11 +66,11 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator> args)
         {
             await DialogService.OpenAsync<EditDailyChecklistRefrigeratorFreezerIncubator>("Edit DailyChecklistRefrigeratorFreezerIncubator", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions { Resizable = false, Draggable = false });
         }
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator dailyChecklistRefrigeratorFreezerIncubator)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator dailyChecklistRefrigeratorFreezerIncubator)
         {
             try
             {
@@ -283,7 +283,7 @@ namespace BriviTro.Components.Pages
             builder.CloseComponent();
         }
 
-        private string GetRoomTempColor(BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator data)
+        private string GetRoomTempColor(BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator data)
         {
             if (!double.TryParse(data.RoomTemperature.ToString(), out double temp))
                 return "black"; // Default color
@@ -292,7 +292,7 @@ namespace BriviTro.Components.Pages
         }
 
         // Function to determine Temp Reading color
-        private string GetTempReadingColor(BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator data)
+        private string GetTempReadingColor(BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator data)
         {
             if (!double.TryParse(data.TempReading.ToString(), out double temp))
                 return "black"; // Default color
@@ -311,7 +311,7 @@ namespace BriviTro.Components.Pages
         }
 
         // Function to determine Co2 Reading color (only for Incubators)
-        private string GetCo2Color(BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator data)
+        private string GetCo2Color(BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator data)
         {
             if (!double.TryParse(data.Co2Reading.ToString(), out double co2))
                 return "black"; // Default color

@@ -11,7 +11,7 @@ using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
 using Microsoft.AspNetCore.Authorization;
-using BriviTro.Models.AOL_Checklist;
+using BriviTro.Models.LANRAVEX_Checklist;
 
 namespace BriviTro.Components.Pages
 {
@@ -62,7 +62,7 @@ namespace BriviTro.Components.Pages
         /// </div>
         /// </summary>
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
         /// <summary>
         /// Initializes the SecurityService dependency.
@@ -70,9 +70,9 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<BriviTro.Models.AOL_Checklist.FeederDailyChecklist> feederDailyChecklists;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist> feederDailyChecklists;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist.FeederDailyChecklist> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist> grid0;
 
         protected string search = "";
 
@@ -110,11 +110,11 @@ namespace BriviTro.Components.Pages
             await DialogService.OpenAsync<AddFeederDailyChecklist>("Add FeederDailyChecklist", null, new DialogOptions { Resizable = false, Draggable = false});
             await grid0.Reload();
         }
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist.FeederDailyChecklist> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist> args)
         {
             await DialogService.OpenAsync<EditFeederDailyChecklist>("Edit FeederDailyChecklist", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions { Resizable = false, Draggable = false});
         }
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist.FeederDailyChecklist feederDailyChecklist)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist feederDailyChecklist)
         {
             try
             {

@@ -1,6 +1,5 @@
 using BriviTro.Data;
-using BriviTro.Models.AOL_Checklist;
-using BriviTro_EQUIPMENT_MASTER_MODELS;
+using BriviTro.Models.LANRAVEX_Checklist;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -23,7 +22,7 @@ namespace BriviTro.Components.Pages
 
     {
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator dailyChecklistRefrigeratorFreezerIncubator;
+        protected BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator dailyChecklistRefrigeratorFreezerIncubator;
         [Inject]
         protected IJSRuntime JSRuntime { get; set; }
 
@@ -44,14 +43,14 @@ namespace BriviTro.Components.Pages
 
         [Inject]
         
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
         [Inject]
-        protected AOL_EQUIPMENT_MASTERService EquipmentMasterService { get; set; }
+        protected LANRAVEX_EQUIPMENT_MASTERService EquipmentMasterService { get; set; }
 
         protected override async Task OnInitializedAsync()
         {
-            dailyChecklistRefrigeratorFreezerIncubator = new BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator();
+            dailyChecklistRefrigeratorFreezerIncubator = new BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator();
            
                 dailyChecklistRefrigeratorFreezerIncubator.ChecklistDate = DateTime.Now;
 
@@ -123,10 +122,10 @@ namespace BriviTro.Components.Pages
                 column.AddAttribute(12, "ChildContent", (RenderFragment)(alert => alert.AddContent(13, "Cannot save DailyChecklistRefrigeratorFreezerIncubator")));
                 column.CloseComponent();
 
-                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator>>(14);
+                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator>>(14);
                 column.AddComponentParameter(15, "Data", dailyChecklistRefrigeratorFreezerIncubator);
                 column.AddComponentParameter(16, "Visible", dailyChecklistRefrigeratorFreezerIncubator != null);
-                column.AddComponentParameter(17, "Submit", EventCallback.Factory.Create<BriviTro.Models.AOL_Checklist.DailyChecklistRefrigeratorFreezerIncubator>(this, FormSubmit));
+                column.AddComponentParameter(17, "Submit", EventCallback.Factory.Create<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistRefrigeratorFreezerIncubator>(this, FormSubmit));
                 column.AddAttribute(18, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                 {
                     form.OpenComponent<RadzenStack>(19);

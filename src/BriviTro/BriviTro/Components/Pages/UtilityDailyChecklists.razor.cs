@@ -9,7 +9,7 @@ using Radzen;
 using Radzen.Blazor;
 using Microsoft.JSInterop;
 using BriviTro;
-using BriviTro.Models.AOL_Checklist3;
+using BriviTro.Models.LANRAVEX_Checklist3;
 
 namespace BriviTro.Components.Pages
 {
@@ -35,7 +35,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist3Service AOL_Checklist3Service { get; set; }
+        public LANRAVEX_Checklist3Service AOL_Checklist3Service { get; set; }
 
         [Inject]
         protected SecurityService Security { get; set; }
@@ -50,9 +50,9 @@ namespace BriviTro.Components.Pages
 
             utilityDailyChecklists = await AOL_Checklist3Service.GetUtilityDailyChecklists(new Query { Filter = @$"i => i.ShiftName.Contains(@0) || i.SectionName.Contains(@0) || i.EquipmentName.Contains(@0) || i.Parameter1.Contains(@0) || i.Value1.Contains(@0) || i.Parameter2.Contains(@0) || i.Value2.Contains(@0) || i.Parameter3.Contains(@0) || i.Value3.Contains(@0) || i.Status.Contains(@0) || i.Remarks.Contains(@0) || i.CheckedBy.Contains(@0) || i.ApprovedBy.Contains(@0)", FilterParameters = new object[] { search } });
         }
-        protected IEnumerable<BriviTro.Models.AOL_Checklist3.UtilityDailyChecklist> utilityDailyChecklists;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist3.UtilityDailyChecklist> utilityDailyChecklists;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist3.UtilityDailyChecklist> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist3.UtilityDailyChecklist> grid0;
         protected override async Task OnInitializedAsync()
         {
             utilityDailyChecklists = await AOL_Checklist3Service.GetUtilityDailyChecklists(new Query { Filter = @$"i => i.ShiftName.Contains(@0) || i.SectionName.Contains(@0) || i.EquipmentName.Contains(@0) || i.Parameter1.Contains(@0) || i.Value1.Contains(@0) || i.Parameter2.Contains(@0) || i.Value2.Contains(@0) || i.Parameter3.Contains(@0) || i.Value3.Contains(@0) || i.Status.Contains(@0) || i.Remarks.Contains(@0) || i.CheckedBy.Contains(@0) || i.ApprovedBy.Contains(@0)", FilterParameters = new object[] { search } });
@@ -64,12 +64,12 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist3.UtilityDailyChecklist> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist3.UtilityDailyChecklist> args)
         {
             await DialogService.OpenAsync<EditUtilityDailyChecklist>("Edit UtilityDailyChecklist", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions() { Resizable = false, Draggable = false });
         }
 
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist3.UtilityDailyChecklist utilityDailyChecklist)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist3.UtilityDailyChecklist utilityDailyChecklist)
         {
             try
             {

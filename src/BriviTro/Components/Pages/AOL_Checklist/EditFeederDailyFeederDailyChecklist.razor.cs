@@ -1,10 +1,4 @@
-using BriviTro.Helpers;
-using BriviTro.Models.ApplicationDbContextModels;
-using BriviTro.Models.AOL_Checklist;
-using BriviTro.Models.ASPNETCoreIdentityModels;
-using BriviTro.Models.PurchaseOrderModels;
-using BriviTro.IdentityServices;
-using BriviTro.Security;
+using BriviTro.Models.LANRAVEX_Checklist;
 using BriviTro.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -59,11 +53,11 @@ namespace BriviTro.Components.Pages {
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
         [Parameter]
         public int Id { get; set; }
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_Checklist.FeederDailyChecklist feederDailyChecklist;
+        protected BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist feederDailyChecklist;
 
         protected override async System.Threading.Tasks.Task OnInitializedAsync() {
             feederDailyChecklist = await AOL_ChecklistService.GetFeederDailyChecklistById(Id);
@@ -94,10 +88,10 @@ namespace BriviTro.Components.Pages {
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(alert => alert.AddContent(0, "Cannot save FeederDailyChecklist")));
             builder.CloseComponent();
 
-            builder.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_Checklist.FeederDailyChecklist>>(7);
+            builder.OpenComponent<RadzenTemplateForm<BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist>>(7);
             builder.AddComponentParameter(8, "Data", feederDailyChecklist);
             builder.AddComponentParameter(9, "Visible", feederDailyChecklist != null);
-            builder.AddComponentParameter(10, "Submit", EventCallback.Factory.Create<BriviTro.Models.AOL_Checklist.FeederDailyChecklist>(this, FormSubmit));
+            builder.AddComponentParameter(10, "Submit", EventCallback.Factory.Create<BriviTro.Models.LANRAVEX_Checklist.FeederDailyChecklist>(this, FormSubmit));
             builder.AddAttribute(11, "ChildContent", (RenderFragment<EditContext>)(context => RenderForm));
             builder.CloseComponent();
         }

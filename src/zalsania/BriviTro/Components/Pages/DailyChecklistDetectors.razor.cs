@@ -23,7 +23,7 @@ using Microsoft.JSInterop;
 
 using BriviTro.Models;
 using BriviTro.Services;
-using BriviTro.Models.AOL_Checklist;
+using BriviTro.Models.LANRAVEX_Checklist;
 
 namespace BriviTro.Components.Pages
 {
@@ -50,14 +50,14 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_ChecklistService AOL_ChecklistService { get; set; }
+        public LANRAVEX_ChecklistService AOL_ChecklistService { get; set; }
 
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<BriviTro.Models.AOL_Checklist.DailyChecklistDetector> dailyChecklistDetectors;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistDetector> dailyChecklistDetectors;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist.DailyChecklistDetector> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistDetector> grid0;
 
         protected string search = "";
 
@@ -101,12 +101,12 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async System.Threading.Tasks.Task EditRow(Radzen.DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist.DailyChecklistDetector> args)
+        protected async System.Threading.Tasks.Task EditRow(Radzen.DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.DailyChecklistDetector> args)
         {
             await DialogService.OpenAsync<EditDailyChecklistDetector>("Edit DailyChecklistDetector", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions { Resizable = false, Draggable = false });
 
         }
-        protected async System.Threading.Tasks.Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist.DailyChecklistDetector dailyChecklistDetector)
+        protected async System.Threading.Tasks.Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist.DailyChecklistDetector dailyChecklistDetector)
         {
             try
             {
