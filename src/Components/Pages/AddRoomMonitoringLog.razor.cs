@@ -59,7 +59,7 @@ namespace BriviTro.Components.Pages
         {
             try
             {
-                if (roomMonitoringLog.ReadingType == "DMPK-02")
+                if (roomMonitoringLog.ReadingType == "DMPK-02 (HRMS LAB ROOM 2)")
                 {
                     roomMonitoringLog.RoomName = "DMPK-02";
                 }

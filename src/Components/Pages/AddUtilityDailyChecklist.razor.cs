@@ -119,6 +119,9 @@ namespace BriviTro.Components.Pages
         {
             utilityDailyChecklist = new UtilityDailyChecklist();
             utilityDailyChecklist.Status = "Pending";
+            utilityDailyChecklist.EntryDate = DateTime.Now;
+            utilityDailyChecklist.EntryDateTime = DateTime.Now;
+            utilityDailyChecklist.CreatedDate = DateTime.Now;
         }
         [Inject]
         protected SecurityService Security { get; set; }

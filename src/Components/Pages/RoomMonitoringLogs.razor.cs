@@ -78,7 +78,7 @@ namespace BriviTro.Components.Pages
         protected async Task ShowPending()
         {
             roomMonitoringLogs = await LANRAVEX_ChecklistService.GetRoomMonitoringLogs(new Query {
-                Filter = $@"i => i.Remark == ""Pending"""
+                Filter = $@"i => i.Remarks == ""Pending"""
         });
             await grid0.GoToPage(0);
         }

@@ -303,7 +303,7 @@ namespace BriviTro.Components.Pages
                     return (temp >= 2 && temp <= 8) ? "green" : "red";
                 case "Freezer":
                     return (temp >= -80 && temp <= -20) ? "green" : "red";
-                case "Incubators":
+                case "Incubator" or "CO2 Incubator":
                     return (temp >= 36 && temp <= 38) ? "green" : "red";
                 default:
                     return "black";
@@ -316,7 +316,7 @@ namespace BriviTro.Components.Pages
             if (!double.TryParse(data.Co2Reading.ToString(), out double co2))
                 return "black"; // Default color
 
-            if (data.EquipmentName == "Incubators")
+            if (data.EquipmentName is "Incubator" or "CO2 Incubator")
             {
                 return ((co2 >= 4 && co2 <= 6) || (co2 >= 7 && co2 <= 9)) ? "green" : "red";
             }

@@ -340,7 +340,7 @@ namespace BriviTro.Components.Pages
                     case "CO2":
                         return (value >= 0 && value <= 20) ? "green" : "red";
 
-                    case "Hydrogen":
+                    case "H2":
                         return (value >= 0 && value <= 5) ? "green" : "red";
 
                     default: return "black";
