@@ -77,6 +77,7 @@ AddDatabase<BriviTro.Data.AOL_EQUIPMENT_MASTERContext>();
 builder.Services.AddScoped<LANRAVEX_ChecklistService>();
 builder.Services.AddScoped<LANRAVEX_Checklist3Service>();
 builder.Services.AddScoped<LANRAVEX_EQUIPMENT_MASTERService>();
+PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = PdfFontResolver.Instance;
 
 // issue 5: Daily checklists
 
