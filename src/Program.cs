@@ -77,6 +77,13 @@ builder.Services.AddScoped<AzureAdReadService>();
 builder.Services.AddHostedService<AzureAdSyncService>();
 
 // issue 4: Daily logbooks
+AddDatabase<BriviTro.Data.LANRAVEX_ChecklistContext>();
+AddDatabase<BriviTro.Data.LANRAVEX_Checklist3Context>();
+AddDatabase<BriviTro.Data.AOL_EQUIPMENT_MASTERContext>();
+builder.Services.AddScoped<LANRAVEX_ChecklistService>();
+builder.Services.AddScoped<LANRAVEX_Checklist3Service>();
+builder.Services.AddScoped<LANRAVEX_EQUIPMENT_MASTERService>();
+PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = PdfFontResolver.Instance;
 
 // issue 5: Daily checklists
 
