@@ -81,6 +81,21 @@ builder.Services.AddScoped<LoadingService>();
 // issue 8: Master checklists and PM
 
 // issue 9: Inventory and PR/PO
+AddDatabase<BriviTro.Data.AOL_InventoryContext>();
+AddDatabase<BriviTro.Data.AOL_PRPOContext>();
+builder.Services.AddScoped<AOL_InventoryService>();
+builder.Services.AddScoped<AOL_PRPOService>();
+builder.Services.AddScoped<InventorySyncService>();
+builder.Services.AddScoped<PRPOUploadService>();
+// On PostgreSQL, EF cannot create AOL_InventoryContext's T-SQL computed column TotalCost: there the tables come from
+// stubs/postgres/aol_inventory.sql, run at start before EnsureCreated (which then finds them and adds none).
+void CreateInventoryTablesOnPostgreSQL(DbContext context)
+{
+    if (context is not BriviTro.Data.AOL_InventoryContext || !context.Database.IsNpgsql()) return;
+    var creator = Microsoft.EntityFrameworkCore.Infrastructure.AccessorExtensions.GetService<Microsoft.EntityFrameworkCore.Storage.IRelationalDatabaseCreator>(context);
+    if (!creator.Exists()) creator.Create();
+    context.Database.ExecuteSqlRaw(File.ReadAllText(Path.Combine(builder.Environment.ContentRootPath, "..", "stubs", "postgres", "aol_inventory.sql")));
+}
 
 // issue 10: Work logs
 
@@ -103,6 +118,7 @@ using (var scope = app.Services.CreateScope())
 {
     foreach (var contextType in contextTypes)
     {
+        CreateInventoryTablesOnPostgreSQL((DbContext)scope.ServiceProvider.GetRequiredService(contextType)); // issue 9
         ((DbContext)scope.ServiceProvider.GetRequiredService(contextType)).Database.EnsureCreated();
     }
 }

@@ -8,6 +8,7 @@ using Microsoft.JSInterop;
 using Microsoft.AspNetCore.Components;
 using Radzen;
 using Radzen.Blazor;
+using BriviTro.Services;
 
 namespace BriviTro.Components.Pages
 {

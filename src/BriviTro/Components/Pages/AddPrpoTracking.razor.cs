@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using BriviTro;
 using BriviTro.Data;
 using BriviTro.Models;
-using BriviTro.Models.AOL_PRPO;
+using BriviTro.Models.LANRAVEX_PRPO;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -22,7 +22,7 @@ namespace BriviTro.Components.Pages
     public class AddPrpoTracking : ComponentBase
     {
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_PRPO.PrpoTracking prpoTracking;
+        protected BriviTro.Models.LANRAVEX_PRPO.PrpoTracking prpoTracking;
 
         [Inject]
         protected IJSRuntime JSRuntime { get; set; }
@@ -46,7 +46,7 @@ namespace BriviTro.Components.Pages
         public AOL_PRPOService AOL_PRPOService { get; set; }
         protected override async Task OnInitializedAsync()
         {
-            prpoTracking = new BriviTro.Models.AOL_PRPO.PrpoTracking();
+            prpoTracking = new BriviTro.Models.LANRAVEX_PRPO.PrpoTracking();
         }
         [Inject]
         protected SecurityService Security { get; set; }

@@ -1,7 +1,7 @@
 using System.Linq.Expressions;
 using BriviTro.Components;
 using BriviTro.Data;
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -41,7 +41,7 @@ namespace BriviTro.Components.Pages
 
         [Inject]
         
-        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+        public AOL_InventoryService LANRAVEX_InventoryService { get; set; }
 
         [Inject]
         protected InventorySyncService InventorySyncService { get; set; }

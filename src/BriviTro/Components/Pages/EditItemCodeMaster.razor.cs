@@ -1,4 +1,4 @@
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -40,7 +40,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+        public AOL_InventoryService LANRAVEX_InventoryService { get; set; }
 
         [Parameter]
         public int Id { get; set; }

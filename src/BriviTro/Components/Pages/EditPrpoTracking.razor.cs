@@ -1,5 +1,5 @@
 using BriviTro.Models;
-using BriviTro.Models.AOL_PRPO;
+using BriviTro.Models.LANRAVEX_PRPO;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -21,7 +21,7 @@ using System.Text.RegularExpressions; namespace BriviTro.Components.Pages {
     public class EditPrpoTracking : ComponentBase
     {
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_PRPO.PrpoTracking prpoTracking;
+        protected BriviTro.Models.LANRAVEX_PRPO.PrpoTracking prpoTracking;
 
         [Inject]
         protected IJSRuntime JSRuntime { get; set; }
@@ -89,10 +89,10 @@ using System.Text.RegularExpressions; namespace BriviTro.Components.Pages {
                 column.AddAttribute(12, "ChildContent", (RenderFragment)(alert => alert.AddContent(13, "Cannot save PrpoTracking")));
                 column.CloseComponent();
 
-                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_PRPO.PrpoTracking>>(14);
+                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.LANRAVEX_PRPO.PrpoTracking>>(14);
                 column.AddComponentParameter(15, "Data", prpoTracking);
                 column.AddComponentParameter(16, "Visible", prpoTracking != null);
-                column.AddComponentParameter(17, "Submit", EventCallback.Factory.Create<BriviTro.Models.AOL_PRPO.PrpoTracking>(this, FormSubmit));
+                column.AddComponentParameter(17, "Submit", EventCallback.Factory.Create<BriviTro.Models.LANRAVEX_PRPO.PrpoTracking>(this, FormSubmit));
                 column.AddAttribute(18, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                 {
                     form.OpenComponent<RadzenStack>(19);

@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_PRPO;
+using BriviTro.Models.LANRAVEX_PRPO;
 using Microsoft.EntityFrameworkCore;
 
 namespace BriviTro.Data;

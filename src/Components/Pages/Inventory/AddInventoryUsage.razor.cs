@@ -1,4 +1,4 @@
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -28,7 +28,7 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected NotificationService NotificationService { get; set; }
         [Inject]
-        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+        public AOL_InventoryService LANRAVEX_InventoryService { get; set; }
 
         [Inject]
         protected Services.InventorySyncService InventorySyncService { get; set; }

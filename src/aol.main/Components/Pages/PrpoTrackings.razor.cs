@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_PRPO;
+using BriviTro.Models.LANRAVEX_PRPO;
 using System.Net.Http.Json;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

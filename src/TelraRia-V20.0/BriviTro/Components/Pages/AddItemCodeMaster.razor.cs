@@ -1,5 +1,5 @@
 using System.Linq.Expressions;
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -32,7 +32,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+        public AOL_InventoryService LANRAVEX_InventoryService { get; set; }
         protected bool errorVisible;
         protected ItemCodeMaster itemCodeMaster;
 

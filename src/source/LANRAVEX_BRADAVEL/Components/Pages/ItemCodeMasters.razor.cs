@@ -10,7 +10,7 @@ using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
 using BriviTro.Data;
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 
 namespace BriviTro.Components.Pages
 {
@@ -37,7 +37,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+        public AOL_InventoryService LANRAVEX_InventoryService { get; set; }
 
         [Parameter]
         [SupplyParameterFromQuery]
@@ -45,9 +45,9 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> itemCodeMasters;
+        protected IEnumerable<BriviTro.Models.AOL_Inventory.ItemCodeMaster> itemCodeMasters;
 
-        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> grid0;
+        protected RadzenDataGrid<BriviTro.Models.AOL_Inventory.ItemCodeMaster> grid0;
         protected string search = "";
 
         protected async Task Search(ChangeEventArgs args)
@@ -113,11 +113,11 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Inventory.ItemCodeMaster> args)
         {
             await DialogService.OpenAsync<EditItemCodeMaster>("Edit ItemCodeMaster", new Dictionary<string, object>() { {"Id", args.Data.Id} }, new DialogOptions { Resizable = false, Draggable = false });
         }
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster itemCodeMaster)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Inventory.ItemCodeMaster itemCodeMaster)
         {
             try
             {
