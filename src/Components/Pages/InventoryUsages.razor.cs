@@ -68,6 +68,8 @@ namespace BriviTro.Components.Pages
         [Inject]
         public AOL_InventoryService AOL_InventoryService { get; set; }
         [Inject]
+        protected BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
+        [Inject]
         protected SecurityService Security { get; set; }
 
         protected IEnumerable<BriviTro.Models.AOL_Inventory.InventoryUsage> inventoryUsages;
@@ -112,6 +114,7 @@ namespace BriviTro.Components.Pages
                     var deleteResult = await AOL_InventoryService.DeleteInventoryUsage(inventoryUsage.UsageId);
                     if (deleteResult != null)
                     {
+                  await InventorySyncService.RecalculateItemStock(deleteResult.ItemCode);
                   await grid0.Reload();
                     }
                 }

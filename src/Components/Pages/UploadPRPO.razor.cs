@@ -35,7 +35,7 @@ namespace BriviTro.Components.Pages
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<PageTitle>(0);
-            builder.AddAttribute(1, "ChildContent", (RenderFragment)(title => title.AddContent(2, "Upload Audit Actions")));
+            builder.AddAttribute(1, "ChildContent", (RenderFragment)(title => title.AddContent(2, "Upload PR/PO")));
             builder.CloseComponent();
             builder.AddMarkupContent(3, "\r\n\r\n");
 
@@ -48,7 +48,7 @@ namespace BriviTro.Components.Pages
         private void BuildCardContent(RenderTreeBuilder card)
         {
             card.OpenComponent<RadzenText>(7);
-            card.AddComponentParameter(8, "Text", "Upload Audit Actions (Excel)");
+            card.AddComponentParameter(8, "Text", "Upload PR/PO (Excel)");
             card.AddComponentParameter(9, "TextStyle", TextStyle.H5);
             card.CloseComponent();
             card.AddMarkupContent(10, "\r\n\r\n    \r\n    ");
