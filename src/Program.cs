@@ -87,6 +87,8 @@ builder.Services.AddScoped<LoadingService>();
 // issue 11: Tickets
 
 // issue 12: Projects
+AddDatabase<BriviTro.Data.AOL_ProjectContext>();
+builder.Services.AddScoped<AOL_ProjectService>();
 
 // issue 13: Safety audit actions
 
