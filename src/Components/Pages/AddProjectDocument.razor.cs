@@ -1,5 +1,4 @@
 using BriviTro.Data;
-using BriviTro.Data.DAL.Abstract;
 using BriviTro.Models.AOL_Project;
 using DocumentFormat.OpenXml.Office2010.Drawing;
 using Microsoft.AspNetCore.Authorization;

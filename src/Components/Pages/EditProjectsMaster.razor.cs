@@ -14,7 +14,6 @@ using System.Linq.Expressions;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using BriviTro.Models.Leave;
 using BriviTro.Data;
 using BriviTro.Models;
 using BriviTro.Models.AOL_Project;

@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Authorization;
 using Radzen;
 using Radzen.Blazor;
 using Microsoft.JSInterop;
-using BriviTro.Models.LANRAVEX_Project;
+using BriviTro.Models.AOL_Project;
 
 namespace BriviTro.Components.Pages
 {
@@ -21,7 +21,7 @@ namespace BriviTro.Components.Pages
         [Inject] protected TooltipService TooltipService { get; set; }
         [Inject] protected ContextMenuService ContextMenuService { get; set; }
         [Inject] protected NotificationService NotificationService { get; set; }
-        [Inject] public LANRAVEX_ProjectService LANRAVEX_ProjectService { get; set; }
+        [Inject] public AOL_ProjectService LANRAVEX_ProjectService { get; set; }
         [Inject] protected SecurityService Security { get; set; }
         
         private int TotalProjects;

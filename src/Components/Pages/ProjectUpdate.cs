@@ -68,7 +68,7 @@ namespace BriviTro.Components.Pages
             NavigationManager.NavigateTo("/projects-masters");
         }
         [Inject]
-        public BriviTro.Services.AOL_ProjectService AOL_ProjectService { get; set; }
+        public AOL_ProjectService AOL_ProjectService { get; set; }
 
         protected async Task LoadApproval()
         {

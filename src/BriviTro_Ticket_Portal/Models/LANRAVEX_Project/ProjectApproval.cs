@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-namespace BriviTro.Models.LANRAVEX_Project
+namespace BriviTro.Models.AOL_Project
 {
     // ===============================
     // 1️⃣ PROJECT APPROVALS MODEL

@@ -17,9 +17,6 @@ using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
 using BriviTro.Models.AOL_Project;
-using BriviTro.Services.AOL_Project;
-using static BriviTro.Constants.ApiRoutes;
-using BriviTro.Constants;
 using BriviTro.Models;
 
 namespace BriviTro.Components.Pages

@@ -12,8 +12,6 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace BriviTro.Components.Pages
 {
-    [Authorize]
-    [Route("/project-update/{Id:int}")]
     public partial class ProjectUpdate
     {
         private List<string> projectTypes = new() { "New Project", "Enhancement", "Expansion", "Upgrade" };
