@@ -75,7 +75,7 @@ namespace BriviTro.Components.Pages
 
         protected void update()
         {
-            NavigationManager.NavigateTo("/project-update", false, false);
+            NavigationManager.NavigateTo("/projects-masters", false, false);
         }
 
         private BadgeStyle GetBadgeStyle(string status)
