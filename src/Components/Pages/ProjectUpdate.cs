@@ -49,6 +49,7 @@ namespace BriviTro.Components.Pages
         {
 
             projectsMaster = await AOL_ProjectService.GetProjectsMasterById(Id);
+            if (projectsMaster == null) return;
             // Load approval for this project
             await LoadApproval();
             await LoadValidation();
@@ -201,6 +202,7 @@ namespace BriviTro.Components.Pages
                 {
                     pm.ProjectStatus = projectClosure.ClosureStatus;
                     await AOL_ProjectService.UpdateProjectsMaster(pm.Id, pm);
+                    projectsMaster.ProjectStatus = pm.ProjectStatus;
                 }
 
                 NotificationService.Notify(new NotificationMessage
