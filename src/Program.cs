@@ -115,6 +115,8 @@ void CreateInventoryTablesOnPostgreSQL(DbContext context)
 // issue 11: Tickets
 
 // issue 12: Projects
+AddDatabase<BriviTro.Data.AOL_ProjectContext>();
+builder.Services.AddScoped<AOL_ProjectService>();
 
 // issue 13: Safety audit actions
 AddDatabase<BriviTro.Data.AOL_AuditActionsContext>();
