@@ -81,6 +81,8 @@ builder.Services.AddHostedService<AzureAdSyncService>();
 // issue 5: Daily checklists
 
 // issue 6: Certificates
+AddDatabase<BriviTro.Data.AOL_CertificateContext>();
+builder.Services.AddScoped<LANRAVEX_CertificateService>();
 
 // issue 7: Equipment and history cards
 

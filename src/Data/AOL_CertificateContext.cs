@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Certificate;
+using BriviTro.Models.LANRAVEX_Certificate;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata.Conventions;
@@ -20,12 +20,12 @@ namespace BriviTro.Data
         {
             base.OnModelCreating(builder);
 
-            builder.Entity<BriviTro.Models.AOL_Certificate.Certificate>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Certificate.Certificate>(
                 b => {
                     b.Property(p => p.UploadedAt).HasColumnType("datetime");
                 });
         }
-        public DbSet<BriviTro.Models.AOL_Certificate.Certificate> Certificates { get; set; }
+        public DbSet<BriviTro.Models.LANRAVEX_Certificate.Certificate> Certificates { get; set; }
 
 
         protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)

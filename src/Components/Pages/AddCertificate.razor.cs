@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
-using BriviTro.Models.AOL_Certificate;
+using BriviTro.Models.LANRAVEX_Certificate;
 using Microsoft.AspNetCore.Authorization;
 
 namespace BriviTro.Components.Pages{
@@ -33,7 +33,7 @@ namespace BriviTro.Components.Pages{
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_CertificateService AOL_CertificateService { get; set; }
+        public LANRAVEX_CertificateService AOL_CertificateService { get; set; }
 
         [Inject]
         public Audit_TrailService Audit_TrailService { get; set; }
@@ -51,7 +51,7 @@ namespace BriviTro.Components.Pages{
 
         protected override async Task OnInitializedAsync()
         {
-            certificate = new Models.AOL_Certificate.Certificate();
+            certificate = new Models.LANRAVEX_Certificate.Certificate();
             certificate.CertificateId="AOL";
             certificate.UploadedAt = DateTime.Now;
             certificate.UploadedBy = Security.User?.Name;
@@ -66,7 +66,7 @@ namespace BriviTro.Components.Pages{
             try
             {
                 await AOL_CertificateService.CreateCertificate(certificate);
-                await Audit_TrailService.TrackAuditAsync<Models.AOL_Certificate.Certificate>(null, certificate, "Updated", certificate.UploadedBy = Security.User?.Name, "Admin", "PM/Calibration Certficate", certificate.Id.ToString());
+                await Audit_TrailService.TrackAuditAsync<Models.LANRAVEX_Certificate.Certificate>(null, certificate, "Updated", certificate.UploadedBy = Security.User?.Name, "Admin", "PM/Calibration Certficate", certificate.Id.ToString());
                 DialogService.Close(certificate);
             }
             catch (Exception)

@@ -17,10 +17,10 @@ using BriviTro.Data;
 
 namespace BriviTro.Controllers{
 	public class ExportLANRAVEX_CertificateController : ExportController {
-        private readonly LANRAVEX_CertificateContext context;
+        private readonly AOL_CertificateContext context;
         private readonly LANRAVEX_CertificateService service;
 
-        public ExportLANRAVEX_CertificateController(LANRAVEX_CertificateContext context, LANRAVEX_CertificateService service) : base() {
+        public ExportLANRAVEX_CertificateController(AOL_CertificateContext context, LANRAVEX_CertificateService service) : base() {
             this.service = service;
             this.context = context;
         }

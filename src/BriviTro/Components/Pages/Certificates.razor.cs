@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Certificate;
+using BriviTro.Models.LANRAVEX_Certificate;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -22,12 +22,12 @@ namespace BriviTro.Components.Pages
         [Inject] protected ContextMenuService ContextMenuService { get; set; }
         [Inject] protected NotificationService NotificationService { get; set; }
 
-        [Inject] public AOL_CertificateService AOL_CertificateService { get; set; }
+        [Inject] public LANRAVEX_CertificateService AOL_CertificateService { get; set; }
         [Inject] protected SecurityService Security { get; set; }
 
 
-        protected IEnumerable<BriviTro.Models.AOL_Certificate.Certificate> certificates;
-        protected RadzenDataGrid<BriviTro.Models.AOL_Certificate.Certificate> grid0;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Certificate.Certificate> certificates;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Certificate.Certificate> grid0;
         protected string search = "";
 
         protected async Task Search(ChangeEventArgs args)
@@ -49,11 +49,11 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(Radzen.DataGridRowMouseEventArgs<BriviTro.Models.AOL_Certificate.Certificate> args)
+        protected async Task EditRow(Radzen.DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Certificate.Certificate> args)
         {
             await DialogService.OpenAsync<EditCertificate>("Edit Certificate", new Dictionary<string, object> { { "Id", args.Data.Id } }, new DialogOptions { Resizable = false, Draggable = false });
         }
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Certificate.Certificate certificate)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Certificate.Certificate certificate)
         {
             try
             {
@@ -171,7 +171,7 @@ namespace BriviTro.Components.Pages
                     gridRow.AddComponentParameter(41, "SizeMD", (int?)12);
                     gridRow.AddComponentParameter(42, "ChildContent", (RenderFragment)(gridColumn =>
                     {
-                        gridColumn.OpenComponent<RadzenDataGrid<BriviTro.Models.AOL_Certificate.Certificate>>(43);
+                        gridColumn.OpenComponent<RadzenDataGrid<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(43);
                         gridColumn.AddComponentParameter(44, "Style", "--rz-grid-header-background-color: #e3f2fd; border-radius: 20px");
                         gridColumn.AddComponentParameter(45, "ColumnWidth", "200px");
                         gridColumn.AddComponentParameter(46, "AllowFiltering", true);
@@ -181,13 +181,14 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddComponentParameter(50, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
                         gridColumn.AddComponentParameter(51, "Data", certificates);
                         gridColumn.AddComponentParameter(52, "PageSize", 5);
+                        gridColumn.AddComponentParameter(121, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(this, EditRow));
                         gridColumn.AddComponentParameter(53, "Columns", (RenderFragment)(columns =>
                         {
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(54);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(54);
                             columns.AddComponentParameter(55, "Title", "View File");
                             columns.AddComponentParameter(56, "Width", "150px");
                             columns.AddComponentParameter(57, "TextAlign", TextAlign.Left);
-                            columns.AddComponentParameter(58, "Template", (RenderFragment<BriviTro.Models.AOL_Certificate.Certificate>)(item => cell =>
+                            columns.AddComponentParameter(58, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_Certificate.Certificate>)(item => cell =>
                             {
                                 cell.OpenComponent<RadzenButton>(59);
                                 cell.AddComponentParameter(60, "ButtonStyle", ButtonStyle.Primary);
@@ -200,71 +201,71 @@ namespace BriviTro.Components.Pages
                             }));
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(66);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(66);
                             columns.AddComponentParameter(67, "Property", "Id");
                             columns.AddComponentParameter(68, "Title", "Id");
                             columns.AddComponentParameter(69, "Visible", false);
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(70);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(70);
                             columns.AddComponentParameter(71, "Property", "CertificateId");
                             columns.AddComponentParameter(72, "Title", "Certificate Id");
                             columns.AddComponentParameter(73, "Visible", false);
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(74);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(74);
                             columns.AddComponentParameter(75, "Property", "EquipmentId");
                             columns.AddComponentParameter(76, "Title", "Equipment Id");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(77);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(77);
                             columns.AddComponentParameter(78, "Property", "InstrumentId");
                             columns.AddComponentParameter(79, "Title", "Instrument Id");
                             columns.AddComponentParameter(80, "Visible", false);
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(81);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(81);
                             columns.AddComponentParameter(82, "Property", "Title");
                             columns.AddComponentParameter(83, "Title", "Title");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(84);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(84);
                             columns.AddComponentParameter(85, "Property", "DocumentType");
                             columns.AddComponentParameter(86, "Title", "Document Type");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(87);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(87);
                             columns.AddComponentParameter(88, "Property", "DocumentName");
                             columns.AddComponentParameter(89, "Title", "Document Name");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(90);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(90);
                             columns.AddComponentParameter(91, "Property", "Status");
                             columns.AddComponentParameter(92, "Title", "Status");
                             columns.AddComponentParameter(93, "Visible", false);
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(94);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(94);
                             columns.AddComponentParameter(95, "Property", "UploadedBy");
                             columns.AddComponentParameter(96, "Title", "Uploaded By");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(97);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(97);
                             columns.AddComponentParameter(98, "Property", "UploadedAt");
                             columns.AddComponentParameter(99, "Title", "Uploaded At");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(100);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(100);
                             columns.AddComponentParameter(101, "Property", "Remarks");
                             columns.AddComponentParameter(102, "Title", "Remarks");
                             columns.CloseComponent();
 
-                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_Certificate.Certificate>>(103);
+                            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(103);
                             columns.AddComponentParameter(104, "Filterable", false);
                             columns.AddComponentParameter(105, "Sortable", false);
                             columns.AddComponentParameter(106, "Width", "70px");
                             columns.AddComponentParameter(107, "TextAlign", TextAlign.Center);
-                            columns.AddComponentParameter(108, "Template", (RenderFragment<BriviTro.Models.AOL_Certificate.Certificate>)(certificate => cell =>
+                            columns.AddComponentParameter(108, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_Certificate.Certificate>)(certificate => cell =>
                             {
                                 cell.OpenComponent<AuthorizeView>(109);
                                 cell.AddComponentParameter(110, "Roles", "TRAC_Admin,TRAC_Manager");
@@ -284,7 +285,7 @@ namespace BriviTro.Components.Pages
                             }));
                             columns.CloseComponent();
                         }));
-                        gridColumn.AddComponentReferenceCapture(120, value => grid0 = (RadzenDataGrid<BriviTro.Models.AOL_Certificate.Certificate>)value);
+                        gridColumn.AddComponentReferenceCapture(120, value => grid0 = (RadzenDataGrid<BriviTro.Models.LANRAVEX_Certificate.Certificate>)value);
                         gridColumn.CloseComponent();
                     }));
                     gridRow.CloseComponent();
