@@ -88,6 +88,8 @@ PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = PdfFontResolver.Instance;
 // issue 5: Daily checklists
 
 // issue 6: Certificates
+AddDatabase<BriviTro.Data.AOL_CertificateContext>();
+builder.Services.AddScoped<LANRAVEX_CertificateService>();
 
 // issue 7: Equipment and history cards
 
