@@ -6,9 +6,20 @@ using Npgsql;
 namespace BriviTro.Tests;
 
 // Starts the program's own host on the local PostgreSQL, with databases of its own ("brivitro_test_{name}_…"),
-// dropped again when the test class is done.
+// dropped again when the test class is done. Content root and working directory are src/, as the README's start command has them.
 public class AppFactory : WebApplicationFactory<Program>
 {
+    public static readonly string ContentRoot = FindContentRoot();
+
+    private static string FindContentRoot()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "src", "BriviTro.csproj"))) dir = dir.Parent;
+        var src = Path.Combine(dir.FullName, "src");
+        Directory.SetCurrentDirectory(src);
+        return src;
+    }
+
     private readonly string name;
     private readonly List<string> connectionStrings = new();
 
@@ -17,6 +28,7 @@ public class AppFactory : WebApplicationFactory<Program>
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseEnvironment("Development");
+        builder.UseContentRoot(ContentRoot);
         builder.ConfigureAppConfiguration((context, config) =>
         {
             var overrides = new Dictionary<string, string>();
