@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_WORK;
+using BriviTro.Models.LANRAVEX_WORK;
 using BriviTro.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -10,7 +10,6 @@ using Radzen;
 using Radzen.Blazor;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
-using AuditTrailBradavel;
 
 namespace BriviTro.Components.Pages
 {
@@ -161,6 +160,8 @@ namespace BriviTro.Components.Pages
                 column.CloseComponent();
             }));
             builder.CloseComponent();
+
+            builder.AddMarkupContent(39, "<style>.custom-file-upload .file-input { display: none; } .upload-label { display: inline-block; padding: 8px 12px; border: 1px dashed #94a3b8; border-radius: 6px; cursor: pointer; }</style>");
         }
 
         private void BuildFields(RenderTreeBuilder fields)

@@ -7,7 +7,7 @@ using Microsoft.JSInterop;
 
 using Radzen;
 using Radzen.Blazor;
-using BriviTro.Models.AOL_WORK;
+using BriviTro.Models.LANRAVEX_WORK;
 
 namespace BriviTro.Components.Pages
 {
@@ -51,7 +51,7 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_WORK.WorkLog workLog;
+        protected BriviTro.Models.LANRAVEX_WORK.WorkLog workLog;
 
         protected async System.Threading.Tasks.Task FormSubmit()
         {
@@ -127,10 +127,10 @@ namespace BriviTro.Components.Pages
                 column.AddAttribute(12, "ChildContent", (RenderFragment)(alert => alert.AddContent(13, "Cannot save WorkLog")));
                 column.CloseComponent();
 
-                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_WORK.WorkLog>>(14);
+                column.OpenComponent<RadzenTemplateForm<BriviTro.Models.LANRAVEX_WORK.WorkLog>>(14);
                 column.AddAttribute(15, "Data", workLog);
                 column.AddAttribute(16, "Visible", workLog != null);
-                column.AddAttribute(17, "Submit", EventCallback.Factory.Create<BriviTro.Models.AOL_WORK.WorkLog>(this, FormSubmit));
+                column.AddAttribute(17, "Submit", EventCallback.Factory.Create<BriviTro.Models.LANRAVEX_WORK.WorkLog>(this, FormSubmit));
                 column.AddAttribute(18, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                 {
                     form.OpenComponent<RadzenStack>(19);
@@ -165,6 +165,8 @@ namespace BriviTro.Components.Pages
                 column.CloseComponent();
             }));
             builder.CloseComponent();
+
+            builder.AddMarkupContent(39, "<style>.custom-file-upload .file-input { display: none; } .upload-label { display: inline-block; padding: 8px 12px; border: 1px dashed #94a3b8; border-radius: 6px; cursor: pointer; }</style>");
         }
 
         private void BuildFields(RenderTreeBuilder fields)
