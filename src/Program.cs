@@ -89,6 +89,8 @@ builder.Services.AddHostedService<AzureAdSyncService>();
 // issue 9: Inventory and PR/PO
 
 // issue 10: Work logs
+AddDatabase<BriviTro.Data.AOL_WORKContext>();
+builder.Services.AddScoped<AOL_WORKService>();
 
 // issue 11: Tickets
 

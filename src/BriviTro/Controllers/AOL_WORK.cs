@@ -1,5 +1,5 @@
 using BriviTro.Data;
-using BriviTro.Models.AOL_WORK;
+using BriviTro.Models.LANRAVEX_WORK;
 using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;

@@ -18,7 +18,7 @@ using System.Net.Http.Headers;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
-using BriviTro.Models.AOL_WORK;
+using BriviTro.Models.LANRAVEX_WORK;
 
 namespace BriviTro.Components.Pages
 {
@@ -56,9 +56,9 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<BriviTro.Models.AOL_WORK.WorkLog> workLogs;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_WORK.WorkLog> workLogs;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_WORK.WorkLog> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_WORK.WorkLog> grid0;
 
         protected string search = "";
 
@@ -102,17 +102,17 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task ReportButtonClick(MouseEventArgs args, BriviTro.Models.AOL_WORK.WorkLog workLog)
+        protected async Task ReportButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_WORK.WorkLog workLog)
         {
             await DialogService.OpenAsync<WorkView>("", new Dictionary<string,object>{{"workLog",workLog}},new DialogOptions() {Width="1080px" ,Height= "920px" , Draggable = true });
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_WORK.WorkLog> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_WORK.WorkLog> args)
         {
             await DialogService.OpenAsync<EditWorkLog>("Edit WorkLog", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions() { Resizable = false, Draggable = false });
         }
 
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_WORK.WorkLog workLog)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_WORK.WorkLog workLog)
         {
             try
             {
@@ -233,7 +233,7 @@ namespace BriviTro.Components.Pages
 
         private void BuildGrid(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<RadzenDataGrid<BriviTro.Models.AOL_WORK.WorkLog>>(59);
+            builder.OpenComponent<RadzenDataGrid<BriviTro.Models.LANRAVEX_WORK.WorkLog>>(59);
             builder.AddAttribute(60, "Style", "--rz-grid-header-background-color: #e3f2fd; border-radius: 20px");
             builder.AddAttribute(61, "ColumnWidth", "200px");
             builder.AddAttribute(62, "AllowFiltering", true);
@@ -243,16 +243,16 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(66, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             builder.AddAttribute(67, "Data", workLogs);
             builder.AddAttribute(68, "PageSize", 5);
-            builder.AddAttribute(69, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.AOL_WORK.WorkLog>>(this, EditRow));
+            builder.AddAttribute(69, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_WORK.WorkLog>>(this, EditRow));
             builder.AddAttribute(70, "Columns", (RenderFragment)(columns =>
             {
-                columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_WORK.WorkLog>>(71);
+                columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_WORK.WorkLog>>(71);
                 columns.AddAttribute(72, "Title", "View/Print");
                 columns.AddAttribute(73, "Filterable", false);
                 columns.AddAttribute(74, "Sortable", false);
                 columns.AddAttribute(75, "Width", "100px");
                 columns.AddAttribute(76, "TextAlign", TextAlign.Center);
-                columns.AddAttribute(77, "Template", (RenderFragment<BriviTro.Models.AOL_WORK.WorkLog>)(workLog => printButton =>
+                columns.AddAttribute(77, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_WORK.WorkLog>)(workLog => printButton =>
                 {
                     printButton.OpenComponent<RadzenButton>(78);
                     printButton.AddAttribute(79, "ButtonStyle", ButtonStyle.Primary);
@@ -280,12 +280,12 @@ namespace BriviTro.Components.Pages
                 AddColumn(columns, 133, "ExtraInput2", "Extra Input2", false);
                 AddColumn(columns, 138, "ExtraInput3", "Extra Input3", false);
 
-                columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_WORK.WorkLog>>(143);
+                columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_WORK.WorkLog>>(143);
                 columns.AddAttribute(144, "Filterable", false);
                 columns.AddAttribute(145, "Sortable", false);
                 columns.AddAttribute(146, "Width", "70px");
                 columns.AddAttribute(147, "TextAlign", TextAlign.Center);
-                columns.AddAttribute(148, "Template", (RenderFragment<BriviTro.Models.AOL_WORK.WorkLog>)(workLog => cell =>
+                columns.AddAttribute(148, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_WORK.WorkLog>)(workLog => cell =>
                 {
                     cell.OpenComponent<AuthorizeView>(149);
                     cell.AddAttribute(150, "Roles", "TRAC_Admin,TRAC_Manager");
@@ -305,13 +305,13 @@ namespace BriviTro.Components.Pages
                 }));
                 columns.CloseComponent();
             }));
-            builder.AddComponentReferenceCapture(160, value => grid0 = (RadzenDataGrid<BriviTro.Models.AOL_WORK.WorkLog>)value);
+            builder.AddComponentReferenceCapture(160, value => grid0 = (RadzenDataGrid<BriviTro.Models.LANRAVEX_WORK.WorkLog>)value);
             builder.CloseComponent();
         }
 
         private static void AddColumn(RenderTreeBuilder columns, int sequence, string property, string title, bool visible = true)
         {
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_WORK.WorkLog>>(sequence);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_WORK.WorkLog>>(sequence);
             columns.AddAttribute(sequence + 1, "Property", property);
             columns.AddAttribute(sequence + 2, "Title", title);
             if (!visible)

@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_WORK;
+using BriviTro.Models.LANRAVEX_WORK;
 using Microsoft.EntityFrameworkCore;
 
 namespace BriviTro.Data;
