@@ -61,6 +61,7 @@ namespace BriviTro.Components.Pages
                 var oldData = await AOL_WORKService.GetWorkLogById(workLog.Id);
 
                 // ✅ Update the record
+                workLog.UpdatedBy = Security.User?.Name;
                 await AOL_WORKService.UpdateWorkLog(Id, workLog);
 
                 // ✅ Track audit with old and new values
