@@ -113,6 +113,8 @@ void CreateInventoryTablesOnPostgreSQL(DbContext context)
 }
 
 // issue 10: Work logs
+AddDatabase<BriviTro.Data.AOL_WORKContext>();
+builder.Services.AddScoped<AOL_WORKService>();
 
 // issue 11: Tickets
 
