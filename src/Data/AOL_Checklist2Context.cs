@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata.Conventions;
@@ -22,37 +22,37 @@ namespace BriviTro.Data
         {
             base.OnModelCreating(builder);
 
-            builder.Entity<BriviTro.Models.AOL_Checklist2.AirCompressorChecklist>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.AirCompressorChecklist>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");
                 });
-            builder.Entity<BriviTro.Models.AOL_Checklist2.DgDailyChecklist>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.DgDailyChecklist>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");
                 });
-            builder.Entity<BriviTro.Models.AOL_Checklist2.FireAlarmSystemChecklist>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.FireAlarmSystemChecklist>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");
                 });
-            builder.Entity<BriviTro.Models.AOL_Checklist2.FireHydrantPumpCriticalLog>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.FireHydrantPumpCriticalLog>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");
                 });
-            builder.Entity<BriviTro.Models.AOL_Checklist2.FireHydrantSystemChecklist>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.FireHydrantSystemChecklist>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");
                 });
-            builder.Entity<BriviTro.Models.AOL_Checklist2.Ln2TankDailyChecklist>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.Ln2TankDailyChecklist>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");
                 });
-            builder.Entity<BriviTro.Models.AOL_Checklist2.UpsDailyChecklist>(
+            builder.Entity<BriviTro.Models.LANRAVEX_Checklist2.UpsDailyChecklist>(
                 b => {
                     b.Property(p => p.DoneDatetime).HasColumnType("datetime");
                     b.Property(p => p.ReviewedDatetime).HasColumnType("datetime");

@@ -20,10 +20,10 @@ namespace BriviTro
 {
     public class LANRAVEX_Checklist2Service
     {
-        private readonly LANRAVEX_Checklist2Context context;
+        private readonly AOL_Checklist2Context context;
         private readonly NavigationManager navigationManager;
 
-        private LANRAVEX_Checklist2Context Context
+        private AOL_Checklist2Context Context
         {
             get
             {
@@ -31,7 +31,7 @@ namespace BriviTro
             }
         }
 
-        public LANRAVEX_Checklist2Service(LANRAVEX_Checklist2Context context, NavigationManager navigationManager)
+        public LANRAVEX_Checklist2Service(AOL_Checklist2Context context, NavigationManager navigationManager)
         {
             this.context = context;
             this.navigationManager = navigationManager;

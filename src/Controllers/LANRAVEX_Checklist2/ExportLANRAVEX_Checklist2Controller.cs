@@ -17,10 +17,10 @@ using BriviTro.Data;
 
 namespace BriviTro.Controllers{
 	public class ExportLANRAVEX_Checklist2Controller : ExportController {
-        private readonly LANRAVEX_Checklist2Context context;
+        private readonly AOL_Checklist2Context context;
         private readonly LANRAVEX_Checklist2Service service;
 
-        public ExportLANRAVEX_Checklist2Controller(LANRAVEX_Checklist2Context context, LANRAVEX_Checklist2Service service) : base() {
+        public ExportLANRAVEX_Checklist2Controller(AOL_Checklist2Context context, LANRAVEX_Checklist2Service service) : base() {
             this.service = service;
             this.context = context;
         }
