@@ -1,6 +1,5 @@
-using BriviTro.Authentication;
 using BriviTro.Data;
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -78,7 +77,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         protected override async Task OnInitializedAsync()
         {

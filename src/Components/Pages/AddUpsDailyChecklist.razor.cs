@@ -1,14 +1,11 @@
 using BriviTro.Data;
 using BriviTro.Models;
-using BriviTro.Models.Checklist;
-using BriviTro.Models.buv;
 using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Graph.Models;
 using Microsoft.JSInterop;
 using Radzen;
 using Microsoft.AspNetCore.Hosting;

@@ -14,8 +14,7 @@ using Radzen;
 using Radzen.Blazor;
 
 using BriviTro.Data;
-using BriviTro.Models.AOL_Checklist2;
-using BriviTro.Models.AOL_Checklist;
+using BriviTro.Models.LANRAVEX_Checklist2;
 
 namespace BriviTro.Components.Pages
 {
@@ -42,7 +41,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         [Parameter]
         public int LogId { get; set; }
@@ -53,7 +52,7 @@ namespace BriviTro.Components.Pages
             upsDailyChecklist.ReviewedDatetime = DateTime.Now;
         }
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_Checklist2.UpsDailyChecklist upsDailyChecklist;
+        protected BriviTro.Models.LANRAVEX_Checklist2.UpsDailyChecklist upsDailyChecklist;
 
         [Inject]
         protected SecurityService Security { get; set; }

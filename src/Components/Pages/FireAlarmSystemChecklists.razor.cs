@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 
 namespace BriviTro.Components.Pages
 {
@@ -31,14 +31,14 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<BriviTro.Models.AOL_Checklist2.FireAlarmSystemChecklist> fireAlarmSystemChecklists;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist2.FireAlarmSystemChecklist> fireAlarmSystemChecklists;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist2.FireAlarmSystemChecklist> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist2.FireAlarmSystemChecklist> grid0;
         protected string search = "";
 
         protected async Task Search(ChangeEventArgs args)
@@ -77,11 +77,11 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist2.FireAlarmSystemChecklist> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist2.FireAlarmSystemChecklist> args)
         {
             await DialogService.OpenAsync<EditFireAlarmSystemChecklist>("Edit FireAlarmSystemChecklist", new Dictionary<string, object> { {"LogId", args.Data.LogId} }, new DialogOptions { Resizable = false, Draggable = false });
         }
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist2.FireAlarmSystemChecklist fireAlarmSystemChecklist)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist2.FireAlarmSystemChecklist fireAlarmSystemChecklist)
         {
             try 
             {

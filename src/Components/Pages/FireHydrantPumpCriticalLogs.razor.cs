@@ -85,7 +85,7 @@ namespace BriviTro.Components.Pages
             {
                 if (await DialogService.Confirm("Are you sure you want to delete this record?") == true)
                 {
-                    var deleteResult = await LANRAVEX_Checklist2Service.DeleteFireHydrantPumpCriticalLog(logId:fireHydrantPumpCriticalLog.LogId);
+                    var deleteResult = await LANRAVEX_Checklist2Service.DeleteFireHydrantPumpCriticalLog(logid:fireHydrantPumpCriticalLog.LogId);
                     if (deleteResult != null)
                     {
                         await grid0.Reload();

@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using BriviTro.Data;
 using BriviTro.Models;
 using Microsoft.AspNetCore.Authorization;
@@ -40,7 +40,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         protected override async Task OnInitializedAsync()
         {

@@ -3,10 +3,8 @@ namespace BriviTro.Components.Pages;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using BriviTro.Components.Shared;
 using BriviTro.Data;
-using BriviTro.Models.AOL_Checklist2;
-using BriviTro.Services.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -36,7 +34,7 @@ using Radzen;
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         [Parameter]
         public int LogId { get; set; }

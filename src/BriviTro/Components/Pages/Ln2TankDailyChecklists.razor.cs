@@ -1,5 +1,4 @@
-using BriviTro.Models.AOL;
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -37,14 +36,14 @@ namespace BriviTro.Components.Pages
 
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<BriviTro.Models.AOL_Checklist2.Ln2TankDailyChecklist> ln2TankDailyChecklists;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_Checklist2.Ln2TankDailyChecklist> ln2TankDailyChecklists;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_Checklist2.Ln2TankDailyChecklist> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Checklist2.Ln2TankDailyChecklist> grid0;
         protected string search = "";
 
         protected async Task Search(ChangeEventArgs args)
@@ -74,18 +73,18 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_Checklist2.Ln2TankDailyChecklist> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist2.Ln2TankDailyChecklist> args)
         {
             await DialogService.OpenAsync<EditLn2TankDailyChecklist>("Edit Ln2TankDailyChecklist", new Dictionary<string, object> { {"LogId", args.Data.LogId} }, new DialogOptions { Resizable = false, Draggable = false });
         }
 
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_Checklist2.Ln2TankDailyChecklist ln2TankDailyChecklist)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_Checklist2.Ln2TankDailyChecklist ln2TankDailyChecklist)
         {
             try
             {
                 if (await DialogService.Confirm("Are you sure you want to delete this record?") == true)
                 {
-                    var deleteResult = await AOL_Checklist2Service.DeleteLn2TankDailyChecklist(logId:ln2TankDailyChecklist.LogId);
+                    var deleteResult = await AOL_Checklist2Service.DeleteLn2TankDailyChecklist(logid:ln2TankDailyChecklist.LogId);
 
                     if (deleteResult != null)
                     {

@@ -8,7 +8,6 @@ using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
 using System.Linq.Expressions;
-using BriviTro.Models.AppData;
 using BriviTro.Models.LANRAVEX_Checklist2;
 using BriviTro.Data;
 

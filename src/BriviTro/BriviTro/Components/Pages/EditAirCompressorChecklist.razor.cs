@@ -1,5 +1,5 @@
 using BriviTro.Components.Layout;
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Radzen;
@@ -32,7 +32,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
         [Parameter]
         public int LogId { get; set; }
         protected override async Task OnInitializedAsync()

@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -42,12 +42,12 @@ namespace BriviTro.Components.Pages
 
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
 
         [Parameter]
         public int LogId { get; set; }
         protected bool errorVisible;
-        protected BriviTro.Models.AOL_Checklist2.Ln2TankDailyChecklist ln2TankDailyChecklist;
+        protected BriviTro.Models.LANRAVEX_Checklist2.Ln2TankDailyChecklist ln2TankDailyChecklist;
 
         protected override async Task OnInitializedAsync()
         {

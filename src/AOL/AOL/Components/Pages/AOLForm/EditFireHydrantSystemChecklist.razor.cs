@@ -15,7 +15,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.JSInterop;
-using BriviTro.Models.AOL_Checklist2;
+using BriviTro.Models.LANRAVEX_Checklist2;
 
 namespace BriviTro.Components.Pages
 {
@@ -24,7 +24,7 @@ namespace BriviTro.Components.Pages
 	public class EditFireHydrantSystemChecklist : ComponentBase
 	{
 		protected bool errorVisible;
-		protected BriviTro.Models.AOL_Checklist2.FireHydrantSystemChecklist fireHydrantSystemChecklist;
+		protected BriviTro.Models.LANRAVEX_Checklist2.FireHydrantSystemChecklist fireHydrantSystemChecklist;
 
 		[Inject]
 		protected IJSRuntime JSRuntime { get; set; }
@@ -42,7 +42,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_Checklist2Service AOL_Checklist2Service { get; set; }
+        public LANRAVEX_Checklist2Service AOL_Checklist2Service { get; set; }
         [Parameter]
         public int LogId { get; set; }
 		private List<string> status = new List<string>(){
@@ -98,10 +98,10 @@ namespace BriviTro.Components.Pages
 			builder.AddAttribute(6, "ChildContent", (RenderFragment)(alert => alert.AddContent(0, "Cannot save FireHydrantSystemChecklist")));
 			builder.CloseComponent();
 
-			builder.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_Checklist2.FireHydrantSystemChecklist>>(7);
+			builder.OpenComponent<RadzenTemplateForm<BriviTro.Models.LANRAVEX_Checklist2.FireHydrantSystemChecklist>>(7);
 			builder.AddComponentParameter(8, "Data", fireHydrantSystemChecklist);
 			builder.AddComponentParameter(9, "Visible", fireHydrantSystemChecklist != null);
-			builder.AddComponentParameter(10, "Submit", EventCallback.Factory.Create<BriviTro.Models.AOL_Checklist2.FireHydrantSystemChecklist>(this, FormSubmit));
+			builder.AddComponentParameter(10, "Submit", EventCallback.Factory.Create<BriviTro.Models.LANRAVEX_Checklist2.FireHydrantSystemChecklist>(this, FormSubmit));
 			builder.AddAttribute(11, "ChildContent", (RenderFragment<EditContext>)(context => BuildFormContent));
 			builder.CloseComponent();
 		}
