@@ -73,6 +73,8 @@ builder.Services.AddScoped<LoadingService>();
 // issue 4: Daily logbooks
 
 // issue 5: Daily checklists
+AddDatabase<BriviTro.Data.AOL_Checklist2Context>();
+builder.Services.AddScoped<LANRAVEX_Checklist2Service>();
 
 // issue 6: Certificates
 
