@@ -71,6 +71,8 @@ builder.Services.AddScoped<LoadingService>();
 // issue 3: Audit trail and Azure AD users
 
 // issue 4: Daily logbooks
+// set once per process: PdfSharpCore refuses a new resolver after its first use (a second test host starts Program again)
+if (PdfSharpCore.Fonts.GlobalFontSettings.FontResolver is not PdfFontResolver) PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = new PdfFontResolver();
 
 // issue 5: Daily checklists
 AddDatabase<BriviTro.Data.AOL_Checklist2Context>();
