@@ -83,9 +83,12 @@ AddDatabase<BriviTro.Data.AOL_EQUIPMENT_MASTERContext>();
 builder.Services.AddScoped<LANRAVEX_ChecklistService>();
 builder.Services.AddScoped<LANRAVEX_Checklist3Service>();
 builder.Services.AddScoped<LANRAVEX_EQUIPMENT_MASTERService>();
-PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = PdfFontResolver.Instance;
+// set once per process: PdfSharpCore refuses a new resolver after its first use (a second test host starts Program again)
+if (PdfSharpCore.Fonts.GlobalFontSettings.FontResolver != PdfFontResolver.Instance) PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = PdfFontResolver.Instance;
 
 // issue 5: Daily checklists
+AddDatabase<BriviTro.Data.AOL_Checklist2Context>();
+builder.Services.AddScoped<LANRAVEX_Checklist2Service>();
 
 // issue 6: Certificates
 AddDatabase<BriviTro.Data.AOL_CertificateContext>();
