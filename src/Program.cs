@@ -102,6 +102,8 @@ builder.Services.AddScoped<AuditUploadService>();
 // issue 14: Deviations
 
 // issue 15: Change control and CAPA
+AddDatabase<BriviTro.Data.AOLCCFContext>();
+builder.Services.AddScoped<AOLCCFService>();
 
 // issue 16: MIS report
 

@@ -15,7 +15,6 @@ using Radzen.Blazor;
 using BriviTro;
 using BriviTro.Data;
 using BriviTro.Models.AOLCCF;
-using BriviTro.Models.LANRAVEX;
 using BriviTro.Models.LANRAVEX_Azure_User;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Web;
@@ -116,7 +115,7 @@ namespace BriviTro.Components.Pages
         public AOLCCFService AOLCCFService { get; set; }
 
         [Inject]
-        public LANRAVEX_Azure_UserService LANRAVEX_Azure_UserService { get; set; }
+        public AOL_Azure_UserService LANRAVEX_Azure_UserService { get; set; }
 
         [Parameter]
         public string CcfNumber { get; set; }

@@ -40,7 +40,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public BriviTro.Services.AOLCCFService AOLCCFService { get; set; }
+        public AOLCCFService AOLCCFService { get; set; }
 
 
         [Parameter]

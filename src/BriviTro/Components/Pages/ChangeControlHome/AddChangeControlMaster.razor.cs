@@ -38,7 +38,7 @@ namespace BriviTro.Components.Pages
         [Inject]
         public AOLCCFService AOLCCFService { get; set; }
         [Inject]
-        public LANRAVEX_Azure_UserService LANRAVEX_Azure_UserService { get; set; }
+        public AOL_Azure_UserService LANRAVEX_Azure_UserService { get; set; }
 
         protected bool errorVisible;
         protected ChangeControlMaster changeControlMaster;
