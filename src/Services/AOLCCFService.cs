@@ -200,10 +200,11 @@ namespace BriviTro
 
         public async Task<List<ChangeControlAction>> GetActionsByCcfNumber(string ccfNumber)
         {
-            return await Context.ChangeControlActions
+            var items = Context.ChangeControlActions
                               .AsNoTracking()
-                              .Where(i => i.CcfNumber == ccfNumber)
-                              .ToListAsync();
+                              .Where(i => i.CcfNumber == ccfNumber);
+
+            return await Task.FromResult(items.ToList());
         }
 
         public async Task<ChangeControlAction> GetChangeControlActionById(int id)
