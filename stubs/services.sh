@@ -1,9 +1,14 @@
 #!/usr/bin/env bash
 # Sets up and starts what BriviTro needs on this machine in place of its production hosts:
-# PostgreSQL for SQL Server (stubs/postgres) and the Azure AD / Microsoft Graph stand-in (stubs/AzureAd).
+# PostgreSQL for SQL Server (stubs/postgres), the Azure AD / Microsoft Graph stand-in (stubs/AzureAd), the PDF font.
 # Used by stubs/start.sh and .ci/run; idempotent.
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
+
+# PDF exports draw XFont("Arial"): on Linux that is Liberation Sans (metric-compatible), see src/Services/PdfFontResolver.cs
+if [ ! -d /usr/share/fonts/truetype/liberation ]; then
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq fonts-liberation >/dev/null
+fi
 
 bash "$root/stubs/postgres/setup.sh"
 bash "$root/stubs/AzureAd/setup.sh"
