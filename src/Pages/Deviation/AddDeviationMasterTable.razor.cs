@@ -5,9 +5,8 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Microsoft.EntityFrameworkCore;
 using BriviTro.Models.AOL_Deviation;
-using BriviTro.Models.AOL_Azure_User;
+using BriviTro.Models.LANRAVEX_Azure_User;
 using System.Linq;
-using BriviTro.Models.AOL_TempUser;
 using Microsoft.AspNetCore.Authorization;
 
 namespace BriviTro.Components.Pages

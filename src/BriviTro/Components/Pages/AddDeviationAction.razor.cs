@@ -41,7 +41,7 @@ namespace BriviTro.Components.Pages
 
         protected bool errorVisible;
         protected BriviTro.Models.AOL_Deviation.DeviationAction deviationAction;
-        List<BriviTro.Models.AOL_Azure_User.AzureAdUser> azureUsersForDropdown;
+        List<BriviTro.Models.LANRAVEX_Azure_User.AzureAdUser> azureUsersForDropdown;
 
         [Inject]
         public AOL_Azure_UserService AOL_Azure_UserService { get; set; }
