@@ -97,6 +97,8 @@ builder.Services.AddHostedService<AzureAdSyncService>();
 // issue 13: Safety audit actions
 
 // issue 14: Deviations
+AddDatabase<BriviTro.Data.AOL_DeviationContext>();
+builder.Services.AddScoped<AOL_DeviationService>();
 
 // issue 15: Change control and CAPA
 
