@@ -131,6 +131,8 @@ builder.Services.AddScoped<AOL_AuditActionsService>();
 builder.Services.AddScoped<AuditUploadService>();
 
 // issue 14: Deviations
+AddDatabase<BriviTro.Data.AOL_DeviationContext>();
+builder.Services.AddScoped<AOL_DeviationService>();
 
 // issue 15: Change control and CAPA
 AddDatabase<BriviTro.Data.AOLCCFContext>();
