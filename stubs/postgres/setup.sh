@@ -21,6 +21,12 @@ for i in $(seq 1 30); do
     sleep 1
 done
 
+# one database per context and one host per test class: more connections than the default 100
+if [ "$(su postgres -c "psql -qAt -c 'show max_connections'")" -lt 1000 ]; then
+    su postgres -c "psql -q -c 'ALTER SYSTEM SET max_connections = 1000'"
+    pg_ctlcluster "$version" "$cluster" restart
+fi
+
 su postgres -c "psql -q -v ON_ERROR_STOP=1 -c \"ALTER USER postgres PASSWORD 'brivitro'\""
 su postgres -c "psql -q -v ON_ERROR_STOP=1 -d template1" < "$here/compat.sql"
 echo "PostgreSQL $version/$cluster is up on 127.0.0.1:5432"

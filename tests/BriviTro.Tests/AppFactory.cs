@@ -17,11 +17,13 @@ public class AppFactory : WebApplicationFactory<Program>
         while (!File.Exists(Path.Combine(dir.FullName, "src", "BriviTro.csproj"))) dir = dir.Parent;
         var src = Path.Combine(dir.FullName, "src");
         Directory.SetCurrentDirectory(src);
+        Bunit.BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(30); // test classes run side by side on a busy machine
         return src;
     }
 
     private readonly string name;
     private readonly List<string> connectionStrings = new();
+    private bool dropped;
 
     public AppFactory(string name) => this.name = name;
 
@@ -38,6 +40,9 @@ public class AppFactory : WebApplicationFactory<Program>
                 connectionStrings.Add(value);
                 overrides[$"ConnectionStrings:{item.Key}"] = value;
             }
+            if (!dropped) DropDatabases(); // left over from a run that was stopped
+            dropped = true;
+
             config.AddInMemoryCollection(overrides);
         });
     }
@@ -45,6 +50,12 @@ public class AppFactory : WebApplicationFactory<Program>
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);
+        DropDatabases();
+        connectionStrings.Clear();
+    }
+
+    private void DropDatabases()
+    {
         foreach (var connectionString in connectionStrings.Distinct())
         {
             var database = new NpgsqlConnectionStringBuilder(connectionString).Database;
@@ -53,6 +64,5 @@ public class AppFactory : WebApplicationFactory<Program>
             using var command = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{database}\" WITH (FORCE)", connection);
             command.ExecuteNonQuery();
         }
-        connectionStrings.Clear();
     }
 }

@@ -123,7 +123,7 @@ public class WorkLogTests : IClassFixture<WorkLogTests.Factory>
         var uploads = page.FindComponents<InputFile>();
         uploads[0].UploadFiles(InputFileContent.CreateFromBinary(Png, "before.png", contentType: "image/png"));
         uploads[1].UploadFiles(InputFileContent.CreateFromBinary(Png, "after.png", contentType: "image/png"));
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
 
         using var check = factory.Services.CreateScope();
         var saved = check.ServiceProvider.GetRequiredService<AOL_WORKContext>().WorkLogs.AsNoTracking().Single(w => w.WorkDescription == "Air dryer drain relocated");
@@ -144,7 +144,7 @@ public class WorkLogTests : IClassFixture<WorkLogTests.Factory>
 
         var page = ctx.Render<EditWorkLog>(p => p.Add(x => x.Id, log.Id));
         await page.InvokeAsync(() => page.FindComponent<RadzenDropDown<string>>().Instance.ValueChanged.InvokeAsync("In Progress"));
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
 
         var saved = Saved(log.Id);
         var rows = AuditRows(log.Id);
@@ -163,7 +163,7 @@ public class WorkLogTests : IClassFixture<WorkLogTests.Factory>
 
         var page = ctx.Render<EditWorkLog>(p => p.Add(x => x.Id, log.Id));
         page.Find("input[name=WorkType]").Change("Major overhaul of the chiller");
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
 
         Assert.Contains("Cannot save WorkLog", page.Markup);
         Assert.Equal("Minor", Saved(log.Id).WorkType);
