@@ -69,6 +69,8 @@ public class AOL_MASTER_CHECKLISTContext : DbContext
         builder.Entity<ChecklistItemMaster>()
         .Property(p => p.IsMandatory)
         .HasDefaultValueSql("((1))");
+        // PostgreSQL (the stand-in for SQL Server) takes no integer default on a boolean column
+        if (Database.IsNpgsql()) builder.Entity<ChecklistItemMaster>().Property(p => p.IsMandatory).HasDefaultValueSql("true");
 
         builder.Entity<ChecklistItemMaster>()
         .Property(p => p.CreatedDate)
