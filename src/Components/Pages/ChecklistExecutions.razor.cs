@@ -1,10 +1,5 @@
-using BriviTro.Components.Dialogs;
-using BriviTro.Components.Serivces;
-using BriviTro.Components.Services;
 using BriviTro.Data;
-using BriviTro.Data.ServiceFinance_;
 using BriviTro.Models.AOL_MASTER_CHECKLIST;
-using BriviTro.Models.ServiceFinance;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -12,7 +12,7 @@ using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
-using BriviTro.Models.LANRAVEX_MASTER_CHECKLIST;
+using BriviTro.Models.AOL_MASTER_CHECKLIST;
 
 namespace BriviTro.Components.Pages
 {
@@ -39,9 +39,9 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
+        public AOL_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
         protected bool errorVisible;
-        protected BriviTro.Models.LANRAVEX_MASTER_CHECKLIST.ChecklistMaster checklistMaster;
+        protected BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistMaster checklistMaster;
         List<string> yes = new() { "Inhouse", "External", "Inhouse / External" };
         List<string> type = new() { "PM", "Calibration" };
         List<string> active = new() { "Active", "In-Active", "Discard" };
@@ -51,7 +51,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            checklistMaster = new BriviTro.Models.LANRAVEX_MASTER_CHECKLIST.ChecklistMaster();
+            checklistMaster = new BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistMaster();
             checklistMaster.CreatedDate = DateTime.Now; checklistMaster.CreatedBy = Security.User?.Name;
         }
         [Inject]

@@ -14,7 +14,7 @@ using Radzen;
 using Radzen.Blazor;
 
 using BriviTro.Data;
-using BriviTro.Models.LANRAVEX_MASTER_CHECKLIST;
+using BriviTro.Models.AOL_MASTER_CHECKLIST;
 
 namespace BriviTro.Components.Pages
 {
@@ -41,17 +41,17 @@ namespace BriviTro.Components.Pages
         protected Radzen.NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
+        public AOL_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
 
         [Parameter]
         public int DetailId { get; set; }
 
         protected bool errorVisible;
-        protected BriviTro.Models.LANRAVEX_MASTER_CHECKLIST.ChecklistExecutionDetail checklistExecutionDetail;
+        protected BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistExecutionDetail checklistExecutionDetail;
 
-        protected IEnumerable<BriviTro.Models.LANRAVEX_MASTER_CHECKLIST.ChecklistExecution> checklistExecutionsForExecutionId;
+        protected IEnumerable<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistExecution> checklistExecutionsForExecutionId;
 
-        protected IEnumerable<BriviTro.Models.LANRAVEX_MASTER_CHECKLIST.ChecklistItemMaster> checklistItemMastersForItemId;
+        protected IEnumerable<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistItemMaster> checklistItemMastersForItemId;
 
         protected override async Task OnInitializedAsync()
         {
@@ -96,7 +96,7 @@ namespace BriviTro.Components.Pages
         private void RenderColumn(RenderTreeBuilder builder)
         {
             builder.OpenComponent<RadzenAlert>(0);
-            builder.AddComponentParameter(1, "Shade", Shade.Lightest);
+            builder.AddComponentParameter(1, "Shade", Shade.Lighter);
             builder.AddComponentParameter(2, "Variant", Variant.Flat);
             builder.AddComponentParameter(3, "Size", AlertSize.Small);
             builder.AddComponentParameter(4, "AlertStyle", AlertStyle.Danger);

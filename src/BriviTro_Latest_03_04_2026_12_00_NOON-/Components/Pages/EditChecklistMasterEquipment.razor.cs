@@ -10,7 +10,6 @@ using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
 using BriviTro;
-using BriviTro.Models.AOL;
 using BriviTro.Models.AOL_MASTER_CHECKLIST;
 
 namespace BriviTro.Components.Pages

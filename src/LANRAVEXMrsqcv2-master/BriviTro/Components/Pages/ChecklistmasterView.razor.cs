@@ -14,7 +14,7 @@ using Radzen;
 using Radzen.Blazor;
 using Microsoft.JSInterop;
 using BriviTro.Models;
-using BriviTro.Models.LANRAVEX_MASTER_CHECKLIST;
+using BriviTro.Models.AOL_MASTER_CHECKLIST;
 
 namespace BriviTro.Components.Pages
 {
@@ -36,7 +36,7 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected NotificationService NotificationService { get; set; }
         [Inject]
-        public LANRAVEX_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
+        public AOL_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
         [Parameter]
         public int ExecutionId { get; set; }
         [Inject]
