@@ -97,6 +97,8 @@ builder.Services.AddScoped<LANRAVEX_CertificateService>();
 // issue 7: Equipment and history cards
 
 // issue 8: Master checklists and PM
+AddDatabase<BriviTro.Data.AOL_MASTER_CHECKLISTContext>();
+builder.Services.AddScoped<AOL_MASTER_CHECKLISTService>();
 
 // issue 9: Inventory and PR/PO
 AddDatabase<BriviTro.Data.AOL_InventoryContext>();
