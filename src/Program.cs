@@ -120,6 +120,9 @@ AddDatabase<BriviTro.Data.AOL_WORKContext>();
 builder.Services.AddScoped<AOL_WORKService>();
 
 // issue 11: Tickets
+AddDatabase<BriviTro.Data.AOL_TICKETContext>();
+builder.Services.AddScoped<AOL_TICKETService>();
+builder.Services.AddScoped<IEmailService, SmtpEmailService>();
 
 // issue 12: Projects
 AddDatabase<BriviTro.Data.AOL_ProjectContext>();

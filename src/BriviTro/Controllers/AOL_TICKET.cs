@@ -1,5 +1,5 @@
 using BriviTro.Data;
-using BriviTro.Models.AOL_TICKET;
+using BriviTro.Models.LANRAVEX_TICKET;
 using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;

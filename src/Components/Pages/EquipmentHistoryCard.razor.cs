@@ -1,9 +1,5 @@
 using BriviTro.Models.AOL_EQUIPMENT_MASTER;
-using BriviTro.Models.AOL_INVENTORY;
-using BriviTro.Models.AOL_TICKET;
-using BriviTro.Components.Pages.AOL_INVENTORY;
 using BriviTro.Services;
-using BradavelModelAOL.Data;
 using DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml.Office2010.Excel;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -22,8 +18,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using MILABEX_ASSET.Services;
-using MILABEX_ASSET.Models.AOL_SubCategoryCreation;
 
 namespace BriviTro.Components.Pages
 {
@@ -49,7 +43,7 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected AOL_InventoryService InventoryService { get; set; }
 
-        [Inject] public AOL_EQUIPMENT_MASTERService EquipmentService { get; set; }
+        [Inject] public LANRAVEX_EQUIPMENT_MASTERService EquipmentService { get; set; }
 
         private List<EquipmentMaster> equipmentMasters = new();
 

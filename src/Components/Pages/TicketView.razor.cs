@@ -1,4 +1,4 @@
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 using BriviTro.Models.LANRAVEX_TICKET;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

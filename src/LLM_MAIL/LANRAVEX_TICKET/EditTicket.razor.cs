@@ -19,7 +19,7 @@ using Microsoft.EntityFrameworkCore;
 using Radzen;
 using Radzen.Blazor;
 using Microsoft.JSInterop;
-using BriviTro.Models.LANRAVEX_Inventory;
+using BriviTro.Models.AOL_Inventory;
 using String = System.String;
 
 namespace BriviTro.Components.Pages
@@ -61,21 +61,21 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_TICKETService LANRAVEX_TICKETService { get; set; }
+        public AOL_TICKETService LANRAVEX_TICKETService { get; set; }
 
         [Inject]
-        public LANRAVEX_Azure_UserService LANRAVEX_Azure_UserService { get; set; }
+        public AOL_Azure_UserService LANRAVEX_Azure_UserService { get; set; }
         [Inject]
         public IEmailService EmailService { get; set; }
 
         [Inject]
         public Audit_TrailService Audit_TrailService { get; set; }
         [Inject]
-        public LANRAVEX_InventoryService LANRAVEX_InventoryService { get; set; }
+        public AOL_InventoryService LANRAVEX_InventoryService { get; set; }
 
         [Inject]
 public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
-        List<BriviTro.Models.LANRAVEX_Inventory.ItemCodeMaster> itemList;
+        List<BriviTro.Models.AOL_Inventory.ItemCodeMaster> itemList;
 
         RadzenDataGrid<InventoryUsage> spareGrid;
         string selectedItemName;

@@ -26,9 +26,9 @@ namespace BriviTro.Components.Pages
     [Route("/ticket-assign")]
     public class TicketAssign : ComponentBase
     {
-        protected IEnumerable<BriviTro.Models.AOL_TICKET.Ticket> tickets;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_TICKET.Ticket> tickets;
 
-        protected RadzenDataGrid<BriviTro.Models.AOL_TICKET.Ticket> grid0;
+        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_TICKET.Ticket> grid0;
 
         protected string search = "";
 
@@ -91,12 +91,12 @@ namespace BriviTro.Components.Pages
             await grid0.GoToPage(0);
         }
 
-        protected void EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_TICKET.Ticket> args)
+        protected void EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_TICKET.Ticket> args)
         {
             NavigationManager.NavigateTo($"/edit-ticket/{args.Data.Id}");
         }
 
-        protected async Task ReportButtonClick(MouseEventArgs args, BriviTro.Models.AOL_TICKET.Ticket ticket)
+        protected async Task ReportButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_TICKET.Ticket ticket)
         {
             await DialogService.OpenAsync<TicketView>("", 
                  new Dictionary<string, object>() { { "ticket", ticket } },
@@ -104,7 +104,7 @@ namespace BriviTro.Components.Pages
             );
         }
 
-        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.AOL_TICKET.Ticket ticket)
+        protected async Task GridDeleteButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_TICKET.Ticket ticket)
         {
             try
             {
@@ -213,7 +213,7 @@ namespace BriviTro.Components.Pages
                     row.AddAttribute(52, "SizeMD", 12);
                     row.AddAttribute(53, "ChildContent", (RenderFragment)(column =>
                     {
-                        column.OpenComponent<RadzenDataGrid<BriviTro.Models.AOL_TICKET.Ticket>>(54);
+                        column.OpenComponent<RadzenDataGrid<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(54);
                         column.AddAttribute(55, "Style", "--rz-grid-header-background-color: #e3f2fd; border-radius: 20px");
                         column.AddAttribute(56, "ColumnWidth", "200px");
                         column.AddAttribute(57, "AllowFiltering", true);
@@ -223,9 +223,9 @@ namespace BriviTro.Components.Pages
                         column.AddAttribute(61, "ShowPagingSummary", true);
                         column.AddAttribute(62, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
                         column.AddAttribute(63, "Data", tickets);
-                        column.AddAttribute(64, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.AOL_TICKET.Ticket>>(this, EditRow));
+                        column.AddAttribute(64, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(this, EditRow));
                         column.AddAttribute(65, "Columns", (RenderFragment)(columns => BuildColumns(columns)));
-                        column.AddComponentReferenceCapture(66, value => grid0 = (RadzenDataGrid<BriviTro.Models.AOL_TICKET.Ticket>)value);
+                        column.AddComponentReferenceCapture(66, value => grid0 = (RadzenDataGrid<BriviTro.Models.LANRAVEX_TICKET.Ticket>)value);
                         column.CloseComponent();
                     }));
                     row.CloseComponent();
@@ -287,13 +287,13 @@ namespace BriviTro.Components.Pages
                 ("SpareCost", "Spare Cost", false)
             };
 
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_TICKET.Ticket>>(0);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(0);
             columns.AddAttribute(1, "Title", "View/Print");
             columns.AddAttribute(2, "Filterable", false);
             columns.AddAttribute(3, "Sortable", false);
             columns.AddAttribute(4, "Width", "100px");
             columns.AddAttribute(5, "TextAlign", TextAlign.Center);
-            columns.AddAttribute(6, "Template", (RenderFragment<BriviTro.Models.AOL_TICKET.Ticket>)(ticket => button =>
+            columns.AddAttribute(6, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_TICKET.Ticket>)(ticket => button =>
             {
                 button.OpenComponent<RadzenButton>(7);
                 button.AddAttribute(8, "ButtonStyle", ButtonStyle.Primary);
@@ -314,10 +314,10 @@ namespace BriviTro.Components.Pages
             }
             columns.CloseRegion();
 
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_TICKET.Ticket>>(16);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(16);
             columns.AddAttribute(17, "Title", "Location");
             columns.AddAttribute(18, "Width", "220px");
-            columns.AddAttribute(19, "Template", (RenderFragment<BriviTro.Models.AOL_TICKET.Ticket>)(ticket => link =>
+            columns.AddAttribute(19, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_TICKET.Ticket>)(ticket => link =>
             {
                 if (!string.IsNullOrEmpty(ticket.AdditionalRemarks))
                 {
@@ -338,12 +338,12 @@ namespace BriviTro.Components.Pages
             }
             columns.CloseRegion();
 
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_TICKET.Ticket>>(26);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(26);
             columns.AddAttribute(27, "Filterable", false);
             columns.AddAttribute(28, "Sortable", false);
             columns.AddAttribute(29, "Width", "70px");
             columns.AddAttribute(30, "TextAlign", TextAlign.Center);
-            columns.AddAttribute(31, "Template", (RenderFragment<BriviTro.Models.AOL_TICKET.Ticket>)(ticket => button =>
+            columns.AddAttribute(31, "Template", (RenderFragment<BriviTro.Models.LANRAVEX_TICKET.Ticket>)(ticket => button =>
             {
                 button.OpenComponent<RadzenButton>(32);
                 button.AddAttribute(33, "ButtonStyle", ButtonStyle.Danger);
@@ -360,7 +360,7 @@ namespace BriviTro.Components.Pages
 
         private static void AddColumn(RenderTreeBuilder columns, string property, string title, bool visible)
         {
-            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.AOL_TICKET.Ticket>>(0);
+            columns.OpenComponent<RadzenDataGridColumn<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(0);
             columns.AddAttribute(1, "Property", property);
             columns.AddAttribute(2, "Title", title);
             if (!visible)

@@ -1,4 +1,4 @@
-using BriviTro.Models.AOL_TICKET;
+using BriviTro.Models.LANRAVEX_TICKET;
 using Microsoft.EntityFrameworkCore;
 
 namespace BriviTro.Data;

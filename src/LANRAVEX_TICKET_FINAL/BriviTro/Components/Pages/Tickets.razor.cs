@@ -37,7 +37,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_TICKETService LANRAVEX_TICKETService { get; set; }
+        public AOL_TICKETService LANRAVEX_TICKETService { get; set; }
         protected IEnumerable<Ticket> tickets;
 
         protected RadzenDataGrid<Ticket> grid0;
