@@ -73,7 +73,7 @@ namespace BriviTro.Components.Pages
             tickets = await AOL_TICKETService.GetTickets(
                 new Query
                 {
-                    Filter = $@"
+                    Filter = $@"i =>
                 i.TicketStatus == ""Assigned"" &&
                 (
                     i.TicketNumber.Contains(@0) ||
@@ -99,7 +99,7 @@ namespace BriviTro.Components.Pages
         protected async Task ReportButtonClick(MouseEventArgs args, BriviTro.Models.LANRAVEX_TICKET.Ticket ticket)
         {
             await DialogService.OpenAsync<TicketView>("", 
-                 new Dictionary<string, object>() { { "ticket", ticket } },
+                 new Dictionary<string, object>() { { "Id", ticket.Id } },
                  new DialogOptions(){ Width = "720px", Draggable = true }
             );
         }
