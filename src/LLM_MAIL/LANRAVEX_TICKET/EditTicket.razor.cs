@@ -203,6 +203,12 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                 var oldTicket = await LANRAVEX_TICKETService.GetTicketById(Id);
                 string oldStatus = oldTicket.TicketStatus;
 
+                if (oldStatus != ticket.TicketStatus &&
+                    ticket.TicketStatus == "Assigned")
+                {
+                    ticket.ClearanceDateTime = DateTime.Now;
+                }
+
                 // 🔹 Update ticket
                 await LANRAVEX_TICKETService.UpdateTicket(Id, ticket);
 
@@ -217,8 +223,6 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                 if (oldStatus != ticket.TicketStatus &&
                     ticket.TicketStatus == "Assigned")
                 {
-                    ticket.ClearanceDateTime = DateTime.Now;
-
                     await SendTicketAssignedMail(ticket);
                 }
 
