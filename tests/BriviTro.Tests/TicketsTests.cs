@@ -153,7 +153,7 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         foreach (var (what, where) in new[] { ("Chiller", "Plant room"), ("Fume hood", "Lab 2") })
         {
             hub.FindAll("button").Single(b => b.TextContent.Contains("Create Ticket")).Click();
-            dialog.Find("input[name=ContactPerson]").Change("Tom Brennan");
+            dialog.WaitForElement("input[name=ContactPerson]").Change("Tom Brennan");
             dialog.Find("input[name=ContactNumber]").Change("+44 7700 900106");
             dialog.Find("input[name=WorkLocation]").Change(where);
             dialog.Find("input[name=EquipmentMake]").Change(what);
@@ -310,6 +310,7 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         var page = Render<Tickets>();
 
         page.FindAll("button.rz-danger")[0].Click();
+        dialog.WaitForState(() => dialog.FindAll("button").Any(b => b.TextContent.Contains("Ok")));
         dialog.FindAll("button").First(b => b.TextContent.Contains("Ok")).Click();
 
         page.WaitForAssertion(() => Assert.DoesNotContain("Chiller not working", page.Markup));
