@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Sets up and starts what BriviTro needs on this machine in place of its production hosts:
-# PostgreSQL for SQL Server (stubs/postgres), the Azure AD / Microsoft Graph stand-in (stubs/AzureAd), the PDF font.
+# PostgreSQL for SQL Server (stubs/postgres), the Azure AD / Microsoft Graph stand-in (stubs/AzureAd), the PDF font, an SMTP receiver.
 # Used by stubs/start.sh and .ci/run; idempotent.
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
@@ -23,3 +23,12 @@ if ! curl -sf "$discovery" >/dev/null; then
     curl -sf "$discovery" >/dev/null || { cat /tmp/brivitro-azuread.log; exit 1; }
 fi
 echo "Azure AD stand-in is up on https://localhost:5100"
+
+# E-mail: Debian's aiosmtpd receives the program's SMTP mail on 127.0.0.1:2525 and prints it to /tmp/brivitro-smtp.log
+if ! /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null; then
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq python3-aiosmtpd >/dev/null
+fi
+if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
+    (nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 > /tmp/brivitro-smtp.log 2>&1 &)
+fi
+echo "SMTP receiver is up on 127.0.0.1:2525 (mail in /tmp/brivitro-smtp.log)"
