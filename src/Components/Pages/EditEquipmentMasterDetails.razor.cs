@@ -1,9 +1,5 @@
 using BriviTro.Components.Pages;
-using BriviTro.Components.Pages.UserManagements;
-using BriviTro.Data.Services.AOL_EQUIPMENT_MASTERDb;
-using BriviTro.Data.Services.Audit_TrailDb;
 using BriviTro.Models.AOL_EQUIPMENT_MASTER;
-using BriviTro.Models.Audit_TrailM;
 using BriviTro.Models.AOL_HistoryCard;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -43,7 +39,7 @@ namespace BriviTro.Components.Pages
         [Inject] protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_EQUIPMENT_MASTERService AOL_EQUIPMENT_MASTERService { get; set; }
+        public LANRAVEX_EQUIPMENT_MASTERService AOL_EQUIPMENT_MASTERService { get; set; }
 
         [Inject]
         public Audit_TrailService Audit_TrailService { get; set; }

@@ -10,7 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Microsoft.JSInterop;
-using BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER;
+using BriviTro.Models.AOL_EQUIPMENT_MASTER;
 
 namespace BriviTro.Components.Pages
 {
@@ -55,9 +55,9 @@ namespace BriviTro.Components.Pages
             }
         }
 
-        protected IEnumerable<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> equipmentMasters;
+        protected IEnumerable<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> equipmentMasters;
 
-        protected RadzenDataGrid<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> grid0;
+        protected RadzenDataGrid<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> grid0;
         /// <summary>
         /// New filter parameter
         /// </summary>
@@ -306,7 +306,7 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_EQUIPMENT_MASTER.EquipmentMaster> args)
+        protected async Task EditRow(DataGridRowMouseEventArgs<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster> args)
         {
             await DialogService.OpenAsync<EditEquipmentMaster>("Update PM/Calibration Details", new Dictionary<string, object> { {"Id", args.Data.Id} }, new DialogOptions() { Width = "1080px", Height = "720px", CloseDialogOnOverlayClick =false });
         }

@@ -9,9 +9,9 @@ namespace BriviTro.Controllers
     public class ExportAOL_EQUIPMENT_MASTERController : ExportController
     {
         private readonly BriviTro.Data.AOL_EQUIPMENT_MASTERContext context;
-        private readonly AOL_EQUIPMENT_MASTERService service;
+        private readonly LANRAVEX_EQUIPMENT_MASTERService service;
 
-        public ExportAOL_EQUIPMENT_MASTERController(BriviTro.Data.AOL_EQUIPMENT_MASTERContext context, AOL_EQUIPMENT_MASTERService service)
+        public ExportAOL_EQUIPMENT_MASTERController(BriviTro.Data.AOL_EQUIPMENT_MASTERContext context, LANRAVEX_EQUIPMENT_MASTERService service)
         {
             this.service = service;
             this.context = context;

@@ -40,7 +40,7 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public AOL_EQUIPMENT_MASTERService AOL_EQUIPMENT_MASTERService { get; set; }
+        public LANRAVEX_EQUIPMENT_MASTERService AOL_EQUIPMENT_MASTERService { get; set; }
 
         [Parameter]
         [SupplyParameterFromQuery]

@@ -35,7 +35,7 @@ public class EquipmentScan : ComponentBase
     private IJSRuntime JS { get; set; } = default!;
 
     [Inject]
-    private AOL_EQUIPMENT_MASTERService EquipmentService { get; set; } = default!;
+    private LANRAVEX_EQUIPMENT_MASTERService EquipmentService { get; set; } = default!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
