@@ -78,7 +78,7 @@ protected Radzen.ContextMenuService ContextMenuService { get; set; }
     protected NotificationService NotificationService { get; set; }
 
     [Inject]
-    public AOL_EQUIPMENT_MASTERService AOL_EQUIPMENT_MASTERService { get; set; }
+    public LANRAVEX_EQUIPMENT_MASTERService AOL_EQUIPMENT_MASTERService { get; set; }
 
     [Inject]
     public Audit_TrailService Audit_TrailService { get; set; }
@@ -114,13 +114,13 @@ protected Radzen.ContextMenuService ContextMenuService { get; set; }
                 equipmentMaster.Frequency = string.Join(",", SelectedFrequencies);
                 await AOL_EQUIPMENT_MASTERService.UpdateEquipmentMaster(Id, equipmentMaster);
                 await Audit_TrailService.TrackAuditAsync(
-                                    oldObject: null,
-                                    newObject: equipmentMaster,
-                                    action: "Updated",
-                                    performedBy: equipmentMaster.CreatedBy = Security.User?.Name,
-                                    moduleName: "Admin",
-                                    pageName: "PM/Calibration Module",
-                                    entityId: equipmentMaster.Id.ToString()
+                                    oldValues: null,
+                                    newValues: equipmentMaster,
+                                    operationType: "Updated",
+                                    performedByEmail: equipmentMaster.CreatedBy = Security.User?.Name,
+                                    performedByRole: "Admin",
+                                    moduleName: "PM/Calibration Module",
+                                    recordId: equipmentMaster.Id.ToString()
                                 );
                 await AOL_HistoryCardService.TrackEquipmentHistoryAsync(
                 equipmentMaster.EquipmentNumber,
