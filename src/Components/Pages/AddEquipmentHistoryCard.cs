@@ -18,7 +18,7 @@ namespace BriviTro.Components.Pages
     public class AddEquipmentHistoryCard : ComponentBase
     {
         protected bool errorVisible;
-        protected EquipmentHistoryCard equipmentHistoryCard;
+        protected Models.AOL_HistoryCard.EquipmentHistoryCard equipmentHistoryCard;
 
         [Inject]
         protected IJSRuntime JSRuntime { get; set; }
@@ -43,7 +43,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            equipmentHistoryCard = new EquipmentHistoryCard();
+            equipmentHistoryCard = new Models.AOL_HistoryCard.EquipmentHistoryCard();
         }
 
         [Inject]
@@ -90,10 +90,10 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(alert => alert.AddContent(7, "Cannot save EquipmentHistoryCard")));
             builder.CloseComponent();
 
-            builder.OpenComponent<RadzenTemplateForm<EquipmentHistoryCard>>(8);
+            builder.OpenComponent<RadzenTemplateForm<Models.AOL_HistoryCard.EquipmentHistoryCard>>(8);
             builder.AddComponentParameter(9, "Data", equipmentHistoryCard);
             builder.AddComponentParameter(10, "Visible", equipmentHistoryCard != null);
-            builder.AddComponentParameter(11, "Submit", EventCallback.Factory.Create<EquipmentHistoryCard>(this, FormSubmit));
+            builder.AddComponentParameter(11, "Submit", EventCallback.Factory.Create<Models.AOL_HistoryCard.EquipmentHistoryCard>(this, FormSubmit));
             builder.AddAttribute(12, "ChildContent", (RenderFragment<EditContext>)(context => RenderForm));
             builder.CloseComponent();
         }

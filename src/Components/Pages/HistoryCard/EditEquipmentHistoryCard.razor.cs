@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using BriviTro;
 using BriviTro.Components;
 using BriviTro.Components.Layout;
-using BriviTro.DbContexts;
 using BriviTro.Models;
 using BriviTro.Models.AOL_HistoryCard;
 using Radzen;
@@ -95,10 +94,10 @@ namespace BriviTro.Components.Pages
                 column.AddAttribute(13, "ChildContent", (RenderFragment)(alert => alert.AddContent(14, "Cannot save EquipmentHistoryCard")));
                 column.CloseComponent();
 
-                column.OpenComponent<RadzenTemplateForm<EquipmentHistoryCard>>(16);
+                column.OpenComponent<RadzenTemplateForm<Models.AOL_HistoryCard.EquipmentHistoryCard>>(16);
                 column.AddComponentParameter(17, "Data", equipmentHistoryCard);
                 column.AddComponentParameter(18, "Visible", equipmentHistoryCard != null);
-                column.AddComponentParameter(19, "Submit", EventCallback.Factory.Create<EquipmentHistoryCard>(this, FormSubmit));
+                column.AddComponentParameter(19, "Submit", EventCallback.Factory.Create<Models.AOL_HistoryCard.EquipmentHistoryCard>(this, FormSubmit));
                 column.AddAttribute(20, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                 {
                     form.OpenComponent<RadzenStack>(21);

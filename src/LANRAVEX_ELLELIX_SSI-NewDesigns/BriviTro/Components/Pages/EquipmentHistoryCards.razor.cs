@@ -1,5 +1,5 @@
 using BriviTro.Data;
-using BriviTro.Models.LANRAVEX_HistoryCard;
+using BriviTro.Models.AOL_HistoryCard;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -38,14 +38,14 @@ namespace BriviTro.Components.Pages
         protected NotificationService NotificationService { get; set; }
 
         [Inject]
-        public LANRAVEX_HistoryCardService LANRAVEX_HistoryCardService { get; set; }
+        public AOL_HistoryCardService LANRAVEX_HistoryCardService { get; set; }
 
         [Inject]
         protected SecurityService Security { get; set; }
 
-        protected IEnumerable<EquipmentHistoryCard> equipmentHistoryCards;
+        protected IEnumerable<Models.AOL_HistoryCard.EquipmentHistoryCard> equipmentHistoryCards;
 
-        protected RadzenDataGrid<EquipmentHistoryCard> grid0;
+        protected RadzenDataGrid<Models.AOL_HistoryCard.EquipmentHistoryCard> grid0;
         protected string search = "";
 
         private static readonly (string Property, string Title, bool Visible)[] gridColumns =
@@ -89,12 +89,12 @@ namespace BriviTro.Components.Pages
             await grid0.Reload();
         }
 
-        protected async System.Threading.Tasks.Task EditRow(DataGridRowMouseEventArgs<EquipmentHistoryCard> args)
+        protected async System.Threading.Tasks.Task EditRow(DataGridRowMouseEventArgs<Models.AOL_HistoryCard.EquipmentHistoryCard> args)
         {
             await DialogService.OpenAsync<EditEquipmentHistoryCard>("Edit EquipmentHistoryCard", new Dictionary<string, object> { { "Id", args.Data.Id } }, new DialogOptions { Resizable = false, Draggable = false });
         }
 
-        protected async System.Threading.Tasks.Task GridDeleteButtonClick(MouseEventArgs args, EquipmentHistoryCard equipmentHistoryCard)
+        protected async System.Threading.Tasks.Task GridDeleteButtonClick(MouseEventArgs args, Models.AOL_HistoryCard.EquipmentHistoryCard equipmentHistoryCard)
         {
             try
             {
@@ -208,7 +208,7 @@ namespace BriviTro.Components.Pages
 
         private void BuildGrid(RenderTreeBuilder column)
         {
-            column.OpenComponent<RadzenDataGrid<EquipmentHistoryCard>>(0);
+            column.OpenComponent<RadzenDataGrid<Models.AOL_HistoryCard.EquipmentHistoryCard>>(0);
             column.AddComponentParameter(1, "Style", "--rz-grid-header-background-color: #e3f2fd; border-radius: 20px");
             column.AddComponentParameter(2, "ColumnWidth", "200px");
             column.AddComponentParameter(3, "AllowFiltering", true);
@@ -218,25 +218,25 @@ namespace BriviTro.Components.Pages
             column.AddComponentParameter(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
             column.AddComponentParameter(8, "Data", equipmentHistoryCards);
             column.AddComponentParameter(9, "PageSize", 5);
-            column.AddComponentParameter(10, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<EquipmentHistoryCard>>(this, EditRow));
+            column.AddComponentParameter(10, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<Models.AOL_HistoryCard.EquipmentHistoryCard>>(this, EditRow));
             column.AddAttribute(11, "Columns", (RenderFragment)(columns =>
             {
                 foreach (var gridColumn in gridColumns)
                 {
-                    columns.OpenComponent<RadzenDataGridColumn<EquipmentHistoryCard>>(0);
+                    columns.OpenComponent<RadzenDataGridColumn<Models.AOL_HistoryCard.EquipmentHistoryCard>>(0);
                     columns.AddComponentParameter(1, "Property", gridColumn.Property);
                     columns.AddComponentParameter(2, "Title", gridColumn.Title);
                     columns.AddComponentParameter(3, "Visible", gridColumn.Visible);
                     columns.CloseComponent();
                 }
 
-                columns.OpenComponent<RadzenDataGridColumn<EquipmentHistoryCard>>(4);
+                columns.OpenComponent<RadzenDataGridColumn<Models.AOL_HistoryCard.EquipmentHistoryCard>>(4);
                 columns.AddComponentParameter(5, "Filterable", false);
                 columns.AddComponentParameter(6, "Sortable", false);
                 columns.AddComponentParameter(7, "Width", "70px");
                 columns.AddComponentParameter(8, "TextAlign", TextAlign.Center);
                 columns.AddComponentParameter(9, "Visible", false);
-                columns.AddAttribute(10, "Template", (RenderFragment<EquipmentHistoryCard>)(equipmentHistoryCard => button =>
+                columns.AddAttribute(10, "Template", (RenderFragment<Models.AOL_HistoryCard.EquipmentHistoryCard>)(equipmentHistoryCard => button =>
                 {
                     button.OpenComponent<RadzenButton>(0);
                     button.AddComponentParameter(1, "ButtonStyle", ButtonStyle.Danger);
@@ -250,7 +250,7 @@ namespace BriviTro.Components.Pages
                 }));
                 columns.CloseComponent();
             }));
-            column.AddComponentReferenceCapture(12, value => grid0 = (RadzenDataGrid<EquipmentHistoryCard>)value);
+            column.AddComponentReferenceCapture(12, value => grid0 = (RadzenDataGrid<Models.AOL_HistoryCard.EquipmentHistoryCard>)value);
             column.CloseComponent();
         }
     }
