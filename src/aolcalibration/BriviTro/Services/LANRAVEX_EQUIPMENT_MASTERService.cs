@@ -330,7 +330,7 @@ namespace BriviTro
 
         public async Task ExportEquipmentMastersToCSV(Query query = null, string fileName = null)
         {
-            navigationManager.NavigateTo(query != null ? query.ToUrl($"export/lanravex_equipment_master/equipmentmasters/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/lanravex_equipment_master/equipmentmasters/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
+            navigationManager.NavigateTo(query != null ? query.ToUrl($"export/aol_equipment_master/equipmentmasters/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/aol_equipment_master/equipmentmasters/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
         }
 
         public async Task<IQueryable<BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster>> GetEquipmentMasters(Query query = null)
