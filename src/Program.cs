@@ -95,6 +95,8 @@ AddDatabase<BriviTro.Data.AOL_CertificateContext>();
 builder.Services.AddScoped<LANRAVEX_CertificateService>();
 
 // issue 7: Equipment and history cards
+AddDatabase<BriviTro.Data.AOL_HistoryCardContext>();
+builder.Services.AddScoped<AOL_HistoryCardService>();
 
 // issue 8: Master checklists and PM
 
