@@ -35,3 +35,69 @@ window.getLiveLocation = () => new Promise((resolve, reject) => {
         e => reject(e.message),
         { enableHighAccuracy: true, timeout: 10000 });
 });
+
+// QR code of the QrCodeDialog (RadzenQRCode's svg) saved as {value}.svg
+window.downloadQrSvg = (value) => {
+    const svg = document.querySelector('.rz-qrcode svg') || document.querySelector('.rz-dialog svg');
+    if (!svg) return;
+    saveBlob(`${value}.svg`, new Blob([new XMLSerializer().serializeToString(svg)], { type: 'image/svg+xml' }));
+};
+
+// Live QR scanner of the EquipmentScanOpen dialog (jsQR from js/jsQR.js): a scanned equipment number opens /equipment-scan/{number}
+let qrVideo, qrCanvas, qrCtx;
+let qrScanning = true;
+
+window.startLiveQrScanner = async function () {
+    qrVideo = document.getElementById("video");
+    qrCanvas = document.createElement("canvas");
+    qrCtx = qrCanvas.getContext("2d", { willReadFrequently: true });
+
+    const stream = await navigator.mediaDevices.getUserMedia({
+        video: { facingMode: "environment", width: { ideal: 1280 }, height: { ideal: 720 } }
+    });
+
+    qrVideo.srcObject = stream;
+    await qrVideo.play();
+
+    // wait for autofocus
+    setTimeout(qrScanLoop, 1200);
+};
+
+function qrScanLoop() {
+    if (!qrScanning) return;
+
+    if (qrVideo.readyState !== qrVideo.HAVE_ENOUGH_DATA) {
+        requestAnimationFrame(qrScanLoop);
+        return;
+    }
+
+    // scan the centre only
+    const vw = qrVideo.videoWidth;
+    const vh = qrVideo.videoHeight;
+    const scanSize = Math.min(vw, vh) * 0.6;
+    const sx = (vw - scanSize) / 2;
+    const sy = (vh - scanSize) / 2;
+
+    qrCanvas.width = scanSize;
+    qrCanvas.height = scanSize;
+    qrCtx.drawImage(qrVideo, sx, sy, scanSize, scanSize, 0, 0, scanSize, scanSize);
+
+    const imageData = qrCtx.getImageData(0, 0, scanSize, scanSize);
+    const code = jsQR(imageData.data, scanSize, scanSize, { inversionAttempts: "attemptBoth" });
+
+    if (code && code.data) {
+        qrScanning = false;
+        qrStopCamera();
+        window.location.href = `/equipment-scan/${code.data.trim()}`;
+        return;
+    }
+
+    // throttle the scan
+    setTimeout(qrScanLoop, 250);
+}
+
+function qrStopCamera() {
+    if (qrVideo?.srcObject) {
+        qrVideo.srcObject.getTracks().forEach(t => t.stop());
+    }
+}
