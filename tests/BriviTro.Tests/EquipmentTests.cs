@@ -110,7 +110,7 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
 
         var page = ctx.Render<EquipmentHome>();
         page.WaitForAssertion(() => Assert.Equal("1", page.FindAll("button").Single(b => b.TextContent.Contains("Warranty Due")).QuerySelectorAll("span").Last().TextContent.Trim()));
-        page.FindAll("button").Single(b => b.TextContent.Contains("Warranty Due")).Click();
+        await page.FindAll("button").Single(b => b.TextContent.Contains("Warranty Due")).ClickAsync(new());
 
         var download = ctx.JSInterop.Invocations["downloadFile"].Single().Arguments;
         Assert.Equal(("Warranty-Due-Report.pdf", "application/pdf"), (download[0], download[1]));
@@ -187,7 +187,7 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
         var done = page.FindComponents<RadzenDatePicker<DateTime?>>()[0].Instance;
         await page.InvokeAsync(() => done.ValueChanged.InvokeAsync(Today));
         await page.InvokeAsync(() => done.Change.InvokeAsync(Today));
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
 
         var saved = Saved("EQ-001");
         Assert.Equal((Today, Today.AddMonths(1)), (saved.MonthlyCalibrationDate, saved.MonthlyCalibrationDue));
@@ -208,7 +208,7 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
         var page = ctx.Render<EditEquipmentMasterDetails>(p => p.Add(x => x.Id, item.Id));
         page.FindAll("[role=tab]").Single(t => t.TextContent.Contains("Audit & Extra")).Click();
         await page.InvokeAsync(() => page.FindComponents<RadzenDropDown<string>>()[0].Instance.ValueChanged.InvokeAsync("Discard"));
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
 
         var saved = Saved("EQ-001");
         Assert.Equal(("Discard", null), (saved.IsActive, saved.Frequency));
