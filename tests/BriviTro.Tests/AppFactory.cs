@@ -66,3 +66,10 @@ public class AppFactory : WebApplicationFactory<Program>
         }
     }
 }
+
+public static class TestAssemblySetup
+{
+    // before any host starts: the working directory must not change while WebApplicationFactory looks for its manifest
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    public static void WorkingDirectoryAtSrc() => _ = AppFactory.ContentRoot;
+}

@@ -2,7 +2,7 @@ using System.Net;
 using BriviTro.Components.Pages;
 using BriviTro.Data;
 using BriviTro.Models.AOL_EQUIPMENT_MASTER;
-using BriviTro.Models.AOL_HistoryCard;
+using EquipmentHistoryCard = BriviTro.Models.AOL_HistoryCard.EquipmentHistoryCard;
 using Bunit;
 using ClosedXML.Excel;
 using Microsoft.AspNetCore.Components;
