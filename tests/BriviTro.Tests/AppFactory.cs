@@ -5,11 +5,14 @@ using Npgsql;
 
 namespace BriviTro.Tests;
 
-// Starts the program's own host on the local PostgreSQL, with databases of its own ("brivitro_test_{name}_…"),
+// Starts the program's own host on the local PostgreSQL, with databases of its own ("brivitro_test_{checkout}_{name}_…"),
 // dropped again when the test class is done. Content root and working directory are src/, as the README's start command has them.
 public class AppFactory : WebApplicationFactory<Program>
 {
     public static readonly string ContentRoot = FindContentRoot();
+
+    // test databases of two checkouts on one machine must not meet
+    private static readonly string Checkout = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(ContentRoot)))[..6].ToLowerInvariant();
 
     private static string FindContentRoot()
     {
@@ -36,7 +39,7 @@ public class AppFactory : WebApplicationFactory<Program>
             var overrides = new Dictionary<string, string>();
             foreach (var item in config.Build().GetSection("ConnectionStrings").GetChildren())
             {
-                var value = item.Value.Replace("Database=brivitro_", $"Database=brivitro_test_{name}_");
+                var value = item.Value.Replace("Database=brivitro_", $"Database=brivitro_test_{Checkout}_{name}_");
                 connectionStrings.Add(value);
                 overrides[$"ConnectionStrings:{item.Key}"] = value;
             }
