@@ -191,6 +191,7 @@ public class InventoryTests : BunitContext, IClassFixture<InventoryTests.Factory
         dialog.WaitForElement("button.rz-primary").Click();
         page.WaitForAssertion(() => Assert.Equal(10, Stock("GR-ITEM")));
         Assert.Null(Read((inventory, _) => inventory.GetInventoryUsageByUsageId(usage.UsageId).Result));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll("button.rz-danger"))); // the grid's reload has ended
     }
 
     [Fact]
