@@ -1,11 +1,8 @@
-using BriviTro.Models.AOL_AU;
 using BriviTro.Models.AOL_EQUIPMENT_MASTER;
-using BriviTro.Models.AOL_INSTRUCTIONS;
 using BriviTro.Models.AOL_Inventory;
-using BriviTro.Models.AOL_PRPO;
-using BriviTro.Models.AOL_PROJECT;
-using BriviTro.Models.AOL_TICKET;
-using BriviTro.Models.AOL_WORK;
+using BriviTro.Models.LANRAVEX_PRPO;
+using BriviTro.Models.LANRAVEX_TICKET;
+using BriviTro.Models.LANRAVEX_WORK;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
@@ -20,7 +17,7 @@ namespace BriviTro.Components.Pages
     public partial class MISReport
     {
 
-        protected IEnumerable<BriviTro.Models.AOL_TICKET.Ticket> tickets;
+        protected IEnumerable<BriviTro.Models.LANRAVEX_TICKET.Ticket> tickets;
         private int TotalTickets;
         private int OpenTickets;
         private int ClosedTickets;
@@ -54,6 +51,20 @@ namespace BriviTro.Components.Pages
         private int OngoingProjects;
         private int CompletedProjects;
         private decimal TotalProjectBudgetUsed;
+        private List<EquipmentMaster> equipmentMasters;
+        private DateTime? fromDate = DateTime.Today.AddDays(-30);
+        private DateTime? toDate = DateTime.Today;
+        protected IEnumerable<Ticket> FilteredTickets;
+        private List<ChartData> WorkTypeChartData;
+        private List<ChartData> PriorityChartData;
+        private List<ChartData> PriorityCompletedChartData;
+        private List<ChartData> PMCalibrationTypeChartData;
+
+        public class ChartData
+        {
+            public string Category { get; set; }
+            public int Value { get; set; }
+        }
 
         [Inject]
         protected IJSRuntime JSRuntime { get; set; }
@@ -80,7 +91,7 @@ namespace BriviTro.Components.Pages
         protected AOL_InventoryService InventoryService { get; set; }
 
         [Inject]
-        public AOL_EQUIPMENT_MASTERService EquipmentService { get; set; }
+        public LANRAVEX_EQUIPMENT_MASTERService EquipmentService { get; set; }
 
         public double EquipmentAvailabilityPercent { get; set; }
 
@@ -275,6 +286,70 @@ namespace BriviTro.Components.Pages
         }
 
 
+
+        // Work logs done in the chosen dates, counted by category as WorkHome counts them.
+        private async Task LoadWorkDashboard()
+        {
+            DateTime from = fromDate?.Date ?? DateTime.Today.AddDays(-30);
+            DateTime to = toDate?.Date ?? DateTime.Today;
+
+            workLogs = (await AOL_WORKService.GetWorkLogs()).Where(x => x.WorkDoneDate >= from && x.WorkDoneDate < to.AddDays(1)).ToList();
+            var categories = workLogs.Select(x => (x.WorkCategory ?? "").Trim().ToLower()).ToList();
+
+            TotalCount = categories.Count;
+            RMCount = categories.Count(c => c == "r&m");
+            ImprovementCount = categories.Count(c => c.Contains("improvement"));
+            PMCount = categories.Count(c => c.Contains("pm") || c.Contains("calibration"));
+            KaizenCount = categories.Count(c => c.Contains("kaizen"));
+            QMSCount = categories.Count(c => c.Contains("qms"));
+        }
+
+        // PR lines raised in the chosen dates: released once they carry a PO number (as the PR/PO list filters them);
+        // spend of this and last calendar month by PO date.
+        private async Task LoadPRPODashboard()
+        {
+            DateTime from = fromDate?.Date ?? DateTime.Today.AddDays(-30);
+            DateTime to = toDate?.Date ?? DateTime.Today;
+            DateTime thisMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+
+            var all = await AOL_PRPOService.GetPrpoTrackings();
+            prpoTrackings = all.Where(x => x.Prdate >= from && x.Prdate < to.AddDays(1)).ToList();
+
+            TotalPO = prpoTrackings.Count();
+            PendingPO = prpoTrackings.Count(x => string.IsNullOrEmpty(x.Ponumber));
+            ReleasedPO = prpoTrackings.Count(x => !string.IsNullOrEmpty(x.Ponumber));
+            TotalBudgetUsed = prpoTrackings.Where(x => !string.IsNullOrEmpty(x.Ponumber)).Sum(x => x.TotalValueWithTax ?? 0);
+            ThisMonthSpend = all.Where(x => x.Podate >= thisMonth && x.Podate < thisMonth.AddMonths(1)).Sum(x => x.TotalValueWithTax ?? 0);
+            LastMonthSpend = all.Where(x => x.Podate >= thisMonth.AddMonths(-1) && x.Podate < thisMonth).Sum(x => x.TotalValueWithTax ?? 0);
+        }
+
+        // Audit actions dated in the chosen dates, counted as SafetyHome counts them.
+        private async Task LoadSafetyDashboard()
+        {
+            DateTime from = fromDate?.Date ?? DateTime.Today.AddDays(-30);
+            DateTime to = toDate?.Date ?? DateTime.Today;
+
+            var auditActions = (await AOL_AuditActionsService.GetAuditActions()).Where(x => x.ActionDate >= from && x.ActionDate < to.AddDays(1)).ToList();
+
+            TotalAudits = auditActions.Count;
+            OpenAudits = auditActions.Count(x => x.ActionStatus == "Open");
+            ClosedAudits = auditActions.Count(x => x.ActionStatus == "Closed");
+            OverdueAudits = auditActions.Count(x => x.ClosureDueDate.HasValue && x.ClosureDueDate.Value < DateTime.Today && x.ActionStatus != "Closed");
+        }
+
+        // Projects created in the chosen dates; ongoing until their status is "Completed".
+        private async Task LoadProjectDashboard()
+        {
+            DateTime from = fromDate?.Date ?? DateTime.Today.AddDays(-30);
+            DateTime to = toDate?.Date ?? DateTime.Today;
+
+            var projects = (await AOL_ProjectService.GetProjectsMasters()).Where(x => x.CreatedAt >= from && x.CreatedAt < to.AddDays(1)).ToList();
+
+            TotalProjects = projects.Count;
+            CompletedProjects = projects.Count(x => x.ProjectStatus == "Completed");
+            OngoingProjects = TotalProjects - CompletedProjects;
+            TotalProjectBudgetUsed = projects.Sum(x => x.ActualBudget ?? 0);
+        }
 
         #region Helper Methods to Provide Data
         private string GetImage(byte[] imageBytes)
