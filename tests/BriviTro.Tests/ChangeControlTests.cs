@@ -15,7 +15,7 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
 {
     private static readonly string ThisYear = $"CCF-{DateTime.Now.Year}-";
 
-    // Four CCFs: open and old (overdue, DQA "Bradavel"), approved, closed, and this year's 007 under review with two actions.
+    // Four CCFs: open and old (overdue, DQA Asha Patel), approved, closed, and this year's 007 under review with two actions.
     public class Factory : AppFactory
     {
         public Factory() : base("ccf")
@@ -26,9 +26,9 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
             users.AzureAdUsers.Add(new AzureAdUser { DisplayName = "Ccf Auditor", UserPrincipalName = "ccf.auditor@test", Department = "Quality Assurance" });
             users.SaveChanges();
             var service = scope.ServiceProvider.GetRequiredService<AOLCCFService>();
-            service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-001", WorkflowStatus = "Open", CreatedDate = new DateTime(2024, 1, 10), ChangeReason = "Replace HVAC filters", DqaAssignedTo = "Bradavel" }).Wait();
+            service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-001", WorkflowStatus = "Open", CreatedDate = new DateTime(2024, 1, 10), ChangeReason = "Replace HVAC filters", DqaAssignedTo = "Asha Patel" }).Wait();
             service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-002", WorkflowStatus = "Approved", CreatedDate = DateTime.Now }).Wait();
-            service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-003", WorkflowStatus = "Closed", CreatedDate = new DateTime(2024, 2, 1), DeptHeadAssignedTo = "Bradavel" }).Wait();
+            service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-003", WorkflowStatus = "Closed", CreatedDate = new DateTime(2024, 2, 1), DeptHeadAssignedTo = "Asha Patel" }).Wait();
             service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = ThisYear + "007", WorkflowStatus = "Under Review", CreatedDate = DateTime.Now, ProjectName = "Cleanroom" }).Wait();
             service.CreateChangeControlAction(new ChangeControlAction { CcfNumber = ThisYear + "007", ActionDescription = "Update SOP", ResponsiblePerson = "Priya Raman", ActionStatus = "Pending" }).Wait();
             service.CreateChangeControlAction(new ChangeControlAction { CcfNumber = ThisYear + "007", ActionDescription = "Train operators", ActionStatus = "Pending" }).Wait();

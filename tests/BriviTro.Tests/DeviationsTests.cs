@@ -129,8 +129,10 @@ public class DeviationsTests : IClassFixture<DeviationsTests.Factory>
     [Fact]
     public async Task ListFiltersByType()
     {
+        var mine = Deviation("DEV-MINE", "Under Review");
+        mine.HodAssignedTo = "Asha Patel";
         await SetDeviations(Deviation("DEV-OPEN", "Open"), Deviation("DEV-APPROVED", "Approved"),
-            Deviation("DEV-LATE", "Under Review", closure: DateTime.Today.AddDays(-1)));
+            Deviation("DEV-LATE", "Under Review", closure: DateTime.Today.AddDays(-1)), mine);
         using var scope = factory.Services.CreateScope();
         using var ctx = PageContext(scope);
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
@@ -139,13 +141,14 @@ public class DeviationsTests : IClassFixture<DeviationsTests.Factory>
         {
             navigation.NavigateTo($"/deviation-master-tables?type={type}");
             var markup = ctx.Render<DeviationMasterTables>().Markup;
-            return string.Join(",", new[] { "DEV-OPEN", "DEV-APPROVED", "DEV-LATE" }.Where(markup.Contains));
+            return string.Join(",", new[] { "DEV-OPEN", "DEV-APPROVED", "DEV-LATE", "DEV-MINE" }.Where(markup.Contains));
         }
 
-        Assert.Equal("DEV-OPEN,DEV-APPROVED,DEV-LATE", Listed("total"));
-        Assert.Equal("DEV-OPEN,DEV-LATE", Listed("review"));
+        Assert.Equal("DEV-OPEN,DEV-APPROVED,DEV-LATE,DEV-MINE", Listed("total"));
+        Assert.Equal("DEV-OPEN,DEV-LATE,DEV-MINE", Listed("review"));
         Assert.Equal("DEV-APPROVED", Listed("approved"));
         Assert.Equal("DEV-LATE", Listed("overdue"));
+        Assert.Equal("DEV-MINE", Listed("assigned"));
     }
 
     [Fact]

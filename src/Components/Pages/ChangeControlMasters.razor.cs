@@ -155,7 +155,7 @@ namespace BriviTro.Components.Pages
                         break;
 
                     case "assigned":
-                        var loggedUser = "Bradavel";
+                        var loggedUser = Security.User?.Name;
                         query = query.Where(x =>
                            
                             x.WorkflowStatus != "Closed" &&

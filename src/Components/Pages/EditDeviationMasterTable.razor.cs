@@ -90,7 +90,7 @@ namespace BriviTro.Components.Pages
             if (value?.ToString() == "Closed")
             {
                 deviationMasterTable.ClosureDate = DateTime.Now;
-                deviationMasterTable.ClosureBy = "XXX";
+                deviationMasterTable.ClosureBy = Security.User?.Name;
             }
         }
 

@@ -86,7 +86,7 @@ namespace BriviTro.Components.Pages
                 }
                 else if (type == "assigned")
                 {
-                    var loggedUser = "Bradavel";
+                    var loggedUser = Security.User?.Name;
 
                     result = result.Where(x =>
        x.WorkflowStatus != "Closed" &&
