@@ -264,6 +264,10 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         page.WaitForAssertion(() => Assert.Equal("Closed", SavedTickets().Single().TicketStatus), TimeSpan.FromSeconds(10));
         page.WaitForAssertion(() => Assert.Equal("tom.brennan@brivitro.local", Assert.Single(factory.Smtp.Mails).To));
         Assert.Contains("Subject: Ticket Closed | TKT-Chiller", factory.Smtp.Mails.Single().Data);
+        page.WaitForAssertion(() => Assert.EndsWith("/ticket-home", Navigation.Uri), TimeSpan.FromSeconds(10));
+        var audit = Read(s => s.GetRequiredService<Audit_TrailContext>().AuditTrails.AsNoTracking().Where(a => a.EntryId == ticket.Id.ToString() && a.SystemName == "Ticket Module").ToList());
+        Assert.Contains(audit, a => (a.FieldName, a.NewValue, a.ChangedBy) == ("TicketStatus", "Closed", "Priya Raman"));
+        Assert.DoesNotContain(audit, a => a.FieldName == "AssignedTo"); // the closer is not recorded as the assignee
     }
 
     [Fact]

@@ -236,7 +236,7 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                     oldTicket,
                     ticket,
                     "UPDATE",
-                    ticket.AssignedTo = Security.User?.Name,
+                    Security.User?.Name,
                     "Admin",
                     "Ticket Module",
                     ticket.Id.ToString());
