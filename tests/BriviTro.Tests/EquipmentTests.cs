@@ -196,6 +196,7 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
         var audit = check.ServiceProvider.GetRequiredService<Audit_TrailContext>().AuditTrails.AsNoTracking()
             .Where(a => a.SystemName == "PM/Calibration Module" && a.EntryId == item.Id.ToString()).ToList();
         Assert.Contains(audit, a => (a.ActionType, a.FieldName, a.NewValue, a.ChangedBy, a.UserRole) == ("Updated", "MonthlyCalibrationDue", Today.AddMonths(1).ToString(), "Priya Raman", "Admin"));
+        Assert.Contains(audit, a => (a.FieldName, a.NewValue) == ("CreatedBy", "Asha Patel")); // the editor is not recorded as the creator
     }
 
     [Fact]

@@ -117,7 +117,7 @@ protected Radzen.ContextMenuService ContextMenuService { get; set; }
                                     oldValues: null,
                                     newValues: equipmentMaster,
                                     operationType: "Updated",
-                                    performedByEmail: equipmentMaster.CreatedBy = Security.User?.Name,
+                                    performedByEmail: Security.User?.Name,
                                     performedByRole: "Admin",
                                     moduleName: "PM/Calibration Module",
                                     recordId: equipmentMaster.Id.ToString()
