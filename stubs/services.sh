@@ -15,7 +15,7 @@ bash "$root/stubs/AzureAd/setup.sh"
 
 discovery=https://localhost:5100/brivitro-local/v2.0/.well-known/openid-configuration
 if ! curl -sf "$discovery" >/dev/null; then
-    (cd "$root" && nohup dotnet run --project stubs/AzureAd > /tmp/brivitro-azuread.log 2>&1 &)
+    (cd "$root" && exec nohup dotnet run --project stubs/AzureAd) > /tmp/brivitro-azuread.log 2>&1 < /dev/null &
     for i in $(seq 1 90); do
         curl -sf "$discovery" >/dev/null && break
         sleep 1
@@ -29,6 +29,6 @@ if ! /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq python3-aiosmtpd >/dev/null
 fi
 if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
-    (nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 > /tmp/brivitro-smtp.log 2>&1 &)
+    nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 > /tmp/brivitro-smtp.log 2>&1 < /dev/null &
 fi
 echo "SMTP receiver is up on 127.0.0.1:2525 (mail in /tmp/brivitro-smtp.log)"
