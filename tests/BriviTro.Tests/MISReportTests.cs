@@ -59,6 +59,8 @@ public class MISReportTests : BunitContext, IClassFixture<MISReportTests.Factory
             projects.CreateProjectsMaster(new ProjectsMaster { ProjectId = "P-1", ProjectTitle = "Chiller upgrade", CreatedAt = new DateTime(2025, 3, 8), ProjectStatus = "Completed", ActualBudget = 2000 }).Wait();
             projects.CreateProjectsMaster(new ProjectsMaster { ProjectId = "P-2", ProjectTitle = "New AHU", CreatedAt = new DateTime(2025, 3, 9), ProjectStatus = "Pending", ActualBudget = 500 }).Wait();
             projects.CreateProjectsMaster(new ProjectsMaster { ProjectId = "P-3", ProjectTitle = "Roof", CreatedAt = new DateTime(2025, 8, 1), ProjectStatus = "Pending", ActualBudget = 9000 }).Wait();
+            // today's project: the only one in the default last 30 days, so the first load's end can be seen
+            projects.CreateProjectsMaster(new ProjectsMaster { ProjectId = "P-4", ProjectTitle = "Today", CreatedAt = DateTime.Today, ProjectStatus = "Pending" }).Wait();
         }
     }
 
@@ -79,6 +81,7 @@ public class MISReportTests : BunitContext, IClassFixture<MISReportTests.Factory
     public async Task ReportForChosenDatesCountsEachModulesRecordsInThem()
     {
         var page = Render<MISReport>();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".mis-kpi"), k => k.TextContent.Contains("Total Projects") && k.QuerySelector(".mis-value").TextContent == "1"));
         var pickers = page.FindComponents<RadzenDatePicker<DateTime?>>();
         await page.InvokeAsync(() => pickers[0].Instance.ValueChanged.InvokeAsync(new DateTime(2025, 3, 1)));
         await page.InvokeAsync(() => pickers[1].Instance.ValueChanged.InvokeAsync(new DateTime(2025, 3, 31)));
