@@ -154,8 +154,9 @@ using (var scope = app.Services.CreateScope())
 {
     foreach (var contextType in contextTypes)
     {
-        CreateInventoryTablesOnPostgreSQL((DbContext)scope.ServiceProvider.GetRequiredService(contextType)); // issue 9
-        ((DbContext)scope.ServiceProvider.GetRequiredService(contextType)).Database.EnsureCreated();
+        var context = (DbContext)scope.ServiceProvider.GetRequiredService(contextType);
+        CreateInventoryTablesOnPostgreSQL(context);
+        context.Database.EnsureCreated();
     }
 }
 
