@@ -143,9 +143,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(changecontrolmaster).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(changecontrolmaster);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -245,9 +245,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(changecontrolaction).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(changecontrolaction);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 

@@ -119,9 +119,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(auditaction).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(auditaction);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 

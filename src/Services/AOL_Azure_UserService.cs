@@ -92,8 +92,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(azureaduser).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(azureaduser);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return azureaduser;

@@ -133,8 +133,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(deviationmastertable).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(deviationmastertable);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return deviationmastertable;
@@ -236,8 +237,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(deviationaction).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(deviationaction);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return deviationaction;

@@ -125,8 +125,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(equipmenthistorycard).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(equipmenthistorycard);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return equipmenthistorycard;

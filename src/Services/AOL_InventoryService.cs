@@ -152,9 +152,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(itemcodemaster).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(itemcodemaster);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -245,9 +245,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(inventoryusage).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(inventoryusage);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 

@@ -119,8 +119,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(checklistmaster).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(checklistmaster);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return checklistmaster;
@@ -204,8 +205,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(checklistitemmaster).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(checklistitemmaster);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return checklistitemmaster;
@@ -277,8 +279,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(checklistmasterequipment).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(checklistmasterequipment);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return checklistmasterequipment;
@@ -334,8 +337,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(checklistexecution).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(checklistexecution);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return checklistexecution;
@@ -518,8 +522,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(checklistexecutiondetail).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(checklistexecutiondetail);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return checklistexecutiondetail;

@@ -137,9 +137,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(prpotracking).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(prpotracking);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 

@@ -131,9 +131,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(projectsmaster).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(projectsmaster);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -243,9 +243,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(projecttask).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(projecttask);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -366,9 +366,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(projectapproval).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(projectapproval);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -489,9 +489,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(projectclosure).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(projectclosure);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -601,9 +601,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(projectdocument).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(projectdocument);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 
@@ -714,9 +714,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-
-            Context.Entry(projectvalidation).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(projectvalidation);
+            entityToUpdate.State = EntityState.Modified;
 
             Context.SaveChanges();
 

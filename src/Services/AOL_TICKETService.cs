@@ -134,8 +134,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(ticket).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(ticket);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return ticket;

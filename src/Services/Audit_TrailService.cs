@@ -121,8 +121,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(audittrail).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(audittrail);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return audittrail;

@@ -119,8 +119,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(certificate).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(certificate);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return certificate;

@@ -122,8 +122,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(utilitydailychecklist).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(utilitydailychecklist);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return utilitydailychecklist;

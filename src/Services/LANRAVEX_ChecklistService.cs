@@ -121,8 +121,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(dailychecklistdetector).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(dailychecklistdetector);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return dailychecklistdetector;
@@ -204,8 +205,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(dailychecklistrefrigeratorfreezerincubator).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(dailychecklistrefrigeratorfreezerincubator);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return dailychecklistrefrigeratorfreezerincubator;
@@ -287,8 +289,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(dieseltankmonitoring).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(dieseltankmonitoring);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return dieseltankmonitoring;
@@ -370,8 +373,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(feederdailychecklist).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(feederdailychecklist);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return feederdailychecklist;
@@ -453,8 +457,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(roommonitoringlog).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(roommonitoringlog);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return roommonitoringlog;
@@ -536,8 +541,9 @@ namespace BriviTro
                 throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(staticswitchchecklist).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(staticswitchchecklist);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return staticswitchchecklist;

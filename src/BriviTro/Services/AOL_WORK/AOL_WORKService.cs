@@ -106,8 +106,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(worklog).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(worklog);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return worklog;
