@@ -174,6 +174,22 @@ public class LogbookTests : BunitContext, IClassFixture<LogbookTests.Factory>
     }
 
     [Fact]
+    public void ApprovingFromTheFeederListShowsInItsRowAtOnce()
+    {
+        Saved(new FeederDailyChecklist { PanelName = "Panel F", TimeSlot = "1", Remark = "Pending" });
+        var dialog = Render<RadzenDialog>();
+        var page = (IRenderedComponent<IComponent>)Render<FeederDailyChecklists>();
+        page.Find("input[placeholder='Search ...']").Input("Panel F");
+
+        page.Find("tr.rz-data-row td").DoubleClick();
+        dialog.WaitForElement("form");
+        dialog.FindAll("li").First(li => li.TextContent.Trim() == "Approved").Click();
+        dialog.Find("form").Submit();
+
+        page.WaitForAssertion(() => Assert.Contains("Approved", Rows(page).Single()));
+    }
+
+    [Fact]
     public void FeederDeletesFromList()
     {
         Saved(new FeederDailyChecklist { PanelName = "Panel D", TimeSlot = "1" });
