@@ -240,6 +240,16 @@ namespace BriviTro
 
         // ChecklistMasterEquipment
 
+        public async Task ExportChecklistMasterEquipmentsToExcel(Query query = null, string fileName = null)
+        {
+            navigationManager.NavigateTo(query != null ? query.ToUrl($"export/aol_master_checklist/checklistmasterequipments/excel(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/aol_master_checklist/checklistmasterequipments/excel(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
+        }
+
+        public async Task ExportChecklistMasterEquipmentsToCSV(Query query = null, string fileName = null)
+        {
+            navigationManager.NavigateTo(query != null ? query.ToUrl($"export/aol_master_checklist/checklistmasterequipments/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/aol_master_checklist/checklistmasterequipments/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
+        }
+
         public async Task<IQueryable<ChecklistMasterEquipment>> GetChecklistMasterEquipments(Query query = null)
         {
             return await Task.FromResult(Expand(Context.ChecklistMasterEquipments.AsQueryable(), query));
@@ -277,11 +287,39 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(checklistmasterequipment).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(checklistmasterequipment);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return checklistmasterequipment;
+        }
+
+        public async Task<ChecklistMasterEquipment> DeleteChecklistMasterEquipment(int checklistequipmentid)
+        {
+            var itemToDelete = Context.ChecklistMasterEquipments
+                              .Where(i => i.ChecklistEquipmentId == checklistequipmentid)
+                              .Include(i => i.ChecklistExecutions)
+                              .FirstOrDefault();
+
+            if (itemToDelete == null)
+            {
+               throw new Exception("Item no longer available");
+            }
+
+            Context.ChecklistMasterEquipments.Remove(itemToDelete);
+
+            try
+            {
+                Context.SaveChanges();
+            }
+            catch
+            {
+                Context.Entry(itemToDelete).State = EntityState.Unchanged;
+                throw;
+            }
+
+            return itemToDelete;
         }
 
         // ChecklistExecution

@@ -141,6 +141,24 @@ public class PMChecklistTests : IClassFixture<PMChecklistTests.Factory>
     }
 
     [Fact]
+    public async Task LinksPageListsEachLinkWithItsChecklistAndItsEditDialogSavesAChange()
+    {
+        await Seed();
+        using var scope = factory.Services.CreateScope();
+        using var ctx = PageContext(scope);
+        var dialogs = ctx.Render<RadzenDialog>();
+
+        var page = ctx.Render<ChecklistMasterEquipments>();
+        Assert.Equal(new[] { "CL-01", "Chiller PM", "EQ-101", "Chiller 1" }, page.Find("tr.rz-data-row").QuerySelectorAll("td").Skip(1).Take(4).Select(td => td.TextContent.Trim()));
+        page.Find("tr.rz-data-row td").DoubleClick();
+        dialogs.WaitForElement("input[name=EquipmentName]").Change("Chiller 1A");
+        dialogs.Find("form").Submit();
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { "CL-01", "Chiller PM", "EQ-101", "Chiller 1A" }, page.Find("tr.rz-data-row").QuerySelectorAll("td").Skip(1).Take(4).Select(td => td.TextContent.Trim())));
+        Assert.Equal("Chiller 1A", Data(scope).ChecklistMasterEquipments.Single().EquipmentName);
+    }
+
+    [Fact]
     public async Task ExecutionEntrySavesTheCheckPointsPendingForTheApprover()
     {
         await Seed();
@@ -319,7 +337,7 @@ public class PMChecklistTests : IClassFixture<PMChecklistTests.Factory>
 
         Assert.Equal(new[] { "/equipment-master-details?dueType=pmdue", "/equipment-master-details?dueType=calibrationdue", "/equipment-master-details?dueType=overdue",
             "/equipment-master-details?dueType=weekly", "/equipment-masters", "/certificates", "/checklist-masters", "/checklist-item-masters",
-            "/add-checklist-master-equipment", "/checklist-execution-entry", "/checklist-executions", "/checklist-execution-details" }, reached);
+            "/checklist-master-equipments", "/checklist-execution-entry", "/checklist-executions", "/checklist-execution-details" }, reached);
         Assert.All(reached.Select(r => r.Split('?')[0]).Where(r => r != "/equipment-masters" && r != "/equipment-master-details"), r => Assert.Contains(r, routes));
     }
 }
