@@ -1,4 +1,6 @@
 using System.Linq.Dynamic.Core;
+using System.Text.Encodings.Web;
+using Microsoft.AspNetCore.Components;
 using Microsoft.EntityFrameworkCore;
 using Radzen;
 using BriviTro.Data;
@@ -11,6 +13,7 @@ namespace BriviTro
     {
         private readonly AOL_Azure_UserContext context;
         private readonly AzureAdReadService azureAdReadService;
+        private readonly NavigationManager navigationManager;
 
         private AOL_Azure_UserContext Context
         {
@@ -20,13 +23,12 @@ namespace BriviTro
             }
         }
 
-        public AOL_Azure_UserService(AOL_Azure_UserContext context, AzureAdReadService azureAdReadService)
+        public AOL_Azure_UserService(AOL_Azure_UserContext context, AzureAdReadService azureAdReadService, NavigationManager navigationManager)
         {
             this.context = context;
             this.azureAdReadService = azureAdReadService;
+            this.navigationManager = navigationManager;
         }
-
-        public void Reset() => Context.ChangeTracker.Entries().Where(e => e.Entity != null).ToList().ForEach(e => e.State = EntityState.Detached);
 
         public void ApplyQuery<T>(ref IQueryable<T> items, Query query = null)
         {
@@ -48,6 +50,16 @@ namespace BriviTro
                 if (query.Top.HasValue)
                     items = items.Take(query.Top.Value);
             }
+        }
+
+        public async Task ExportAzureAdUsersToExcel(Query query = null, string fileName = null)
+        {
+            navigationManager.NavigateTo(query != null ? query.ToUrl($"export/aol_azure_user/azureadusers/excel(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/aol_azure_user/azureadusers/excel(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
+        }
+
+        public async Task ExportAzureAdUsersToCSV(Query query = null, string fileName = null)
+        {
+            navigationManager.NavigateTo(query != null ? query.ToUrl($"export/aol_azure_user/azureadusers/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')") : $"export/aol_azure_user/azureadusers/csv(fileName='{(!string.IsNullOrEmpty(fileName) ? UrlEncoder.Default.Encode(fileName) : "Export")}')", true);
         }
 
         public async Task<IQueryable<AzureAdUser>> GetAzureAdUsers(Query query = null)
@@ -92,8 +104,9 @@ namespace BriviTro
                throw new Exception("Item no longer available");
             }
 
-            Reset();
-            Context.Entry(azureaduser).State = EntityState.Modified;
+            var entityToUpdate = Context.Entry(itemToUpdate);
+            entityToUpdate.CurrentValues.SetValues(azureaduser);
+            entityToUpdate.State = EntityState.Modified;
             Context.SaveChanges();
 
             return azureaduser;

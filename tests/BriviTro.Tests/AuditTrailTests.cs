@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Radzen;
+using Radzen.Blazor;
 
 namespace BriviTro.Tests;
 
@@ -85,6 +86,24 @@ public class AuditTrailTests : IClassFixture<AuditTrailTests.Factory>
         var saved = await scope.ServiceProvider.GetRequiredService<AOL_Azure_UserService>().GetAzureAdUserById(user.Id);
         Assert.Equal("+1 555 0100", saved.MobilePhone);
         Assert.Equal(user.DisplayName, saved.DisplayName);
+    }
+
+    [Fact]
+    public async Task AzureAdUsersPageListsTheUsersAndItsEditDialogSavesAChange()
+    {
+        using var scope = factory.Services.CreateScope();
+        var user = (await SyncedUsers(scope)).First();
+        using var ctx = PageContext(scope);
+        var dialogs = ctx.Render<RadzenDialog>();
+
+        var page = ctx.Render<AzureAdUsers>();
+        page.FindAll("tr.rz-data-row").Single(r => r.TextContent.Contains(user.Email)).QuerySelector("td").DoubleClick();
+        dialogs.WaitForElement("input[name=Department]").Change("Site Services");
+        dialogs.Find("form").Submit();
+
+        page.WaitForAssertion(() => Assert.Contains("Site Services", page.FindAll("tr.rz-data-row").Single(r => r.TextContent.Contains(user.Email)).TextContent));
+        var saved = scope.ServiceProvider.GetRequiredService<AOL_Azure_UserContext>().AzureAdUsers.AsNoTracking().Single(u => u.Id == user.Id);
+        Assert.Equal(("Site Services", user.DisplayName), (saved.Department, saved.DisplayName));
     }
 
     [Fact]

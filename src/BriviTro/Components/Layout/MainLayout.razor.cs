@@ -340,6 +340,7 @@ namespace BriviTro.Components.Layout
                         AddRoleMenuItem(menu, 112, StaffRoles, "PR & PO", "prpo-home", "shopping_cart_checkout");
                         AddRoleMenuItem(menu, 113, StaffRoles, "Inventory Management", "inventory-home", "inventory_2");
                         AddRoleMenuItem(menu, 114, StaffRoles, "Audit Trails", "audit-trails", "badge");
+                        AddRoleMenuItem(menu, 117, "TRAC_Admin", "Azure AD Users", "azure-ad-users", "group");
                         AddMenuItem(menu, 115, "User Manuals", "user-manual", "dictionary");
                         AddMenuItem(menu, 116, "About Us", "about-us", "contacts_product");
                     }));
