@@ -234,13 +234,16 @@ public class InventoryTests : BunitContext, IClassFixture<InventoryTests.Factory
     }
 
     [Fact]
-    public void PrpoTrackingEditViewAndDelete()
+    public void PrpoTrackingEditFromTheListViewAndDelete()
     {
         var line = Prpo.CreatePrpoTracking(new PrpoTracking { Prnumber = "PR200", Ponumber = "PO900", VendorName = "Old vendor" }).Result;
 
-        var edit = Render<EditPrpoTracking>(p => p.Add(x => x.Id, line.Id));
-        edit.Find("input[name='VendorName']").Change("New vendor");
-        edit.Find("form").Submit();
+        var dialog = Render<RadzenDialog>();
+        var page = Render<PrpoTrackings>();
+        page.Find("input[aria-label='Search by all string columns']").Input("PR200");
+        page.Find("tr.rz-data-row td").DoubleClick();
+        dialog.WaitForElement("input[name='VendorName']").Change("New vendor");
+        dialog.Find("form").Submit();
         Assert.Equal("New vendor", Prpo.GetPrpoTrackingById(line.Id).Result.VendorName);
 
         var view = Render<PRPOView>(p => p.Add(x => x.Id, line.Id));
@@ -249,9 +252,6 @@ public class InventoryTests : BunitContext, IClassFixture<InventoryTests.Factory
         view.Find("button").Click();
         JSInterop.VerifyInvoke("window.print");
 
-        var dialog = Render<RadzenDialog>();
-        var page = Render<PrpoTrackings>();
-        page.Find("input[aria-label='Search by all string columns']").Input("PR200");
         page.Find("tr.rz-data-row button.rz-primary").Click();
         Assert.EndsWith($"/p-rpo-view/{line.Id}", Navigation.Uri);
         page.Find("button.rz-danger").Click();

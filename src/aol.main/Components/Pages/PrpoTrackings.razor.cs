@@ -285,6 +285,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddAttribute(64, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
                         gridColumn.AddAttribute(65, "Data", prpoTrackings);
                         gridColumn.AddAttribute(66, "PageSize", 5);
+                        gridColumn.AddAttribute(105, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<PrpoTracking>>(this, EditRow));
                         gridColumn.AddAttribute(67, "Columns", (RenderFragment)(columns =>
                         {
                             columns.OpenComponent<RadzenDataGridColumn<PrpoTracking>>(68);
