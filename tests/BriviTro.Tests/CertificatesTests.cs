@@ -169,6 +169,22 @@ public class CertificatesTests : IClassFixture<CertificatesTests.Factory>
     }
 
     [Fact]
+    public async Task ExportButtonOfThePageGivesExcelAndCsv()
+    {
+        await SetCertificates(Row("Calibration", "pump calibration"));
+        using var scope = factory.Services.CreateScope();
+        using var ctx = PageContext(scope);
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        var page = ctx.Render<Certificates>();
+
+        page.Find(".rz-splitbutton button").Click();
+        Assert.Contains("/export/lanravex_certificate/certificates/excel(fileName='Certificates')?", navigation.Uri);
+        page.FindAll(".rz-splitbutton li").Single(li => li.TextContent.Trim() == "CSV").Click();
+        Assert.Contains("/export/lanravex_certificate/certificates/csv(fileName='Certificates')?", navigation.Uri);
+        Assert.Contains("\"pump calibration\"", await factory.CreateClient().GetStringAsync(new Uri(navigation.Uri).PathAndQuery));
+    }
+
+    [Fact]
     public async Task ExportGivesCsvAndExcelFilesOfTheCertificates()
     {
         await SetCertificates(Row("Calibration", "pump calibration", "%PDF pump"));

@@ -143,6 +143,26 @@ namespace BriviTro.Components.Pages
                         buttonColumn.AddComponentParameter(25, "Gap", "0.5rem");
                         buttonColumn.AddComponentParameter(26, "ChildContent", (RenderFragment)(buttons =>
                         {
+                            buttons.OpenComponent<RadzenSplitButton>(122);
+                            buttons.AddComponentParameter(123, "Icon", "get_app");
+                            buttons.AddComponentParameter(124, "Text", "Export");
+                            buttons.AddComponentParameter(125, "Click", EventCallback.Factory.Create<RadzenSplitButtonItem>(this, ExportClick));
+                            buttons.AddComponentParameter(126, "Variant", Variant.Flat);
+                            buttons.AddComponentParameter(127, "Shade", Shade.Lighter);
+                            buttons.AddComponentParameter(128, "ChildContent", (RenderFragment)(items =>
+                            {
+                                items.OpenComponent<RadzenSplitButtonItem>(129);
+                                items.AddComponentParameter(130, "Text", "Excel");
+                                items.AddComponentParameter(131, "Value", "xlsx");
+                                items.CloseComponent();
+
+                                items.OpenComponent<RadzenSplitButtonItem>(132);
+                                items.AddComponentParameter(133, "Text", "CSV");
+                                items.AddComponentParameter(134, "Value", "csv");
+                                items.CloseComponent();
+                            }));
+                            buttons.CloseComponent();
+
                             buttons.OpenComponent<RadzenButton>(27);
                             buttons.AddComponentParameter(28, "Icon", "upload_file");
                             buttons.AddComponentParameter(29, "Text", "Upload");
