@@ -15,7 +15,7 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
 {
     private static readonly string ThisYear = $"CCF-{DateTime.Now.Year}-";
 
-    // Four CCFs: open and old (overdue, DQA Asha Patel), approved, closed, and this year's 007 under review with two actions.
+    // Four CCFs: open and old (overdue, DQA Asha Patel), approved, closed, and this year's 007 under review (CFT Asha Patel) with two actions.
     public class Factory : AppFactory
     {
         public Factory() : base("ccf")
@@ -29,7 +29,7 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
             service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-001", WorkflowStatus = "Open", CreatedDate = new DateTime(2024, 1, 10), ChangeReason = "Replace HVAC filters", DqaAssignedTo = "Asha Patel" }).Wait();
             service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-002", WorkflowStatus = "Approved", CreatedDate = DateTime.Now }).Wait();
             service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-003", WorkflowStatus = "Closed", CreatedDate = new DateTime(2024, 2, 1), DeptHeadAssignedTo = "Asha Patel" }).Wait();
-            service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = ThisYear + "007", WorkflowStatus = "Under Review", CreatedDate = DateTime.Now, ProjectName = "Cleanroom" }).Wait();
+            service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = ThisYear + "007", WorkflowStatus = "Under Review", CreatedDate = DateTime.Now, ProjectName = "Cleanroom", CftAssignedTo = "Asha Patel" }).Wait();
             service.CreateChangeControlAction(new ChangeControlAction { CcfNumber = ThisYear + "007", ActionDescription = "Update SOP", ResponsiblePerson = "Priya Raman", ActionStatus = "Pending" }).Wait();
             service.CreateChangeControlAction(new ChangeControlAction { CcfNumber = ThisYear + "007", ActionDescription = "Train operators", ActionStatus = "Pending" }).Wait();
             service.CreateChangeControlAction(new ChangeControlAction { CcfNumber = "CCF-2024-001", ActionDescription = "Order filters", ActionStatus = "Completed" }).Wait();
@@ -104,7 +104,7 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
         Assert.Equal(new[] { "CCF-2024-001", ThisYear + "007" }, CcfNumbers("review"));
         Assert.Equal(new[] { "CCF-2024-002", "CCF-2024-003" }, CcfNumbers("approved"));
         Assert.Equal(new[] { "CCF-2024-001" }, CcfNumbers("overdue"));
-        Assert.Equal(new[] { "CCF-2024-001" }, CcfNumbers("assigned"));
+        Assert.Equal(new[] { "CCF-2024-001", ThisYear + "007" }, CcfNumbers("assigned"));
     }
 
     [Fact]

@@ -160,7 +160,7 @@ namespace BriviTro.Components.Pages
                            
                             x.WorkflowStatus != "Closed" &&
                             (
-                                (x.CftReviewedBy != null && x.CftReviewedBy.Contains(loggedUser)) ||
+                                (x.CftAssignedTo != null && x.CftAssignedTo.Contains(loggedUser)) ||
                                 (x.DeptHeadAssignedTo != null && x.DeptHeadAssignedTo.Contains(loggedUser)) ||
                                 (x.DqaAssignedTo != null && x.DqaAssignedTo.Contains(loggedUser))
                             )
