@@ -204,7 +204,7 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
     {
         var item = (await Seed())[0];
         using var scope = factory.Services.CreateScope();
-        using var ctx = PageContext(scope);
+        using var ctx = PageContext(scope, "Priya Raman", "TRAC_Manager");
 
         var page = ctx.Render<EditEquipmentMasterDetails>(p => p.Add(x => x.Id, item.Id));
         page.FindAll("[role=tab]").Single(t => t.TextContent.Contains("Audit & Extra")).Click();
@@ -215,6 +215,9 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
         Assert.Equal(("Discard", null), (saved.IsActive, saved.Frequency));
         Assert.Null(saved.MonthlyCalibrationDate);
         Assert.Null(saved.MonthlyCalibrationDue);
+        var audit = scope.ServiceProvider.GetRequiredService<Audit_TrailContext>().AuditTrails.AsNoTracking()
+            .Where(a => a.SystemName == "EquipmentMaster Module" && a.EntryId == item.Id.ToString()).ToList();
+        Assert.Contains(audit, a => (a.FieldName, a.NewValue, a.ChangedBy) == ("CreatedBy", "Asha Patel", "Priya Raman")); // the editor is not recorded as the creator
     }
 
     [Fact]

@@ -142,7 +142,6 @@ namespace BriviTro.Components.Pages
                 }
                 await AOL_EQUIPMENT_MASTERService.UpdateEquipmentMaster(Id, equipmentMaster);
 
-                equipmentMaster.CreatedBy = Security.User?.Name;
                 await Audit_TrailService.TrackAuditAsync<EquipmentMaster>(
 
   null, equipmentMaster, "Updated", Security.User?.Name, "Admin", "EquipmentMaster Module", equipmentMaster.Id.ToString()
