@@ -82,20 +82,45 @@ public class ProjectsTests : BunitContext, IClassFixture<ProjectsTests.Factory>
         Assert.EndsWith("/project-documents", navigation.Uri);
     }
 
+    // As a page (ProjectHome's Create Project) it returns to the dashboard; as a dialog of the project list it only closes.
     [Fact]
-    public void AddProjectsMasterCreatesPendingProjectButNotWithoutTitle()
+    public void AddProjectsMasterRequiresIdAndTitleThenCreatesPendingProjectAndGoesHome()
     {
+        var navigation = Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("/add-projects-master");
         var page = Render<AddProjectsMaster>();
 
-        page.Find("input.rz-textbox").Change("P-100");
         page.Find("form").Submit();
-        Assert.Empty(Service.GetProjectsMasters(new Query { Filter = "i => i.ProjectId == \"P-100\"" }).Result);
+        Assert.Contains("ProjectId is required", page.Markup);
+        Assert.Contains("ProjectTitle is required", page.Markup);
 
-        page.Find("textarea").Change("Chiller replacement");
+        page.Find("input[name=ProjectId]").Change(new string('P', 256));
+        page.Find("textarea[name=ProjectTitle]").Change("Chiller replacement");
+        page.Find("form").Submit();
+        Assert.Contains("Cannot save ProjectsMaster", page.Markup);
+
+        page.Find("input[name=ProjectId]").Change("P-100");
         page.Find("form").Submit();
         var created = Service.GetProjectsMasters(new Query { Filter = "i => i.ProjectId == \"P-100\"" }).Result.Single();
         Assert.Equal(("Chiller replacement", "Pending"), (created.ProjectTitle, created.ProjectStatus));
+        Assert.EndsWith("/project-home", navigation.Uri);
         Service.DeleteProjectsMaster(created.Id).Wait();
+    }
+
+    [Fact]
+    public void AddProjectsMasterCancelGoesHomeAsAPageAndOnlyClosesAsADialog()
+    {
+        var navigation = Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("/add-projects-master");
+        Render<AddProjectsMaster>().FindAll("button").Single(b => b.TextContent.Contains("Cancel")).Click();
+        Assert.EndsWith("/project-home", navigation.Uri);
+
+        navigation.NavigateTo("/projects-masters");
+        var dialog = Render<RadzenDialog>();
+        _ = dialog.InvokeAsync(() => Services.GetRequiredService<DialogService>().OpenAsync<AddProjectsMaster>("Add ProjectsMaster"));
+        dialog.WaitForElement("form").QuerySelectorAll("button").Single(b => b.TextContent.Contains("Cancel")).Click();
+        dialog.WaitForAssertion(() => Assert.Empty(dialog.FindAll("form")));
+        Assert.EndsWith("/projects-masters", navigation.Uri);
     }
 
     [Fact]

@@ -56,12 +56,16 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
 
+        // routed from ProjectHome (/add-projects-master), not opened as a dialog from the project list
+        protected bool IsPage => NavigationManager.ToBaseRelativePath(NavigationManager.Uri).StartsWith("add-projects-master");
+
         protected async Task FormSubmit()
         {
             try
             {
                 await AOL_ProjectService.CreateProjectsMaster(projectsMaster);
                 DialogService.Close(projectsMaster);
+                if (IsPage) NavigationManager.NavigateTo("/project-home");
             }
             catch (Exception)
             {
@@ -76,6 +80,7 @@ namespace BriviTro.Components.Pages
         protected async Task CancelButtonClick(MouseEventArgs args)
         {
             DialogService.Close(null);
+            if (IsPage) NavigationManager.NavigateTo("/project-home");
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -116,6 +121,15 @@ namespace BriviTro.Components.Pages
                 }));
                 card.CloseComponent();
 
+                card.OpenComponent<RadzenAlert>(9);
+                card.AddAttribute(10, "Shade", Shade.Lighter);
+                card.AddAttribute(11, "Variant", Variant.Flat);
+                card.AddAttribute(12, "Size", AlertSize.Small);
+                card.AddAttribute(13, "AlertStyle", AlertStyle.Danger);
+                card.AddAttribute(14, "Visible", errorVisible);
+                card.AddAttribute(15, "ChildContent", (RenderFragment)(alert => alert.AddContent(0, "Cannot save ProjectsMaster")));
+                card.CloseComponent();
+
                 card.OpenComponent<RadzenTemplateForm<BriviTro.Models.AOL_Project.ProjectsMaster>>(4);
                 card.AddAttribute(5, "Data", projectsMaster);
                 card.AddAttribute(6, "Visible", projectsMaster != null);
@@ -124,8 +138,8 @@ namespace BriviTro.Components.Pages
                 {
                     form.AddContent(0, RenderFieldset("Basic Information",
                         RenderRow(
-                            RenderColumn(4, RenderFormField("Project ID", RenderTextBox(projectsMaster.ProjectId, value => projectsMaster.ProjectId = value, () => projectsMaster.ProjectId))),
-                            RenderColumn(8, RenderFormField("Project Title", RenderTextArea(2, projectsMaster.ProjectTitle, value => projectsMaster.ProjectTitle = value, () => projectsMaster.ProjectTitle)))),
+                            RenderColumn(4, RenderFormField("Project ID", RenderTextBox(projectsMaster.ProjectId, value => projectsMaster.ProjectId = value, () => projectsMaster.ProjectId, name: "ProjectId"), RequiredValidator("ProjectId"))),
+                            RenderColumn(8, RenderFormField("Project Title", RenderTextArea(2, projectsMaster.ProjectTitle, value => projectsMaster.ProjectTitle = value, () => projectsMaster.ProjectTitle, name: "ProjectTitle"), RequiredValidator("ProjectTitle")))),
                         RenderRow(
                             RenderColumn(4, RenderFormField("Category", RenderTextBox(projectsMaster.ProjectCategory, value => projectsMaster.ProjectCategory = value, () => projectsMaster.ProjectCategory))),
                             RenderColumn(4, RenderFormField("Project Type", RenderTextBox(projectsMaster.ProjectType, value => projectsMaster.ProjectType = value, () => projectsMaster.ProjectType))),
@@ -219,16 +233,20 @@ namespace BriviTro.Components.Pages
             builder.CloseComponent();
         };
 
-        private RenderFragment RenderFormField(string text, RenderFragment content) => builder =>
+        private RenderFragment RenderFormField(string text, RenderFragment content, RenderFragment helper = null) => builder =>
         {
             builder.OpenComponent<RadzenFormField>(0);
             builder.AddAttribute(1, "Text", text);
             builder.AddAttribute(2, "Style", "width:100%");
             builder.AddAttribute(3, "ChildContent", content);
+            if (helper != null)
+            {
+                builder.AddAttribute(4, "Helper", helper);
+            }
             builder.CloseComponent();
         };
 
-        private RenderFragment RenderTextBox(string value, Action<string> setValue, Expression<Func<string>> valueExpression, bool disabled = false) => builder =>
+        private RenderFragment RenderTextBox(string value, Action<string> setValue, Expression<Func<string>> valueExpression, bool disabled = false, string name = null) => builder =>
         {
             builder.OpenComponent<RadzenTextBox>(0);
             builder.AddAttribute(1, "Style", "width:100%");
@@ -239,10 +257,11 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(3, "Value", value);
             builder.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<string>(this, setValue));
             builder.AddAttribute(5, "ValueExpression", valueExpression);
+            builder.AddAttribute(6, "Name", name);
             builder.CloseComponent();
         };
 
-        private RenderFragment RenderTextArea(int rows, string value, Action<string> setValue, Expression<Func<string>> valueExpression) => builder =>
+        private RenderFragment RenderTextArea(int rows, string value, Action<string> setValue, Expression<Func<string>> valueExpression, string name = null) => builder =>
         {
             builder.OpenComponent<RadzenTextArea>(0);
             builder.AddAttribute(1, "Rows", rows);
@@ -250,6 +269,7 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(3, "Value", value);
             builder.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<string>(this, setValue));
             builder.AddAttribute(5, "ValueExpression", valueExpression);
+            builder.AddAttribute(6, "Name", name);
             builder.CloseComponent();
         };
 
@@ -272,6 +292,14 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(3, "Value", (object)value);
             builder.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<decimal?>(this, setValue));
             builder.AddAttribute(5, "ValueExpression", valueExpression);
+            builder.CloseComponent();
+        };
+
+        private static RenderFragment RequiredValidator(string component) => builder =>
+        {
+            builder.OpenComponent<RadzenRequiredValidator>(0);
+            builder.AddAttribute(1, "Component", component);
+            builder.AddAttribute(2, "Text", $"{component} is required");
             builder.CloseComponent();
         };
     }
