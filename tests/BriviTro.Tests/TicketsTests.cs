@@ -242,11 +242,18 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         Assert.Contains(audit, a => (a.ActionType, a.FieldName, a.OldValue, a.NewValue, a.ChangedBy) == ("UPDATE", "TicketStatus", "Open", "Assigned", "Priya Raman"));
     }
 
+    // Assigned with 2 of "SP-001" booked (stock 10 to 8): closing keeps that usage row and the stock.
     [Fact]
-    public async Task ClosingNeedsTheWorkTimesThenMailsTheCreator()
+    public async Task ClosingNeedsTheWorkTimesThenMailsTheCreatorAndKeepsTheSpares()
     {
-        var ticket = Seed(NewTicket("Chiller", "Assigned"))[0];
+        var assigned = NewTicket("Chiller", "Assigned");
+        assigned.SparesUsed = "Yes";
+        var ticket = Seed(assigned)[0];
         SeedSpares();
+        var inventory = scope.ServiceProvider.GetRequiredService<AOL_InventoryContext>();
+        var booked = inventory.InventoryUsages.Add(new InventoryUsage { ItemCode = "SP-001", UsageType = "Used", UsageDate = DateTime.Now, QuantityUsed = 2, UnitCost = 250, Uom = "Nos", ReferenceDocNo = "TKT-Chiller", CustomField1 = "V-belt A42" }).Entity;
+        inventory.ItemCodeMasters.Single().StockQuantity = 8;
+        inventory.SaveChanges();
         SignIn("Priya Raman", "TRAC_Engineer");
         var page = Render<EditTicket>(p => p.Add(x => x.Id, ticket.Id));
         await page.InvokeAsync(() => page.FindComponents<RadzenDropDown<string>>()[3].Instance.ValueChanged.InvokeAsync("Closed"));
@@ -268,6 +275,11 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         var audit = Read(s => s.GetRequiredService<Audit_TrailContext>().AuditTrails.AsNoTracking().Where(a => a.EntryId == ticket.Id.ToString() && a.SystemName == "Ticket Module").ToList());
         Assert.Contains(audit, a => (a.FieldName, a.NewValue, a.ChangedBy) == ("TicketStatus", "Closed", "Priya Raman"));
         Assert.DoesNotContain(audit, a => a.FieldName == "AssignedTo"); // the closer is not recorded as the assignee
+        var usage = Read(s => s.GetRequiredService<AOL_InventoryContext>().InventoryUsages.AsNoTracking().Single());
+        Assert.Equal(("SP-001", 2m, 250m, 500m, "V-belt A42", "TKT-Chiller"), (usage.ItemCode, usage.QuantityUsed, usage.UnitCost, usage.TotalCost, usage.CustomField1, usage.ReferenceDocNo));
+        Assert.NotEqual(booked.UsageId, usage.UsageId); // saved again as a new row: SQL Server refuses an explicit identity value
+        Assert.Equal(8, Read(s => s.GetRequiredService<AOL_InventoryContext>().ItemCodeMasters.AsNoTracking().Single().StockQuantity));
+        Assert.Contains("₹ 500", Render<TicketView>(p => p.Add(x => x.Id, ticket.Id)).Markup);
     }
 
     [Fact]

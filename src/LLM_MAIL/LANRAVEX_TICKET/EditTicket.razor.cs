@@ -98,6 +98,12 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
             itemList = items
                 .Where(x => x.StockQuantity > 0)
                 .ToList();
+
+            // the ticket's booked spares: FormSubmit replaces its usage rows with these, saved again as new rows
+            spares = (await LANRAVEX_InventoryService.GetInventoryUsages(new Query())).AsNoTracking()
+                .Where(x => x.ReferenceDocNo == ticket.TicketNumber)
+                .ToList();
+            spares.ForEach(x => x.UsageId = 0);
             IsAssigned = ticket.Id > 0 && !string.IsNullOrEmpty(ticket.AssignedTo);
             var azureUsers = await LANRAVEX_Azure_UserService.GetAzureAdUsers(
     new Query
