@@ -61,7 +61,7 @@ public class CertificatesTests : IClassFixture<CertificatesTests.Factory>
     private static Certificate Row(string title, string remarks, string document = null) =>
         new Certificate { CertificateId = "AOL", Title = title, Remarks = remarks, Document = document == null ? null : Encoding.UTF8.GetBytes(document), DocumentName = document == null ? null : "cert.pdf", UploadedBy = "Priya Raman" };
 
-    private static void Upload(IRenderedComponent<AddCertificate> page, string name, string text) =>
+    private static Task Upload(IRenderedComponent<AddCertificate> page, string name, string text) =>
         page.InvokeAsync(() => page.FindComponent<RadzenUpload>().Instance.Change.InvokeAsync(new UploadChangeEventArgs { Files = new[] { new Radzen.FileInfo(new BrowserFile(name, text)) } }));
 
     [Fact]
@@ -73,7 +73,7 @@ public class CertificatesTests : IClassFixture<CertificatesTests.Factory>
 
         var page = ctx.Render<AddCertificate>();
         page.FindAll("li").First(li => li.TextContent.Trim() == "Calibration").Click();
-        Upload(page, "pump-calibration.pdf", "%PDF pump");
+        await Upload(page, "pump-calibration.pdf", "%PDF pump");
         page.Find("input[name=Remarks]").Change("pump calibration");
         page.Find("form").Submit();
 
@@ -92,7 +92,7 @@ public class CertificatesTests : IClassFixture<CertificatesTests.Factory>
         using var ctx = PageContext(scope);
 
         var page = ctx.Render<AddCertificate>();
-        Upload(page, "pump-calibration.pdf", "%PDF pump");
+        await Upload(page, "pump-calibration.pdf", "%PDF pump");
         page.Find("form").Submit();
 
         Assert.Contains("Title is required", page.Markup);
