@@ -1,4 +1,3 @@
-using BriviTro.Models.AOL_EQUIPMENT_MASTER;
 using BriviTro.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -37,18 +36,18 @@ namespace BriviTro.Components.Pages
 
             PMDue = equipmentMasters.Count(x =>
                 x.PmorCalibrationRequired?.Equals("PM", StringComparison.OrdinalIgnoreCase) == true &&
-                GetAllDueDates(x).Any(d => d <= today));
+                EquipmentMasterDetails.GetAllDueDates(x).Any(d => d <= today));
             CalibrationDue = equipmentMasters.Count(x =>
                 x.PmorCalibrationRequired?.Equals("Calibration", StringComparison.OrdinalIgnoreCase) == true &&
-                GetAllDueDates(x).Any(d => d <= today));
+                EquipmentMasterDetails.GetAllDueDates(x).Any(d => d <= today));
             Overdue = equipmentMasters.Count(x =>
-                GetAllDueDates(x).Any(d => d < today));
+                EquipmentMasterDetails.GetAllDueDates(x).Any(d => d < today));
             PMCompleted = equipmentMasters.Count(x =>
                 x.PmorCalibrationRequired?.Equals("PM", StringComparison.OrdinalIgnoreCase) == true &&
-                GetAllCompletedDates(x).Any(d => d >= today.AddDays(-30)));
+                EquipmentMasterDetails.GetAllCompletedDates(x).Any(d => d >= today.AddDays(-30)));
             CalibrationCompleted = equipmentMasters.Count(x =>
                 x.PmorCalibrationRequired?.Equals("Calibration", StringComparison.OrdinalIgnoreCase) == true &&
-                GetAllCompletedDates(x).Any(d => d >= today.AddDays(-30)));
+                EquipmentMasterDetails.GetAllCompletedDates(x).Any(d => d >= today.AddDays(-30)));
 
             var executions = (await AOL_MASTER_CHECKLISTService.GetChecklistExecutions()).ToList();
             PendingExecutions = executions.Count(x => x.ApprovalStatus == "Pending");
@@ -56,38 +55,6 @@ namespace BriviTro.Components.Pages
             RejectedExecutions = executions.Count(x => x.ApprovalStatus == "Rejected");
 
             LoadingService.Hide();
-        }
-
-        private List<DateTime> GetAllDueDates(EquipmentMaster x)
-        {
-            return new DateTime?[]
-            {
-                x.WeeklyCalibrationDue,
-                x.ExtraDate2,
-                x.MonthlyCalibrationDue,
-                x.ExtraDate4,
-                x.QuarterlyCalibrationDue,
-                x.HalfYearlyCalibrationDue,
-                x.YearlyCalibrationDue
-            }.Where(d => d.HasValue)
-             .Select(d => d!.Value.Date)
-             .ToList();
-        }
-
-        private List<DateTime> GetAllCompletedDates(EquipmentMaster x)
-        {
-            return new DateTime?[]
-            {
-                x.WeeklyCalibrationDate,
-                x.ExtraDate1,
-                x.MonthlyCalibrationDate,
-                x.ExtraDate3,
-                x.QuarterlyCalibrationDate,
-                x.HalfYearlyCalibrationDate,
-                x.YearlyCalibrationDate
-            }.Where(d => d.HasValue)
-             .Select(d => d!.Value.Date)
-             .ToList();
         }
     }
 }

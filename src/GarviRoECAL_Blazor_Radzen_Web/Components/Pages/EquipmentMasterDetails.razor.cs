@@ -224,7 +224,7 @@ namespace BriviTro.Components.Pages
         // ===============================
         // HELPERS
         // ===============================
-        private List<DateTime> GetAllDueDates(EquipmentMaster x)
+        internal static List<DateTime> GetAllDueDates(EquipmentMaster x)
         {
             return new DateTime?[]
             {
@@ -240,7 +240,7 @@ namespace BriviTro.Components.Pages
              .ToList();
         }
 
-        private List<DateTime> GetAllCompletedDates(EquipmentMaster x)
+        internal static List<DateTime> GetAllCompletedDates(EquipmentMaster x)
         {
             return new DateTime?[]
             {
