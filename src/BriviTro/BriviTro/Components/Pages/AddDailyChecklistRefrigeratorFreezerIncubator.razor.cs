@@ -64,7 +64,7 @@ namespace BriviTro.Components.Pages
 
             dailyChecklistRefrigeratorFreezerIncubator.FrequencyInterval = "1Hr";
 
-            dailyChecklistRefrigeratorFreezerIncubator.TimeSlot = "01:00";
+            dailyChecklistRefrigeratorFreezerIncubator.TimeSlot ??= "01:00";
 
         }
 
