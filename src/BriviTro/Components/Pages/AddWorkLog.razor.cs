@@ -84,7 +84,15 @@ namespace BriviTro.Components.Pages
             {
                 using var memoryStream = new MemoryStream();
 
-                await file.OpenReadStream(512000).CopyToAsync(memoryStream);
+                try
+                {
+                    await file.OpenReadStream(512000).CopyToAsync(memoryStream);
+                }
+                catch (IOException)
+                {
+                    NotificationService.Notify(NotificationSeverity.Error, "Upload", "Cannot read file");
+                    return;
+                }
 
                 workLog.BeforeFileData = memoryStream.ToArray();
                 workLog.BeforeFileName = file.Name;
@@ -97,7 +105,15 @@ namespace BriviTro.Components.Pages
             if (file != null)
             {
                 using var memoryStream = new MemoryStream();
-                await file.OpenReadStream(512000).CopyToAsync(memoryStream);
+                try
+                {
+                    await file.OpenReadStream(512000).CopyToAsync(memoryStream);
+                }
+                catch (IOException)
+                {
+                    NotificationService.Notify(NotificationSeverity.Error, "Upload", "Cannot read file");
+                    return;
+                }
                 workLog.AfterFileData = memoryStream.ToArray();
                 workLog.AfterFileName= file.Name;
             }
