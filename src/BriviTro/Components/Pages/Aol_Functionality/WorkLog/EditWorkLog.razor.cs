@@ -92,7 +92,15 @@ namespace BriviTro.Components.Pages
             if (file != null)
             {
                 using var ms = new MemoryStream();
-                await file.OpenReadStream(512000).CopyToAsync(ms); // 500KB max
+                try
+                {
+                    await file.OpenReadStream(512000).CopyToAsync(ms); // 500KB max
+                }
+                catch (System.IO.IOException)
+                {
+                    NotificationService.Notify(NotificationSeverity.Error, "Error", "File must be 500 KB or smaller");
+                    return;
+                }
                 workLog.BeforeFileData = ms.ToArray();
                 workLog.BeforeFileName = file.Name; // filename save
             }
@@ -103,7 +111,15 @@ namespace BriviTro.Components.Pages
             if (file != null)
             {
                 using var ms = new MemoryStream();
-                await file.OpenReadStream(512000).CopyToAsync(ms); // 500KB max
+                try
+                {
+                    await file.OpenReadStream(512000).CopyToAsync(ms); // 500KB max
+                }
+                catch (System.IO.IOException)
+                {
+                    NotificationService.Notify(NotificationSeverity.Error, "Error", "File must be 500 KB or smaller");
+                    return;
+                }
                 workLog.AfterFileData = ms.ToArray();
                 workLog.AfterFileName = file.Name; // filename save
             }
