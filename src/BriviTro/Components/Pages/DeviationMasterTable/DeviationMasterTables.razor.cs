@@ -50,15 +50,21 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            deviationMasterTables = await AOL_DeviationService.GetDeviationMasterTables(new Query
+            deviationMasterTables = FilterByType(await AOL_DeviationService.GetDeviationMasterTables(new Query
             {
                 Filter = @"i => i.DeviationNumber.Contains(@0) || i.Site.Contains(@0) || i.InitiatorDepartment.Contains(@0) || i.ChangeRelatedTo.Contains(@0) || i.ChangeRelatedRemark.Contains(@0) || i.ReferenceType.Contains(@0) || i.ReferenceRemark.Contains(@0) || i.DeviationDescription.Contains(@0) || i.ImmediateActionTaken.Contains(@0) || i.InitiatedBy.Contains(@0) || i.PreliminaryAssignedTo.Contains(@0) || i.PreliminaryReviewStatus.Contains(@0) || i.PreliminaryReviewedBy.Contains(@0) || i.ReviewDocumentDetails.Contains(@0) || i.EquipmentImpact.Contains(@0) || i.EquipmentImpactRemark.Contains(@0) || i.CalibrationMaintenanceCheck.Contains(@0) || i.CalibrationRemark.Contains(@0) || i.DocumentImpact.Contains(@0) || i.DocumentImpactRemark.Contains(@0) || i.AdditionalTestingRequired.Contains(@0) || i.AdditionalTestingRemark.Contains(@0) || i.ValidationImpact.Contains(@0) || i.ValidationImpactDetails.Contains(@0) || i.OthersRemark.Contains(@0) || i.RootCauseInitial.Contains(@0) || i.ImpactAssessmentBy.Contains(@0) || i.HodAssignedTo.Contains(@0) || i.HodReviewStatus.Contains(@0) || i.HodReviewedBy.Contains(@0) || i.HodComments.Contains(@0) || i.DqaAssignedTo.Contains(@0) || i.DqaReviewStatus.Contains(@0) || i.DqaReviewedBy.Contains(@0) || i.SimilarDeviation.Contains(@0) || i.SimilarDeviationReference.Contains(@0) || i.DqaComments.Contains(@0) || i.InitialCategorization.Contains(@0) || i.InvestigationRequired.Contains(@0) || i.DqaHeadName.Contains(@0) || i.RootCauseFinal.Contains(@0) || i.RiskImpactAssessment.Contains(@0) || i.InitiatorHodName.Contains(@0) || i.CftRequired.Contains(@0) || i.CftAssignedTo.Contains(@0) || i.CftReviewStatus.Contains(@0) || i.CftReviewedBy.Contains(@0) || i.CftComments.Contains(@0) || i.CapaRequired.Contains(@0) || i.CapaReviewStatus.Contains(@0) || i.CapaReviewedBy.Contains(@0) || i.InvestigationAdequate.Contains(@0) || i.FurtherInvestigationDetails.Contains(@0) || i.FurtherInvestigationReview.Contains(@0) || i.FinalCategorization.Contains(@0) || i.FinalDqaComments.Contains(@0) || i.InvestigationCapaApprovedBy.Contains(@0) || i.Extension1Required.Contains(@0) || i.Extension1Justification.Contains(@0) || i.Extension1ApprovedBy.Contains(@0) || i.Extension2Required.Contains(@0) || i.Extension2Justification.Contains(@0) || i.Extension2ApprovedBy.Contains(@0) || i.Extension3Required.Contains(@0) || i.Extension3Justification.Contains(@0) || i.Extension3ApprovedBy.Contains(@0) || i.ClosedWithinTimeline.Contains(@0) || i.FinalClosureRemark.Contains(@0) || i.ClosureBy.Contains(@0) || i.WorkflowStatus.Contains(@0)",
                 FilterParameters = new object[] { search },
-            });
+            }));
         }
         protected override async Task OnInitializedAsync()
         {
             var result = await AOL_DeviationService.GetDeviationMasterTables(new Query());
+
+            deviationMasterTables = FilterByType(result);
+        }
+
+        private IQueryable<BriviTro.Models.AOL_Deviation.DeviationMasterTable> FilterByType(IQueryable<BriviTro.Models.AOL_Deviation.DeviationMasterTable> result)
+        {
 
             if (!string.IsNullOrEmpty(type))
             {
@@ -99,7 +105,7 @@ namespace BriviTro.Components.Pages
                 }
             }
 
-            deviationMasterTables = result;
+            return result;
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {
