@@ -50,10 +50,12 @@ namespace BriviTro.Components.Pages
         public int UsageId { get; set; }
         protected bool errorVisible;
         protected InventoryUsage inventoryUsage;
+        private string originalItemCode;
 
         protected override async Task OnInitializedAsync()
         {
             inventoryUsage = await LANRAVEX_InventoryService.GetInventoryUsageByUsageId(UsageId);
+            originalItemCode = inventoryUsage?.ItemCode;
         }
         [Inject]
         protected SecurityService Security { get; set; }
@@ -63,6 +65,10 @@ namespace BriviTro.Components.Pages
             {
                 await LANRAVEX_InventoryService.UpdateInventoryUsage(UsageId, inventoryUsage);
                 await InventorySyncService.RecalculateItemStock(inventoryUsage.ItemCode);
+                if (originalItemCode != null && originalItemCode != inventoryUsage.ItemCode)
+                {
+                    await InventorySyncService.RecalculateItemStock(originalItemCode);
+                }
                 DialogService.Close(inventoryUsage);
             }
             catch (Exception)
