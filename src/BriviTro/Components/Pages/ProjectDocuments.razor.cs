@@ -57,6 +57,13 @@ namespace BriviTro.Components.Pages
                 Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.DocumentType.Contains(@0) || i.DocumentName.Contains(@0) || i.Version.Contains(@0) || i.Status.Contains(@0) || i.UploadedBy.Contains(@0) || i.Remarks.Contains(@0)",
                 FilterParameters = new object[] { search },
             });
+
+            if (!string.IsNullOrWhiteSpace(SelectedDocumentType))
+            {
+                projectDocuments = projectDocuments
+                    .Where(x => x.DocumentType == SelectedDocumentType)
+                    .ToList();
+            }
         }
         [Inject]
         protected SecurityService Security { get; set; }
@@ -122,7 +129,7 @@ namespace BriviTro.Components.Pages
         protected async Task AddButtonClick(MouseEventArgs args)
         {
             await DialogService.OpenAsync<AddProjectDocument>("Add Document", null, new DialogOptions { Resizable = false, Draggable = false });
-            await grid0.Reload();
+            await DocumentTypeChanged(SelectedDocumentType);
         }
         private async Task ViewProjectDocumentsFile(int id)
         {
@@ -145,7 +152,7 @@ namespace BriviTro.Components.Pages
 
                     if (deleteResult != null)
                     {
-                        await grid0.Reload();;
+                        await DocumentTypeChanged(SelectedDocumentType);
 
                     }
                 }
