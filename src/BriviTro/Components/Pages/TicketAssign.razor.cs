@@ -74,7 +74,7 @@ namespace BriviTro.Components.Pages
                 new Query
                 {
                     Filter = $@"i =>
-                i.TicketStatus == ""Assigned"" &&
+                @1.Contains(i.TicketStatus) &&
                 (
                     i.TicketNumber.Contains(@0) ||
                     i.ContactPerson.Contains(@0) ||
@@ -84,7 +84,7 @@ namespace BriviTro.Components.Pages
                     i.Priority.Contains(@0) ||
                     i.DepartmentName.Contains(@0)
                 )",
-                    FilterParameters = new object[] { search }
+                    FilterParameters = new object[] { search, new string[] { "Assigned", "Open", "On Hold" } }
                 }
             );
 
