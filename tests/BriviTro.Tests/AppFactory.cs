@@ -1,6 +1,11 @@
+using System.Security.Claims;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using Npgsql;
 
 namespace BriviTro.Tests;
@@ -48,6 +53,16 @@ public class AppFactory : WebApplicationFactory<Program>
 
             config.AddInMemoryCollection(overrides);
         });
+    }
+
+    // a client that carries the sign-in cookie the program gives after the Azure AD sign-in
+    public HttpClient CreateSignedInClient(string user)
+    {
+        var cookie = Services.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get(CookieAuthenticationDefaults.AuthenticationScheme);
+        var principal = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim("name", user) }, CookieAuthenticationDefaults.AuthenticationScheme, "name", "roles"));
+        var client = CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+        client.DefaultRequestHeaders.Add("Cookie", $"{cookie.Cookie.Name}={cookie.TicketDataFormat.Protect(new AuthenticationTicket(principal, CookieAuthenticationDefaults.AuthenticationScheme))}");
+        return client;
     }
 
     protected override void Dispose(bool disposing)

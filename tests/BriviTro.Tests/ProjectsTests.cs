@@ -6,6 +6,7 @@ using BriviTro.Models.AOL_Project;
 using ClosedXML.Excel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Radzen;
 using Radzen.Blazor;
@@ -252,9 +253,11 @@ public class ProjectsTests : BunitContext, IClassFixture<ProjectsTests.Factory>
         Services.GetRequiredService<NavigationManager>().NavigateTo("/project-documents?filter=SOP");
         Assert.Contains("Autoclave SOP", Assert.Single(Render<ProjectDocuments>().FindAll("tr.rz-data-row")).TextContent);
 
-        var download = await factory.CreateClient().GetAsync($"/api/upload/project-file/{document.Id}");
+        var download = await factory.CreateSignedInClient("Asha Patel").GetAsync($"/api/upload/project-file/{document.Id}");
+        var signedOut = await factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false }).GetAsync($"/api/upload/project-file/{document.Id}");
         Assert.Equal("Step 1: load", await download.Content.ReadAsStringAsync());
         Assert.Equal("autoclave.txt", download.Content.Headers.ContentDisposition.FileName);
+        Assert.StartsWith("/Account/Login", signedOut.Headers.Location.PathAndQuery);
 
         var edit = Render<EditProjectDocument>(p => p.Add(x => x.Id, document.Id));
         edit.Find("input[name=Remarks]").Change("Rev 2");

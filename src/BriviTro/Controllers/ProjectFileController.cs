@@ -1,8 +1,10 @@
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 
 namespace BriviTro.Controllers
 {
     // Download for ProjectDocuments: the stored file under its own name.
+    [Authorize]
     public class ProjectFileController : Controller
     {
         private readonly AOL_ProjectService service;
