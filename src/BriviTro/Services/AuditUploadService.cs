@@ -125,7 +125,7 @@ public class AuditUploadService
                     if (columnName == "Id")
                         newRow[columnName] = int.TryParse(value, out var id) ? id : 0;
 
-                    else if (columnName.Contains("Date"))
+                    else if (columnName.Contains("Date") && columnName != "DueDateRequestApprover")
                         newRow[columnName] = DateTime.TryParse(value, out var d) ? d : DBNull.Value;
 
                     else if (columnName == "DaysOpen" || columnName == "DaysPastClosureDue")
