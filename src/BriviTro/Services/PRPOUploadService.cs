@@ -114,10 +114,12 @@ public class PRPOUploadService
                     if (!string.IsNullOrWhiteSpace(value))
                     {
                         // clean numeric values
-                        value = value.Replace(",", "");
+                        var cleaned = value.Replace(",", "");
+                        if (decimal.TryParse(cleaned, out _))
+                            value = cleaned;
 
                         // try date
-                        if (DateTime.TryParse(value, out var date))
+                        if (!decimal.TryParse(value, out _) && DateTime.TryParse(value, out var date))
                         {
                             value = date.ToString("yyyy-MM-dd");
                         }
