@@ -48,7 +48,7 @@ namespace BriviTro.Components.Pages
 
         protected List<string> con = new List<string>() { "ON", "OFF" };
 
-        protected List<string> capacity = new List<string>() { "250", "100" };
+        protected List<string> capacity = new List<string>() { "250", "100", "80" };
 
         protected List<string> withinlimit = new List<string>() { "Within Limit", "Not Within Limit" };
 
