@@ -129,6 +129,10 @@ namespace BriviTro.Components.Pages
             catch (Exception)
             {
                 errorVisible = true;
+                NotificationService.Notify(
+                    NotificationSeverity.Error,
+                    "Error",
+                    "Unable to save Change Control Master");
             }
         }
 
