@@ -79,9 +79,10 @@ namespace BriviTro.Components.Pages
                 await AOL_DeviationService.UpdateDeviationMasterTable(Id, deviationMasterTable);
                 NavigationManager.NavigateTo("/deviation-master-tables", false, false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 errorVisible = true;
+                NotificationService.Notify(NotificationSeverity.Error, "Error", $"Unable to save changes: {ex.Message}");
             }
         }
         
