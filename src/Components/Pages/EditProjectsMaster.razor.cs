@@ -69,6 +69,7 @@ namespace BriviTro.Components.Pages
             catch (Exception)
             {
                 errorVisible = true;
+                NotificationService.Notify(NotificationSeverity.Error, "Error", "Unable to update Project");
             }
         }
 
