@@ -169,8 +169,8 @@ namespace BriviTro.Components.Pages
             MTTRHours = totalDownTicketsCount > 0 ? Math.Round(totalDownHours / totalDownTicketsCount, 2) : 0.0;
 
             // MTBF = (Total Available Equipment Operating Period - Total Down Hours) / Total Down Tickets
-            DateTime startWindow = FromDate ?? DateTime.Now.AddDays(-30);
             DateTime endWindow = ToDate ?? DateTime.Now;
+            DateTime startWindow = FromDate ?? (tickets.Any() ? tickets.Min(x => x.CreatedAt).Date : endWindow.AddDays(-30));
             double periodHours = (endWindow - startWindow).TotalHours;
             double totalOperatingHours = TotalEquipmentCount * periodHours;
             double netOperatingHours = totalOperatingHours - totalDownHours;
