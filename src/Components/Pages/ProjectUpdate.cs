@@ -59,8 +59,15 @@ namespace BriviTro.Components.Pages
         }
         protected async Task FormSubmit()
         {
-            await AOL_ProjectService.UpdateProjectsMaster(Id, projectsMaster);
-            NotificationService.Notify(new NotificationMessage { Severity = NotificationSeverity.Success, Summary = "Updated", Detail = "Project updated successfully", Duration = 3000 });
+            try
+            {
+                await AOL_ProjectService.UpdateProjectsMaster(Id, projectsMaster);
+                NotificationService.Notify(new NotificationMessage { Severity = NotificationSeverity.Success, Summary = "Updated", Detail = "Project updated successfully", Duration = 3000 });
+            }
+            catch (Exception ex)
+            {
+                NotificationService.Notify(new NotificationMessage { Severity = NotificationSeverity.Error, Summary = "Error", Detail = ex.Message, Duration = 3000 });
+            }
         }
 
 
