@@ -174,6 +174,8 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         Assert.Contains("Chiller not working", list.Markup);
         Assert.Contains("Fume hood not working", list.Markup);
         Assert.DoesNotContain("Other not working", list.Markup);
+        Navigation.NavigateTo("/tickets-user-grid?user=Marcus%20Lee");
+        Assert.DoesNotContain("Other not working", Render<TicketsUserGrid>().Markup);
     }
 
     [Fact]

@@ -138,7 +138,7 @@ namespace BriviTro.Components.Pages
                 filterExp = $"i => i.LoggedBy == @0 && {ticketStatusExp} && ({orExp})";
             tickets = await LANRAVEX_TICKETService.GetTickets(new Query 
             { Filter = filterExp, 
-                FilterParameters = new object[] { user, search } });
+                FilterParameters = new object[] { Security.User?.Name, search } });
             await grid0.GoToPage(0);
         }
 
@@ -154,11 +154,11 @@ namespace BriviTro.Components.Pages
             };
             if (string.IsNullOrEmpty(ticketStatus))
             {
-                tickets = await LANRAVEX_TICKETService.GetTickets(new Query { Filter = "i => i.LoggedBy == @0", FilterParameters = new object[] { user } });
+                tickets = await LANRAVEX_TICKETService.GetTickets(new Query { Filter = "i => i.LoggedBy == @0", FilterParameters = new object[] { Security.User?.Name } });
             }
             else
             {
-                tickets = await LANRAVEX_TICKETService.GetTickets(new Query { Filter = "i => i.LoggedBy == @0 && i.TicketStatus == @1", FilterParameters = new object[] { user, ticketStatus } });
+                tickets = await LANRAVEX_TICKETService.GetTickets(new Query { Filter = "i => i.LoggedBy == @0 && i.TicketStatus == @1", FilterParameters = new object[] { Security.User?.Name, ticketStatus } });
             }
         }
 
