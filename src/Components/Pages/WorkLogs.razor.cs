@@ -73,6 +73,21 @@ namespace BriviTro.Components.Pages
                 Filter = $@"i => i.WorkType.Contains(@0) || i.WorkCategory.Contains(@0) || i.WorkDescription.Contains(@0) || i.WorkStatus.Contains(@0) || i.UpdatedBy.Contains(@0) || i.BeforeFileName.Contains(@0) || i.AfterFileName.Contains(@0) || i.ExtraInput1.Contains(@0) || i.ExtraInput2.Contains(@0) || i.ExtraInput3.Contains(@0)", 
                 FilterParameters = new object[] { search }
             });
+
+            // Keep category and user filters from the query string
+            if (!string.IsNullOrWhiteSpace(filter) && filter.ToLower() != "all")
+            {
+                workLogs = workLogs
+                    .Where(x => !string.IsNullOrWhiteSpace(x.WorkCategory) &&
+                                x.WorkCategory.ToLower().Contains(filter.ToLower()));
+            }
+
+            if (!string.IsNullOrWhiteSpace(user))
+            {
+                workLogs = workLogs
+                    .Where(x => !string.IsNullOrWhiteSpace(x.UpdatedBy) &&
+                                x.UpdatedBy == user);
+            }
         }
 
         protected override async Task OnInitializedAsync()
