@@ -311,8 +311,9 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
         var excel = await client.GetAsync("/export/AOL_EQUIPMENT_MASTER/equipmentmasters/excel(fileName='Equipment')");
         var cardsCsv = await client.GetStringAsync("/export/AOL_HistoryCard/equipmenthistorycards/csv?$select=EquipmentId,ActivityType");
         var cardsExcel = await client.GetAsync("/export/AOL_HistoryCard/equipmenthistorycards/excel(fileName='Cards')");
-        var file = await client.GetAsync($"/api/upload/file/{items[0].Id}");
-        var noFile = await client.GetAsync($"/api/upload/file/{items[1].Id}");
+        var signedIn = factory.CreateSignedInClient("Asha Patel");
+        var file = await signedIn.GetAsync($"/api/upload/file/{items[0].Id}");
+        var noFile = await signedIn.GetAsync($"/api/upload/file/{items[1].Id}");
 
         Assert.Equal(new[] { "\"EquipmentNumber\",\"LabName\"", "\"EQ-002\",\"Utility\"" }, csv.Trim().Split('\n').Select(l => l.Trim()));
         using (var workbook = new XLWorkbook(await excel.Content.ReadAsStreamAsync()))
