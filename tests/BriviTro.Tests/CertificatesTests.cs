@@ -120,7 +120,7 @@ public class CertificatesTests : IClassFixture<CertificatesTests.Factory>
     public async Task ViewFileGivesTheDocumentUnderItsName()
     {
         var rows = await SetCertificates(Row("Calibration", "pump calibration", "%PDF pump"), Row("AMC", "no file"));
-        var client = factory.CreateClient();
+        var client = factory.CreateSignedInClient("Asha Patel");
 
         var file = await client.GetAsync($"/api/upload/certificate-file/{rows[0].Id}");
         var none = await client.GetAsync($"/api/upload/certificate-file/{rows[1].Id}");

@@ -1,9 +1,11 @@
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Net.Http.Headers;
 
 namespace BriviTro.Controllers
 {
+    [Authorize]
     public class CertificateFileController : Controller
     {
         private readonly LANRAVEX_CertificateService service;
@@ -23,8 +25,11 @@ namespace BriviTro.Controllers
             if (!new FileExtensionContentTypeProvider().TryGetContentType(certificate.DocumentName ?? "", out var contentType))
                 contentType = "application/octet-stream";
 
-            // inline: the page opens it in a new tab to view (and print)
-            var disposition = new ContentDispositionHeaderValue("inline");
+            // inline: the page opens it in a new tab to view (and print); other types are downloaded
+            var inline = contentType == "application/pdf"
+                || (contentType.StartsWith("image/") && contentType != "image/svg+xml");
+            var disposition = new ContentDispositionHeaderValue(inline ? "inline" : "attachment");
+            Response.Headers["X-Content-Type-Options"] = "nosniff";
             disposition.SetHttpFileName(certificate.DocumentName ?? "certificate");
             Response.Headers.ContentDisposition = disposition.ToString();
             return File(certificate.Document, contentType);
