@@ -260,6 +260,7 @@ namespace BriviTro.Components.Pages
         protected async Task AddButtonClick(MouseEventArgs args)
         {
             await DialogService.OpenAsync<AddEquipmentMaster>("Add EquipmentMaster", null);
+            await OnParametersSetAsync();
             await grid0.Reload();
         }
 
@@ -308,6 +309,7 @@ namespace BriviTro.Components.Pages
                     var deleteResult = await AOL_EQUIPMENT_MASTERService.DeleteEquipmentMaster(equipmentMaster.Id);
                     if (deleteResult != null)
                     {
+                        await OnParametersSetAsync();
                         await grid0.Reload();
                     }
                 }
