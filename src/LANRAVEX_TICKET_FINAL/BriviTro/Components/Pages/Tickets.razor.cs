@@ -77,6 +77,8 @@ namespace BriviTro.Components.Pages
                 FilterParameters = new object[] { search }
             });
 
+            ApplyDashboardFilters();
+
             await grid0.GoToPage(0);
         }
 
@@ -178,6 +180,7 @@ namespace BriviTro.Components.Pages
 
                     query = query.Where(x =>
                         x.TicketStatus != "Rejected" &&
+                        x.TicketStatus != "Closed" &&
                         (
                             (x.Priority == "High" && x.CreatedAt <= highCutoff) ||
                             (x.Priority == "Medium" && x.CreatedAt <= mediumCutoff) ||
@@ -251,6 +254,7 @@ namespace BriviTro.Components.Pages
 
                     if (deleteResult != null)
                     {
+                        tickets = tickets.Where(t => t.Id != ticket.Id).ToList();
                         await grid0.Reload();
                     }
                 }
