@@ -220,6 +220,8 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
 
 
                 // 🔹 Send email if status changed
+                try
+                {
                 if (oldStatus != ticket.TicketStatus &&
                     ticket.TicketStatus == "On Hold")
                 {
@@ -236,6 +238,11 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                     ticket.TicketStatus == "Closed")
                 {
                     await SendTicketClosedMail(ticket);
+                }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
                 }
 
                 await Audit_TrailService.TrackAuditAsync(
@@ -257,6 +264,8 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                 foreach (var row in existingRows)
                 {
                     await LANRAVEX_InventoryService.DeleteInventoryUsage(row.UsageId);
+                    if (!string.IsNullOrEmpty(row.ItemCode))
+                        await InventorySyncService.RecalculateItemStock(row.ItemCode);
                 }
 
                 // 🔹 Save new rows
@@ -288,6 +297,7 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
             {
                 errorVisible = true;
                 Console.WriteLine(ex.Message);
+                NotificationService.Notify(NotificationSeverity.Error, "Error", "Unable to save the ticket.");
             }
         }
 
@@ -556,7 +566,7 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                                                     Hold Remarks
                                                 </td>
                                                 <td style='padding:14px 18px;border-top:1px solid #e5e5e5;line-height:1.7;color:#555;'>
-                                                    {ticket.HoldRemarks}
+                                                    {System.Net.WebUtility.HtmlEncode(ticket.HoldRemarks)}
                                                 </td>
                                             </tr>
 
@@ -699,7 +709,7 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
                                                     Completion Remarks
                                                 </td>
                                                 <td style='padding:14px 18px;border-top:1px solid #e5e5e5;line-height:1.7;color:#555;'>
-                                                    {ticket.WorkCompletionRemarks}
+                                                    {System.Net.WebUtility.HtmlEncode(ticket.WorkCompletionRemarks)}
                                                 </td>
                                             </tr>
 
@@ -780,8 +790,16 @@ public BriviTro.Services.InventorySyncService InventorySyncService { get; set; }
             using var memoryStream = new MemoryStream();
 
             // 🔹 Prevent oversized photos
-            await file.OpenReadStream(5 * 1024 * 1024)
-                .CopyToAsync(memoryStream);
+            try
+            {
+                await using var readStream = file.OpenReadStream(5 * 1024 * 1024);
+                await readStream.CopyToAsync(memoryStream);
+            }
+            catch (IOException)
+            {
+                NotificationService.Notify(NotificationSeverity.Warning, "Photo", "The photo must be 5 MB or smaller.");
+                return;
+            }
 
             var imageBytes = memoryStream.ToArray();
 
