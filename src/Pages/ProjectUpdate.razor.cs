@@ -396,7 +396,14 @@ namespace BriviTro.Components.Pages
 
         private RenderFragment TextBox(string value, Action<string> setValue, Expression<Func<string>> valueExpression, bool disabled = false, string rows = null, object data = null) => builder =>
         {
-            builder.OpenComponent<RadzenTextBox>(0);
+            if (data != null)
+            {
+                builder.OpenComponent<RadzenAutoComplete>(0);
+            }
+            else
+            {
+                builder.OpenComponent<RadzenTextBox>(0);
+            }
             if (disabled)
             {
                 builder.AddComponentParameter(1, "Disabled", true);
@@ -413,6 +420,10 @@ namespace BriviTro.Components.Pages
             builder.AddComponentParameter(5, "Value", value);
             builder.AddComponentParameter(6, "ValueChanged", EventCallback.Factory.Create<string>(this, setValue));
             builder.AddComponentParameter(7, "ValueExpression", valueExpression);
+            if (data != null)
+            {
+                builder.AddComponentParameter(8, "OpenOnFocus", true);
+            }
             builder.CloseComponent();
         };
 
