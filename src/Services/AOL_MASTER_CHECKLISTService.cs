@@ -497,6 +497,13 @@ namespace BriviTro
                 Row(new[] { (sl++).ToString(), detail.ChecklistItemMaster?.CheckPoints, detail.Observation, detail.Completed, detail.Remarks }, dataFont);
             }
 
+            if (y + 120 > page.Height - 40)
+            {
+                page = document.AddPage();
+                page.Size = PdfSharpCore.PageSize.A4;
+                gfx = XGraphics.FromPdfPage(page);
+                y = margin;
+            }
             y += 20;
             gfx.DrawString("This is to certify that the preventive maintenance of the above equipment has been carried out as per the checklist.", dataFont, XBrushes.Black, new XRect(margin, y, width, 20), XStringFormats.CenterLeft);
             gfx.DrawString("Notes: " + (string.IsNullOrWhiteSpace(execution.ExtraText1) ? "NA" : execution.ExtraText1), dataFont, XBrushes.Black, new XRect(margin, y + 20, width, 20), XStringFormats.CenterLeft);
