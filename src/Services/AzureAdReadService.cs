@@ -38,7 +38,7 @@ public class AzureAdReadService
             _config["AzureAd:ClientId"],
             _config["AzureAd:ClientSecret"], new ClientSecretCredentialOptions { AuthorityHost = new Uri(_config["AzureAd:Instance"]), DisableInstanceDiscovery = true });
 
-        _graphClient = new GraphServiceClient(new Microsoft.Graph.Authentication.AzureIdentityAuthenticationProvider(credential, new[] { new Uri(_config["AzureAd:GraphBaseUrl"]).Host }, null, true, "https://graph.microsoft.com/.default"), _config["AzureAd:GraphBaseUrl"]);
+        _graphClient = new GraphServiceClient(new Microsoft.Graph.Authentication.AzureIdentityAuthenticationProvider(credential, new[] { new Uri(_config["AzureAd:GraphBaseUrl"]).Host }, null, true, $"https://{new Uri(_config["AzureAd:GraphBaseUrl"]).Host}/.default"), _config["AzureAd:GraphBaseUrl"]);
         return _graphClient;
     }
 
@@ -58,6 +58,14 @@ public class AzureAdReadService
             };
             requestConfig.QueryParameters.Top = 999;
         });
+
+        var usersNextLink = users?.OdataNextLink;
+        while (usersNextLink != null)
+        {
+            var usersPage = await client.Users.WithUrl(usersNextLink).GetAsync();
+            users!.Value?.AddRange(usersPage?.Value ?? new List<User>());
+            usersNextLink = usersPage?.OdataNextLink;
+        }
 
         return users?.Value?.Select(u => new AzureAdUserDto
         {
@@ -97,6 +105,14 @@ public class AzureAdReadService
         var assignmentsResponse =
             await client.ServicePrincipals[sp.Id].AppRoleAssignedTo.GetAsync();
 
+        var assignmentsNextLink = assignmentsResponse?.OdataNextLink;
+        while (assignmentsNextLink != null)
+        {
+            var assignmentsPage = await client.ServicePrincipals[sp.Id].AppRoleAssignedTo.WithUrl(assignmentsNextLink).GetAsync();
+            assignmentsResponse!.Value?.AddRange(assignmentsPage?.Value ?? new List<AppRoleAssignment>());
+            assignmentsNextLink = assignmentsPage?.OdataNextLink;
+        }
+
         var assignments = assignmentsResponse?.Value?
             .Where(x => x.AppRoleId == appRole.Id)
             .ToList();
@@ -126,6 +142,14 @@ public class AzureAdReadService
                 var groupMembers = await client.Groups[a.PrincipalId.ToString()].Members.GetAsync();
 
                 var groupUsers = groupMembers?.Value ?? new List<DirectoryObject>();
+
+                var membersNextLink = groupMembers?.OdataNextLink;
+                while (membersNextLink != null)
+                {
+                    var membersPage = await client.Groups[a.PrincipalId.ToString()].Members.WithUrl(membersNextLink).GetAsync();
+                    groupUsers.AddRange(membersPage?.Value ?? new List<DirectoryObject>());
+                    membersNextLink = membersPage?.OdataNextLink;
+                }
 
                 foreach (var g in groupUsers)
                 {
