@@ -206,6 +206,7 @@ namespace BriviTro
                 if (y > page.Height - 80)
                 {
                     page = document.AddPage();
+                    page.Size = PdfSharpCore.PageSize.A3;
                     page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                     gfx = PdfSharpCore.Drawing.XGraphics.FromPdfPage(page);
                     y = startY;
@@ -307,6 +308,7 @@ namespace BriviTro
                 if (y > page.Height - 80)
                 {
                     page = document.AddPage();
+                    page.Size = PdfSharpCore.PageSize.A3;
                     page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                     gfx = PdfSharpCore.Drawing.XGraphics.FromPdfPage(page);
                     y = startY;
@@ -408,6 +410,7 @@ namespace BriviTro
                 if (y > page.Height - 80)
                 {
                     page = document.AddPage();
+                    page.Size = PdfSharpCore.PageSize.A3;
                     page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                     gfx = PdfSharpCore.Drawing.XGraphics.FromPdfPage(page);
                     y = startY;
@@ -511,6 +514,7 @@ namespace BriviTro
                 if (y > page.Height - 80)
                 {
                     page = document.AddPage();
+                    page.Size = PdfSharpCore.PageSize.A3;
                     page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                     gfx = PdfSharpCore.Drawing.XGraphics.FromPdfPage(page);
                     y = startY;
@@ -614,6 +618,7 @@ namespace BriviTro
                 if (y > page.Height - 80)
                 {
                     page = document.AddPage();
+                    page.Size = PdfSharpCore.PageSize.A3;
                     page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                     gfx = PdfSharpCore.Drawing.XGraphics.FromPdfPage(page);
                     y = startY;
@@ -721,6 +726,7 @@ namespace BriviTro
                 if (y > page.Height - 80)
                 {
                     page = document.AddPage();
+                    page.Size = PdfSharpCore.PageSize.A3;
                     page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                     gfx = PdfSharpCore.Drawing.XGraphics.FromPdfPage(page);
                     y = startY;
