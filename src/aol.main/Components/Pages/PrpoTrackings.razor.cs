@@ -100,7 +100,18 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            prpoTrackings = await AOL_PRPOService.GetPrpoTrackings(new Query() { Filter = $@"i => i.CostCenter.Contains(@0) || i.CostCenterDesc.Contains(@0) || i.Wbselement.Contains(@0) || i.ProjectName.Contains(@0) || i.Prnumber.Contains(@0) || i.PurGroup.Contains(@0) || i.Ponumber.Contains(@0) || i.MaterialNo.Contains(@0) || i.Pocurrency.Contains(@0) || i.LongText.Contains(@0) || i.MaterialShortText.Contains(@0) || i.Uom.Contains(@0) || i.TrackingNo.Contains(@0) || i.VendorName.Contains(@0) || i.Grnnumber.Contains(@0) || i.InvoiceNo.Contains(@0) || i.Plant.Contains(@0) || i.DelIndicator.Contains(@0) || i.VendorNo.Contains(@0) || i.BrandName.Contains(@0) || i.Requisitioner.Contains(@0) || i.OrderPriceUnit.Contains(@0)", FilterParameters = new object[] { search } });
+            prpoTrackings = await AOL_PRPOService.GetPrpoTrackings(new Query() { Filter = $@"i => ({StatusFilter()}) && (i.CostCenter.Contains(@0) || i.CostCenterDesc.Contains(@0) || i.Wbselement.Contains(@0) || i.ProjectName.Contains(@0) || i.Prnumber.Contains(@0) || i.PurGroup.Contains(@0) || i.Ponumber.Contains(@0) || i.MaterialNo.Contains(@0) || i.Pocurrency.Contains(@0) || i.LongText.Contains(@0) || i.MaterialShortText.Contains(@0) || i.Uom.Contains(@0) || i.TrackingNo.Contains(@0) || i.VendorName.Contains(@0) || i.Grnnumber.Contains(@0) || i.InvoiceNo.Contains(@0) || i.Plant.Contains(@0) || i.DelIndicator.Contains(@0) || i.VendorNo.Contains(@0) || i.BrandName.Contains(@0) || i.Requisitioner.Contains(@0) || i.OrderPriceUnit.Contains(@0))", FilterParameters = new object[] { search } });
+        }
+
+        private string StatusFilter()
+        {
+            switch (filter)
+            {
+                case "prapproved": return "i.PrreleaseDate != null";
+                case "poreleased": return "!string.IsNullOrEmpty(i.Ponumber)";
+                case "popending": return "string.IsNullOrEmpty(i.Ponumber)";
+                default: return "true";
+            }
         }
 
         protected override async Task OnInitializedAsync()
@@ -153,6 +164,7 @@ namespace BriviTro.Components.Pages
                     var deleteResult = await AOL_PRPOService.DeletePrpoTracking(prpoTracking.Id);
                     if (deleteResult != null)
                     {
+                        prpoTrackings = prpoTrackings.Where(p => p.Id != prpoTracking.Id).ToList();
                         await grid0.Reload();
                     }
                 }
