@@ -58,11 +58,18 @@ namespace BriviTro.Components.Pages
 
             var lanraVex_InventoryServiceGetItemCodeMastersResult = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query
             {
-                Filter = $@"i => i.ItemCode.Contains(@0) || i.ItemName.Contains(@0) || i.Category.Contains(@0) || i.SubCategory.Contains(@0) || i.WarehouseLocation.Contains(@0) || i.Make.Contains(@0) || i.ModelNumber.Contains(@0) || i.Specification.Contains(@0) || i.Uom.Contains(@0) || i.Vendor.Contains(@0) || i.ServiceLife.Contains(@0) || i.WarrantyPeriod.Contains(@0) || i.Criticality.Contains(@0) || i.Barcode.Contains(@0) || i.QrCode.Contains(@0) || i.ItemStatus.Contains(@0) || i.IsActive.Contains(@0) || i.CustomField1.Contains(@0) || i.CustomField2.Contains(@0) || i.CustomField3.Contains(@0) || i.CustomField4.Contains(@0) || i.CustomField5.Contains(@0) || i.Plant.Contains(@0) || i.Department.Contains(@0) || i.LastPo.Contains(@0) || i.Remarks.Contains(@0)",
+                Filter = $@"i => ({StockCondition()}) && (i.ItemCode.Contains(@0) || i.ItemName.Contains(@0) || i.Category.Contains(@0) || i.SubCategory.Contains(@0) || i.WarehouseLocation.Contains(@0) || i.Make.Contains(@0) || i.ModelNumber.Contains(@0) || i.Specification.Contains(@0) || i.Uom.Contains(@0) || i.Vendor.Contains(@0) || i.ServiceLife.Contains(@0) || i.WarrantyPeriod.Contains(@0) || i.Criticality.Contains(@0) || i.Barcode.Contains(@0) || i.QrCode.Contains(@0) || i.ItemStatus.Contains(@0) || i.IsActive.Contains(@0) || i.CustomField1.Contains(@0) || i.CustomField2.Contains(@0) || i.CustomField3.Contains(@0) || i.CustomField4.Contains(@0) || i.CustomField5.Contains(@0) || i.Plant.Contains(@0) || i.Department.Contains(@0) || i.LastPo.Contains(@0) || i.Remarks.Contains(@0))",
                 FilterParameters = new object[] { search },
             });
             itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult;
         }
+        private string StockCondition() => filter switch
+        {
+            "instock" => "(i.StockQuantity ?? 0) > (i.MinStock ?? 0)",
+            "lowstock" => "(i.StockQuantity ?? 0) > 0 && (i.StockQuantity ?? 0) <= (i.MinStock ?? 0)",
+            "outofstock" => "(i.StockQuantity ?? 0) == 0",
+            _ => "true"
+        };
         protected override async Task OnInitializedAsync()
         {
             string _filter = null;
