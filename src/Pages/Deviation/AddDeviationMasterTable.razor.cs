@@ -87,6 +87,7 @@ namespace BriviTro.Components.Pages
             catch (Exception)
             {
                 errorVisible = true;
+                NotificationService.Notify(NotificationSeverity.Error, "Error", "Unable to create Deviation");
             }
         }
 
