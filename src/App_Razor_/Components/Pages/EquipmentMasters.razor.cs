@@ -303,6 +303,7 @@ namespace BriviTro.Components.Pages
         protected async Task AddButtonClick(MouseEventArgs args)
         {
             await DialogService.OpenAsync<AddEquipmentMaster>("Add EquipmentMaster", null);
+            await OnParametersSetAsync();
             await grid0.Reload();
         }
 
@@ -332,6 +333,7 @@ namespace BriviTro.Components.Pages
                 {
                     if (await LANRAVEX_EQUIPMENT_MASTERService.DeleteEquipmentMaster(equipmentMaster.Id) != null)
                     {
+                      await OnParametersSetAsync();
                       await grid0.Reload();
                     }
                 }
