@@ -79,11 +79,12 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            equipmentMasters = await AOL_EQUIPMENT_MASTERService.GetEquipmentMasters(new Radzen.Query()
+            allData = await AOL_EQUIPMENT_MASTERService.GetEquipmentMasters(new Radzen.Query()
             {
                 Filter = @"i => i.CcforProjectOrRequirementId.Contains(@0) || i.SiteName.Contains(@0) || i.LocationArea.Contains(@0) || i.LabName.Contains(@0) || i.AssetNumber.Contains(@0) || i.SerialNumber.Contains(@0) || i.EquipmentName.Contains(@0) || i.EquipmentNumber.Contains(@0) || i.Make.Contains(@0) || i.Model.Contains(@0) || i.Specifications.Contains(@0) || i.Priority.Contains(@0) || i.PmorCalibrationRequired.Contains(@0) || i.PmorCalibrationType.Contains(@0) || i.Frequency.Contains(@0) || i.WarrantyType.Contains(@0) || i.PurchaseOrderNumber.Contains(@0) || i.VendorName.Contains(@0) || i.VendorEmail.Contains(@0) || i.VendorPhone.Contains(@0) || i.IsActive.Contains(@0) || i.Remarks.Contains(@0) || i.FileName.Contains(@0) || i.CreatedBy.Contains(@0) || i.UpdatedBy.Contains(@0) || i.ExtraInput1.Contains(@0) || i.ExtraInput2.Contains(@0) || i.ExtraInput3.Contains(@0) || i.ExtraInput4.Contains(@0) || i.ExtraInput5.Contains(@0)",
                 FilterParameters = new object[] { search },
             });
+            ApplyFilter();
         }
 
         private IEnumerable<EquipmentMaster>? allData;
