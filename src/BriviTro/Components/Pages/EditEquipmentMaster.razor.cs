@@ -143,7 +143,15 @@ protected Radzen.ContextMenuService ContextMenuService { get; set; }
             if (file != null)
             {
                 using var memoryStream = new MemoryStream();
-                await file.OpenReadStream(512000).CopyToAsync(memoryStream);
+                try
+                {
+                    await file.OpenReadStream(512000).CopyToAsync(memoryStream);
+                }
+                catch (IOException)
+                {
+                    NotificationService.Notify(NotificationSeverity.Error, "Upload", "Cannot read file");
+                    return;
+                }
 
                 equipmentMaster.FileData = memoryStream.ToArray();
                 equipmentMaster.FileName = file.Name; // optional, for saving original filename
