@@ -149,6 +149,10 @@ public class DeviationsTests : IClassFixture<DeviationsTests.Factory>
         Assert.Equal("DEV-APPROVED", Listed("approved"));
         Assert.Equal("DEV-LATE", Listed("overdue"));
         Assert.Equal("DEV-MINE", Listed("assigned"));
+        var assigned = ctx.Render<DeviationMasterTables>();
+        assigned.Find("input[aria-label='Search by all string columns']").Input("DEV");
+        assigned.WaitForAssertion(() => Assert.DoesNotContain("DEV-OPEN", assigned.Markup));
+        Assert.Contains("DEV-MINE", assigned.Markup);
     }
 
     [Fact]

@@ -183,6 +183,14 @@ public class InventoryTests : BunitContext, IClassFixture<InventoryTests.Factory
         edit.Find("form").Submit();
         edit.WaitForAssertion(() => Assert.Equal(6, Stock("GR-ITEM")));
         Assert.Equal(100, Read((inventory, _) => inventory.GetInventoryUsageByUsageId(usage.UsageId).Result.TotalCost));
+        var moved = Render<EditInventoryUsage>(p => p.Add(x => x.UsageId, usage.UsageId));
+        moved.Find("input[name='ItemCode']").Change("OTHER-ITEM");
+        moved.Find("form").Submit();
+        moved.WaitForAssertion(() => Assert.Equal(10, Stock("GR-ITEM")));
+        var back = Render<EditInventoryUsage>(p => p.Add(x => x.UsageId, usage.UsageId));
+        back.Find("input[name='ItemCode']").Change("GR-ITEM");
+        back.Find("form").Submit();
+        back.WaitForAssertion(() => Assert.Equal(6, Stock("GR-ITEM")));
 
         var dialog = Render<RadzenDialog>();
         var page = Render<InventoryUsages>();

@@ -284,6 +284,29 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         Assert.Contains("₹ 500", Render<TicketView>(p => p.Add(x => x.Id, ticket.Id)).Markup);
     }
 
+    // A booked spare set to 0 and saved: its usage row goes and the item's stock is counted again.
+    [Fact]
+    public async Task SavingABookedSpareAsNoneGivesItsStockBack()
+    {
+        var assigned = NewTicket("Chiller", "Assigned");
+        (assigned.SparesUsed, assigned.AssignedTo) = ("Yes", "Priya Raman");
+        var ticket = Seed(assigned)[0];
+        SeedSpares();
+        var inventory = scope.ServiceProvider.GetRequiredService<AOL_InventoryContext>();
+        inventory.InventoryUsages.Add(new InventoryUsage { ItemCode = "SP-001", UsageType = "Used", UsageDate = DateTime.Now, QuantityUsed = 2, UnitCost = 250, ReferenceDocNo = "TKT-Chiller" });
+        inventory.ItemCodeMasters.Single().StockQuantity = 8;
+        inventory.SaveChanges();
+        SignIn("Priya Raman", "TRAC_Engineer");
+        var page = Render<EditTicket>(p => p.Add(x => x.Id, ticket.Id));
+
+        await page.InvokeAsync(() => page.FindComponent<RadzenNumeric<decimal?>>().Instance.ValueChanged.InvokeAsync(0m));
+        page.Find("form").Submit();
+
+        page.WaitForAssertion(() => Assert.EndsWith("/ticket-home", Navigation.Uri), TimeSpan.FromSeconds(10));
+        Assert.Empty(Read(s => s.GetRequiredService<AOL_InventoryContext>().InventoryUsages.AsNoTracking().ToList()));
+        Assert.Equal(10, Read(s => s.GetRequiredService<AOL_InventoryContext>().ItemCodeMasters.AsNoTracking().Single().StockQuantity));
+    }
+
     [Fact]
     public void AssignQueueListsOpenAssignedAndOnHoldSearchesAndOpensTheView()
     {
@@ -293,6 +316,8 @@ public class TicketsTests : BunitContext, IClassFixture<TicketsTests.Factory>
         var page = Render<TicketAssign>();
         Assert.Equal(4, page.FindAll(".rz-data-row").Count);
 
+        page.Find("input[placeholder='Search ...']").Input("Pump room");
+        Assert.Contains("TKT-Pump", Assert.Single(page.FindAll(".rz-data-row")).TextContent);
         page.Find("input[placeholder='Search ...']").Input("Chiller room");
         Assert.Contains("TKT-Chiller", Assert.Single(page.FindAll(".rz-data-row")).TextContent);
 
