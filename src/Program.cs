@@ -68,7 +68,7 @@ builder.Services.AddScoped<SecurityService>();
 builder.Services.AddScoped<LoadingService>();
 
 // Modules: each adds its contexts (AddDatabase) and services under its own line.
-// issue 3: Audit trail and Azure AD users
+// Audit trail and Azure AD users
 AddDatabase<BriviTro.Data.Audit_TrailContext>();
 AddDatabase<BriviTro.Data.AOL_Azure_UserContext>();
 builder.Services.AddScoped<Audit_TrailService>();
@@ -76,7 +76,7 @@ builder.Services.AddScoped<AOL_Azure_UserService>();
 builder.Services.AddScoped<AzureAdReadService>();
 builder.Services.AddHostedService<AzureAdSyncService>();
 
-// issue 4: Daily logbooks
+// Daily logbooks
 AddDatabase<BriviTro.Data.LANRAVEX_ChecklistContext>();
 AddDatabase<BriviTro.Data.LANRAVEX_Checklist3Context>();
 AddDatabase<BriviTro.Data.AOL_EQUIPMENT_MASTERContext>();
@@ -86,23 +86,23 @@ builder.Services.AddScoped<LANRAVEX_EQUIPMENT_MASTERService>();
 // set once per process: PdfSharpCore refuses a new resolver after its first use (a second test host starts Program again)
 if (PdfSharpCore.Fonts.GlobalFontSettings.FontResolver != PdfFontResolver.Instance) PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = PdfFontResolver.Instance;
 
-// issue 5: Daily checklists
+// Daily checklists
 AddDatabase<BriviTro.Data.AOL_Checklist2Context>();
 builder.Services.AddScoped<LANRAVEX_Checklist2Service>();
 
-// issue 6: Certificates
+// Certificates
 AddDatabase<BriviTro.Data.AOL_CertificateContext>();
 builder.Services.AddScoped<LANRAVEX_CertificateService>();
 
-// issue 7: Equipment and history cards
+// Equipment and history cards
 AddDatabase<BriviTro.Data.AOL_HistoryCardContext>();
 builder.Services.AddScoped<AOL_HistoryCardService>();
 
-// issue 8: Master checklists and PM
+// Master checklists and PM
 AddDatabase<BriviTro.Data.AOL_MASTER_CHECKLISTContext>();
 builder.Services.AddScoped<AOL_MASTER_CHECKLISTService>();
 
-// issue 9: Inventory and PR/PO
+// Inventory and PR/PO
 AddDatabase<BriviTro.Data.AOL_InventoryContext>();
 AddDatabase<BriviTro.Data.AOL_PRPOContext>();
 builder.Services.AddScoped<AOL_InventoryService>();
@@ -119,34 +119,31 @@ void CreateInventoryTablesOnPostgreSQL(DbContext context)
     context.Database.ExecuteSqlRaw(File.ReadAllText(Path.Combine(builder.Environment.ContentRootPath, "..", "stubs", "postgres", "aol_inventory.sql")));
 }
 
-// issue 10: Work logs
+// Work logs
 AddDatabase<BriviTro.Data.AOL_WORKContext>();
 builder.Services.AddScoped<AOL_WORKService>();
 
-// issue 11: Tickets
+// Tickets
 AddDatabase<BriviTro.Data.AOL_TICKETContext>();
 builder.Services.AddScoped<AOL_TICKETService>();
 builder.Services.AddScoped<IEmailService, SmtpEmailService>();
 
-// issue 12: Projects
+// Projects
 AddDatabase<BriviTro.Data.AOL_ProjectContext>();
 builder.Services.AddScoped<AOL_ProjectService>();
 
-// issue 13: Safety audit actions
+// Safety audit actions
 AddDatabase<BriviTro.Data.AOL_AuditActionsContext>();
 builder.Services.AddScoped<AOL_AuditActionsService>();
 builder.Services.AddScoped<AuditUploadService>();
 
-// issue 14: Deviations
+// Deviations
 AddDatabase<BriviTro.Data.AOL_DeviationContext>();
 builder.Services.AddScoped<AOL_DeviationService>();
 
-// issue 15: Change control and CAPA
+// Change control and CAPA
 AddDatabase<BriviTro.Data.AOLCCFContext>();
 builder.Services.AddScoped<AOLCCFService>();
-
-// issue 16: MIS report
-
 
 var app = builder.Build();
 
