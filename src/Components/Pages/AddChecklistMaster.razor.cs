@@ -42,7 +42,7 @@ namespace BriviTro.Components.Pages
         public AOL_MASTER_CHECKLISTService LANRAVEX_MASTER_CHECKLISTService { get; set; }
         protected bool errorVisible;
         protected BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistMaster checklistMaster;
-        List<string> yes = new() { "Inhouse", "External", "Inhouse / External" };
+        List<string> pmCalibrationTypes = new() { "Inhouse", "External", "Inhouse / External" };
         List<string> type = new() { "PM", "Calibration" };
         List<string> active = new() { "Active", "In-Active", "Discard" };
         List<string> dept = new() { "Civil", "Mechanical", "Electrical", "Instrumentation", "HVAC", "Lab Furniture", "Utility", "Safety", "Plumbing", "Others" };

@@ -28,7 +28,7 @@ namespace BriviTro.Components.Pages
 
         protected EquipmentMaster equipmentMaster;
 
-        List<string> yes = new List<string> { "Inhouse", "External", "Inhouse / External" };
+        List<string> pmCalibrationTypes = new List<string> { "Inhouse", "External", "Inhouse / External" };
         List<string> type = new List<string> { "PM", "Calibration", "NA" };
         List<string> wtype = new List<string> { "Warranty", "Extended Warranty", "AMC" };
         List<string> priorities = new List<string> { "Safety Critical", "Critical", "Non Critical" };
@@ -153,7 +153,7 @@ namespace BriviTro.Components.Pages
         {
             AddFormField(builder, 0, "Priority", CreateDropDown(priorities, equipmentMaster.Priority, v => equipmentMaster.Priority = v, () => equipmentMaster.Priority));
             AddFormField(builder, 4, "PM / Calibration", CreateDropDown(type, equipmentMaster.PmorCalibrationRequired, v => equipmentMaster.PmorCalibrationRequired = v, () => equipmentMaster.PmorCalibrationRequired));
-            AddFormField(builder, 8, "PM / Calibration Type", CreateDropDown(yes, equipmentMaster.PmorCalibrationType, v => equipmentMaster.PmorCalibrationType = v, () => equipmentMaster.PmorCalibrationType), visible: equipmentMaster.PmorCalibrationRequired != "NA");
+            AddFormField(builder, 8, "PM / Calibration Type", CreateDropDown(pmCalibrationTypes, equipmentMaster.PmorCalibrationType, v => equipmentMaster.PmorCalibrationType = v, () => equipmentMaster.PmorCalibrationType), visible: equipmentMaster.PmorCalibrationRequired != "NA");
             AddFormField(builder, 12, "PM / Calibration Frequency", BuildFrequencyList, visible: equipmentMaster.PmorCalibrationRequired != "NA");
             AddFormField(builder, 16, "Warranty Type", CreateDropDown(wtype, equipmentMaster.WarrantyType, v => equipmentMaster.WarrantyType = v, () => equipmentMaster.WarrantyType));
             AddFormField(builder, 20, "Warranty/AMC End Date", CreateDatePicker(equipmentMaster.WarrantyEndDate, v => equipmentMaster.WarrantyEndDate = v, () => equipmentMaster.WarrantyEndDate));

@@ -42,7 +42,7 @@ namespace BriviTro.Components.Pages
         protected bool errorVisible;
         protected ChangeControlMaster changeControlMaster;
 
-        private List<string> imple = new List<string>{ "Yes", "No" };
+        private List<string> yesNo = new List<string>{ "Yes", "No" };
         private List<string> level = new List<string>{ "Major", "Minor" };
         private List<string> timeline = new List<string> { "1 Months", "2 Months", "3 Months" };
 
@@ -321,7 +321,7 @@ namespace BriviTro.Components.Pages
                 value => changeControlMaster.DqaReviewComments = value, () => changeControlMaster.DqaReviewComments);
 
             AddLabel(builder, 5, "Change Implementable");
-            AddDropDown(builder, 6, imple, "Change Implementable", FieldStyle, null,
+            AddDropDown(builder, 6, yesNo, "Change Implementable", FieldStyle, null,
                 changeControlMaster.ChangeImplementable,
                 value => changeControlMaster.ChangeImplementable = value, () => changeControlMaster.ChangeImplementable);
 
@@ -336,7 +336,7 @@ namespace BriviTro.Components.Pages
             AddSectionTitle(builder, 0, "CFT Review");
 
             AddLabel(builder, 1, "CFT Required");
-            AddDropDown(builder, 2, imple, "CFT Required", "width:100%", null,
+            AddDropDown(builder, 2, yesNo, "CFT Required", "width:100%", null,
                 changeControlMaster.CftRequired,
                 value => changeControlMaster.CftRequired = value, () => changeControlMaster.CftRequired);
 
@@ -501,17 +501,17 @@ namespace BriviTro.Components.Pages
             AddSectionTitle(builder, 0, "Final Approval & Closure");
 
             AddLabel(builder, 1, "Documents Updated");
-            AddDropDown(builder, 2, imple, "Documents Updated", FieldStyle, null,
+            AddDropDown(builder, 2, yesNo, "Documents Updated", FieldStyle, null,
                 changeControlMaster.DocumentsUpdated,
                 value => changeControlMaster.DocumentsUpdated = value, () => changeControlMaster.DocumentsUpdated);
 
             AddLabel(builder, 3, "Training Completed");
-            AddDropDown(builder, 4, imple, "Training Completed", FieldStyle, null,
+            AddDropDown(builder, 4, yesNo, "Training Completed", FieldStyle, null,
                 changeControlMaster.TrainingCompleted,
                 value => changeControlMaster.TrainingCompleted = value, () => changeControlMaster.TrainingCompleted);
 
             AddLabel(builder, 5, "Closed Within Timeline");
-            AddDropDown(builder, 6, imple, "Closed Within Timeline", FieldStyle, null,
+            AddDropDown(builder, 6, yesNo, "Closed Within Timeline", FieldStyle, null,
                 changeControlMaster.ClosedWithinTimeline,
                 value => changeControlMaster.ClosedWithinTimeline = value, () => changeControlMaster.ClosedWithinTimeline);
 

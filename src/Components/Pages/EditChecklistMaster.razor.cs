@@ -59,7 +59,7 @@ namespace BriviTro.Components.Pages
             }
         }
 
-        List<string> yes = new List<string>
+        List<string> pmCalibrationTypes = new List<string>
         {
             "Inhouse",
             "External",

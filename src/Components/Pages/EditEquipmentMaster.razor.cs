@@ -29,7 +29,7 @@ protected Radzen.ContextMenuService ContextMenuService { get; set; }
     {
         SelectedFrequencies = values?.ToList() ?? new List<string>();
     }
-    private List<string> yes = new List<string>
+    private List<string> pmCalibrationTypes = new List<string>
         {
                 "Inhouse",
                 "External"

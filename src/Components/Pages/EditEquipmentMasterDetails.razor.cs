@@ -55,7 +55,7 @@ namespace BriviTro.Components.Pages
 
 
         protected BriviTro.Models.AOL_EQUIPMENT_MASTER.EquipmentMaster equipmentMaster;
-        List<string> yes = new List<string>
+        List<string> pmCalibrationTypes = new List<string>
 {
     "Inhouse", "External", "Inhouse / External",
 };
@@ -287,7 +287,7 @@ namespace BriviTro.Components.Pages
         {
             AddFormField(builder, 0, "Priority", CreateDropDown(priorities, equipmentMaster.Priority, v => equipmentMaster.Priority = v, () => equipmentMaster.Priority));
             AddFormField(builder, 4, "PM / Calibration", CreateDropDown(type, equipmentMaster.PmorCalibrationRequired, v => equipmentMaster.PmorCalibrationRequired = v, () => equipmentMaster.PmorCalibrationRequired));
-            AddFormField(builder, 8, "PM / Calibration Type", CreateDropDown(yes, equipmentMaster.PmorCalibrationType, v => equipmentMaster.PmorCalibrationType = v, () => equipmentMaster.PmorCalibrationType), visible: equipmentMaster.PmorCalibrationRequired != "NA");
+            AddFormField(builder, 8, "PM / Calibration Type", CreateDropDown(pmCalibrationTypes, equipmentMaster.PmorCalibrationType, v => equipmentMaster.PmorCalibrationType = v, () => equipmentMaster.PmorCalibrationType), visible: equipmentMaster.PmorCalibrationRequired != "NA");
             AddFormField(builder, 12, "PM / Calibration Frequency", BuildFrequencyList, visible: equipmentMaster.PmorCalibrationRequired != "NA");
 
             AddScheduleFields(builder, 16, "7 Days", "Weekly",

@@ -194,7 +194,7 @@ namespace BriviTro.Components.Pages
             {
                 AddRow(fieldset, row =>
                 {
-                    AddField(row, 6, "Installation Status", DropDown(statusYesNo, projectValidation.InstallationStatus, value => projectValidation.InstallationStatus = value, () => projectValidation.InstallationStatus));
+                    AddField(row, 6, "Installation Status", DropDown(installationStatuses, projectValidation.InstallationStatus, value => projectValidation.InstallationStatus = value, () => projectValidation.InstallationStatus));
                 });
             });
 

@@ -23,7 +23,7 @@ namespace BriviTro.Components.Pages
         private List<string> yesNo = new() { "Yes", "No" };
         private List<string> statusList = new() { "Feasible", "Not Feasible", "Pending", "Completed" };
         private List<string> approvalStatusList = new() { "Pending", "Approved", "Rejected" };
-        private List<string> statusYesNo = new() { "Completed", "Pending", "Not Started" };
+        private List<string> installationStatuses = new() { "Completed", "Pending", "Not Started" };
         private List<string> closureStatusList = new() { "Open", "Approval", "Procurement", "Installation", "Validation", "Completed" };
         private List<string> ratingList = new() { "Excellent", "Good", "Average", "Poor" };
 
