@@ -159,7 +159,7 @@ namespace BriviTro
             return itemToDelete;
         }
 
-        public async Task<byte[]> ExportEquipmentHistoryCardsToExcel1(IEnumerable<EquipmentHistoryCard> data)
+        public async Task<byte[]> ExportEquipmentHistoryCardsToExcel(IEnumerable<EquipmentHistoryCard> data)
         {
             using var workbook = new XLWorkbook();
             var worksheet = workbook.Worksheets.Add("EquipmentHistoryCards");

@@ -322,7 +322,7 @@ namespace BriviTro
             }
         }
 
-        public byte[] ExportGetFireAlarmSystemChecklistsToPDF(IEnumerable<FireAlarmSystemChecklist> data)
+        public byte[] ExportFireAlarmSystemChecklistsToPDF(IEnumerable<FireAlarmSystemChecklist> data)
         {
             var document = new PdfSharpCore.Pdf.PdfDocument();
 
@@ -424,7 +424,7 @@ namespace BriviTro
             }
         }
 
-        public byte[] ExportGetLn2TankDailyChecklistsToPDF(IEnumerable<Ln2TankDailyChecklist> data)
+        public byte[] ExportLn2TankDailyChecklistsToPDF(IEnumerable<Ln2TankDailyChecklist> data)
         {
             var document = new PdfSharpCore.Pdf.PdfDocument();
 
@@ -528,7 +528,7 @@ namespace BriviTro
             }
         }
 
-        public byte[] ExportGetFireHydrantPumpCriticalLogsToPDF(IEnumerable<FireHydrantPumpCriticalLog> data)
+        public byte[] ExportFireHydrantPumpCriticalLogsToPDF(IEnumerable<FireHydrantPumpCriticalLog> data)
         {
             var document = new PdfSharpCore.Pdf.PdfDocument();
 
@@ -632,7 +632,7 @@ namespace BriviTro
             }
         }
 
-        public byte[] ExportGetFireHydrantSystemChecklistsToPDF(IEnumerable<FireHydrantSystemChecklist> data)
+        public byte[] ExportFireHydrantSystemChecklistsToPDF(IEnumerable<FireHydrantSystemChecklist> data)
         {
             var document = new PdfSharpCore.Pdf.PdfDocument();
 

@@ -602,7 +602,7 @@ namespace BriviTro
                     item.DoneBy, Date(item.DoneDateTime), item.ReviewedBy, Date(item.ReviewedDateTime), item.Remark }));
         }
 
-        public byte[] ExportGetFeederDailyChecklistsToPDF(IEnumerable<FeederDailyChecklist> data)
+        public byte[] ExportFeederDailyChecklistsToPDF(IEnumerable<FeederDailyChecklist> data)
         {
             return ExportToPDF("LANRAVEX - ENERGY CONSUMPTION READING REPORT",
                 new[] { "Date", "Panel Name", "Opening Reading", "Closing Reading", "Total Units", "Done By", "Done Date & Time", "Reviewed By", "Reviewed Date & Time", "Remark" },

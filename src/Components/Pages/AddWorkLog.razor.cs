@@ -77,7 +77,7 @@ namespace BriviTro.Components.Pages
 
             DialogService.Close(null);
         }
-        private async Task OnInputFileChange(InputFileChangeEventArgs e)
+        private async Task OnBeforeFileChange(InputFileChangeEventArgs e)
         {
             var file = e.File;
             if (file != null)
@@ -99,7 +99,7 @@ namespace BriviTro.Components.Pages
             }
         }
 
-        private async Task OnInputFileChange1(InputFileChangeEventArgs f)
+        private async Task OnAfterFileChange(InputFileChangeEventArgs f)
         {
             var file = f.File;
             if (file != null)
@@ -211,12 +211,12 @@ namespace BriviTro.Components.Pages
             AddFormField(fields, 60, "Updated Date", true, false, field =>
                 AddDatePicker(field, "UpdatedDate", false, workLog.UpdatedDate, value => workLog.UpdatedDate = value, () => workLog.UpdatedDate));
 
-            AddFileUpload(fields, 70, "before-file-upload", "Before Choose File", OnInputFileChange);
+            AddFileUpload(fields, 70, "before-file-upload", "Before Choose File", OnBeforeFileChange);
 
             AddFormField(fields, 80, "File Name", false, true, field =>
                 AddFileNameBox(field, workLog.BeforeFileName, value => workLog.BeforeFileName = value, () => workLog.BeforeFileName));
 
-            AddFileUpload(fields, 90, "after-file-upload", "After Choose File", OnInputFileChange1);
+            AddFileUpload(fields, 90, "after-file-upload", "After Choose File", OnAfterFileChange);
 
             AddFormField(fields, 100, "File Name", false, true, field =>
                 AddFileNameBox(field, workLog.AfterFileName, value => workLog.AfterFileName = value, () => workLog.AfterFileName));

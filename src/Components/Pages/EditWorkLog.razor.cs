@@ -86,7 +86,7 @@ namespace BriviTro.Components.Pages
         {
             DialogService.Close(null);
         }
-        private async Task OnInputFileChange(InputFileChangeEventArgs e)
+        private async Task OnBeforeFileChange(InputFileChangeEventArgs e)
         {
             var file = e.File;
             if (file != null)
@@ -105,7 +105,7 @@ namespace BriviTro.Components.Pages
                 workLog.BeforeFileName = file.Name; // filename save
             }
         }
-        private async Task OnInputFileChange1(InputFileChangeEventArgs f)
+        private async Task OnAfterFileChange(InputFileChangeEventArgs f)
         {
             var file = f.File;
             if (file != null)
@@ -308,7 +308,7 @@ namespace BriviTro.Components.Pages
             fields.AddMarkupContent(82, "<label for=\"before-file-upload\" class=\"upload-label\">\r\n    📁 Before Choose File\r\n</label>\r\n");
             fields.OpenComponent<InputFile>(83);
             fields.AddAttribute(84, "id", "before-file-upload");
-            fields.AddAttribute(85, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnInputFileChange));
+            fields.AddAttribute(85, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnBeforeFileChange));
             fields.AddAttribute(86, "class", "file-input");
             fields.CloseComponent();
             fields.CloseElement();
@@ -333,7 +333,7 @@ namespace BriviTro.Components.Pages
             fields.AddMarkupContent(99, "<label for=\"after-file-upload\" class=\"upload-label\">\r\n    📁 After Choose File\r\n</label>\r\n");
             fields.OpenComponent<InputFile>(100);
             fields.AddAttribute(101, "id", "after-file-upload");
-            fields.AddAttribute(102, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnInputFileChange1));
+            fields.AddAttribute(102, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnAfterFileChange));
             fields.AddAttribute(103, "class", "file-input");
             fields.CloseComponent();
             fields.CloseElement();

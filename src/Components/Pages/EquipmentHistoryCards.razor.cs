@@ -120,7 +120,7 @@ namespace BriviTro.Components.Pages
                 return;
             }
 
-            var output = await LANRAVEX_HistoryCardService.ExportEquipmentHistoryCardsToExcel1(equipmentHistoryCardsToExport);
+            var output = await LANRAVEX_HistoryCardService.ExportEquipmentHistoryCardsToExcel(equipmentHistoryCardsToExport);
             await JSRuntime.InvokeVoidAsync("downloadFile", "EquipmentHistoryCards.xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", output);
         }
 

@@ -144,7 +144,7 @@ namespace BriviTro.Components.Pages
             }
             if (args?.Value == "pdf")
             {
-                var pdfBytes = AOL_ChecklistService.ExportGetFeederDailyChecklistsToPDF(exportData);
+                var pdfBytes = AOL_ChecklistService.ExportFeederDailyChecklistsToPDF(exportData);
                 var base64 = Convert.ToBase64String(pdfBytes);
                 await JSRuntime.InvokeVoidAsync(
                     "downloadFileFromBase64",

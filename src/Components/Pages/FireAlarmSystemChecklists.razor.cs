@@ -111,7 +111,7 @@ namespace BriviTro.Components.Pages
             
             if (args?.Value == "pdf")
             {
-                var pdfBytes = AOL_Checklist2Service.ExportGetFireAlarmSystemChecklistsToPDF(fireAlarmSystemChecklistsToExport);
+                var pdfBytes = AOL_Checklist2Service.ExportFireAlarmSystemChecklistsToPDF(fireAlarmSystemChecklistsToExport);
                 var pdfBase64 = Convert.ToBase64String(pdfBytes);
                 await JSRuntime.InvokeVoidAsync("downloadFileFromBase64", "FireAlarmSystemReport.pdf", pdfBase64);
             }

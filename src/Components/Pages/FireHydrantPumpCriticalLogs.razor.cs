@@ -107,7 +107,7 @@ namespace BriviTro.Components.Pages
 
             if (args?.Value == "pdf")
             {
-                byte[] pdfData = LANRAVEX_Checklist2Service.ExportGetFireHydrantPumpCriticalLogsToPDF(export);
+                byte[] pdfData = LANRAVEX_Checklist2Service.ExportFireHydrantPumpCriticalLogsToPDF(export);
                 string base64 = Convert.ToBase64String(pdfData);
 
                 // Trigger download in browser

@@ -103,7 +103,7 @@ namespace BriviTro.Components.Pages
             }
             if (args?.Value == "pdf")
             {
-                var pdfBytes = LANRAVEX_Checklist2Service.ExportGetFireHydrantSystemChecklistsToPDF(productsToExport);
+                var pdfBytes = LANRAVEX_Checklist2Service.ExportFireHydrantSystemChecklistsToPDF(productsToExport);
                 var fileName = "FireHydrantSystemReport.pdf";
                 var base64 = Convert.ToBase64String(pdfBytes);
                 await JSRuntime.InvokeVoidAsync($"downloadFileFromBase64", fileName, base64);

@@ -110,7 +110,7 @@ namespace BriviTro.Components.Pages
 
             if (args?.Value == "pdf")
             {
-                byte[] pdfBytes = AOL_Checklist2Service.ExportGetLn2TankDailyChecklistsToPDF(ln2TankDailyChecklistLst);
+                byte[] pdfBytes = AOL_Checklist2Service.ExportLn2TankDailyChecklistsToPDF(ln2TankDailyChecklistLst);
                 string base64 = Convert.ToBase64String(pdfBytes);
 
                 await JSRuntime.InvokeVoidAsync("downloadFileFromBase64", "Ln2TankDailyReport.pdf", base64);
