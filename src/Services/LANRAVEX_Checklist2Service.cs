@@ -156,11 +156,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString("LANRAVEX - AIR COMPRESSURE REPORT", titlefont, PdfSharpCore.Drawing.XBrushes.Black,
@@ -258,11 +258,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString("LANRAVEX - DG REPORT", titlefont, PdfSharpCore.Drawing.XBrushes.Black,
@@ -360,11 +360,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString("LANRAVEX - Fire Alarm System Report", titlefont, PdfSharpCore.Drawing.XBrushes.Black,
@@ -463,11 +463,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString("LANRAVEX - LN2 Tank Report", titlefont, PdfSharpCore.Drawing.XBrushes.Black,
@@ -567,11 +567,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString("LANRAVEX - Fire Hydrant Pump Report", titlefont, PdfSharpCore.Drawing.XBrushes.Black,
@@ -673,11 +673,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString("LANRAVEX - Fire Hydrant System Report", titlefont, PdfSharpCore.Drawing.XBrushes.Black,

@@ -653,11 +653,11 @@ namespace BriviTro
             double startX = margin;
 
             // Draw Logo
-            var imagePath2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
-            var image2 = PdfSharpCore.Drawing.XImage.FromFile(imagePath2);
-            double image2Width = 120;
-            double image2Height = 40;
-            gfx.DrawImage(image2, (page.Width - image2Width - 30), 30, image2Width, image2Height);
+            var logoPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/images/lanravex.png");
+            var logo = PdfSharpCore.Drawing.XImage.FromFile(logoPath);
+            double logoWidth = 120;
+            double logoHeight = 40;
+            gfx.DrawImage(logo, (page.Width - logoWidth - 30), 30, logoWidth, logoHeight);
 
             // Title
             gfx.DrawString(title, titlefont, PdfSharpCore.Drawing.XBrushes.Black,

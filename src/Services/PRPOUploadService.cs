@@ -172,9 +172,9 @@ WHERE TRY_CAST(POItemNo AS INT) IS NULL
    OR PONumber IS NULL;
 ";
 
-        using (var clearCmd2 = new SqlCommand(cleanupSql, conn))
+        using (var cleanupCmd = new SqlCommand(cleanupSql, conn))
         {
-            await clearCmd2.ExecuteNonQueryAsync();
+            await cleanupCmd.ExecuteNonQueryAsync();
         }
 
         var mergeSql = @"
