@@ -64,25 +64,21 @@ namespace BriviTro
 
         public async Task<EquipmentMaster> GetByEquipmentNumberAsync(string equipmentNumber)
         {
-            var item = await context.EquipmentMasters
+            return await context.EquipmentMasters
                 .FirstOrDefaultAsync(x => x.EquipmentNumber == equipmentNumber);
-
-            return item;
         }
 
         public async Task<IEnumerable<EquipmentMaster>> GetEquipmentMastersAsync()
         {
-            var items = await context.EquipmentMasters
+            return await context.EquipmentMasters
                 .OrderBy(x => x.EquipmentNumber)
                 .ToListAsync();
-            return items;
         }
 
 
         public async Task<byte[]> ExportEquipmentMastersToExcel(IEnumerable<EquipmentMaster> data)
         {
-            var fileContent = await GenerateExcelFile(data);
-            return fileContent;
+            return await GenerateExcelFile(data);
         }
 
         private async Task<byte[]> GenerateExcelFile(IEnumerable<EquipmentMaster> data)
@@ -356,14 +352,12 @@ namespace BriviTro
 
         public async Task<List<string>> GetEquipmentIdsByNameAsync(string equipmentName)
         {
-            var ids = await context.EquipmentMasters.AsNoTracking()
+            return await context.EquipmentMasters.AsNoTracking()
                 .Where(x => x.EquipmentName == equipmentName)
                 .Select(x => x.EquipmentNumber)
                 .Distinct()
                 .OrderBy(x => x)
                 .ToListAsync();
-
-            return ids;
         }
 
       
@@ -373,12 +367,10 @@ namespace BriviTro
             var today = DateTime.Today;
             var next30Days = today.AddDays(30);
 
-            var count = await context.EquipmentMasters.AsNoTracking()
+            return await context.EquipmentMasters.AsNoTracking()
                 .Where(x => x.WarrantyEndDate.HasValue &&
                            x.WarrantyEndDate.Value < next30Days.AddDays(1))
                 .CountAsync();
-
-            return count;
         }
 
         public async Task<byte[]> GenerateWarrantyDuePdfAsync()

@@ -137,9 +137,7 @@ namespace BriviTro.Components.Pages
                 }
             }
 
-            var auditActionsResult = await AOL_AuditActionsService.GetAuditActions(new Query { Filter = auditActionsReadFilter });
-
-            auditActions = auditActionsResult;
+            auditActions = await AOL_AuditActionsService.GetAuditActions(new Query { Filter = auditActionsReadFilter });
         }
         protected async System.Threading.Tasks.Task AddButtonClick(MouseEventArgs args)
         {

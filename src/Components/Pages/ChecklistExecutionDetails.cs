@@ -50,26 +50,24 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            var aOL_MASTER_CHECKLISTServiceGetChecklistExecutionDetailsResult = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(new Query
+            checklistExecutionDetails = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(new Query
             {
                 Filter = $@"i => i.Observation.Contains(@0) || i.Remarks.Contains(@0) || i.Completed.Contains(@0) || i.ExtraText1.Contains(@0) || i.ExtraText2.Contains(@0) || i.ExtraText3.Contains(@0) || i.ExtraText4.Contains(@0)",
                 FilterParameters = new object[] { search },
                 Expand = "ChecklistExecution,ChecklistItemMaster"
             });
-            checklistExecutionDetails = aOL_MASTER_CHECKLISTServiceGetChecklistExecutionDetailsResult;
         }
         protected IEnumerable<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistExecutionDetail> checklistExecutionDetails;
 
         protected RadzenDataGrid<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistExecutionDetail> grid0;
         protected override async System.Threading.Tasks.Task OnInitializedAsync()
         {
-            var aOL_MASTER_CHECKLISTServiceGetChecklistExecutionDetailsResult = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(new Query
+            checklistExecutionDetails = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(new Query
             {
                 Filter = $@"i => i.Observation.Contains(@0) || i.Remarks.Contains(@0) || i.Completed.Contains(@0) || i.ExtraText1.Contains(@0) || i.ExtraText2.Contains(@0) || i.ExtraText3.Contains(@0) || i.ExtraText4.Contains(@0)",
                 FilterParameters = new object[] { search },
                 Expand = "ChecklistExecution,ChecklistItemMaster"
             });
-            checklistExecutionDetails = aOL_MASTER_CHECKLISTServiceGetChecklistExecutionDetailsResult;
         }
 
         protected async System.Threading.Tasks.Task AddButtonClick(MouseEventArgs args)

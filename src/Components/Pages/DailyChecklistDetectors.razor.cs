@@ -67,30 +67,27 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            var aOL_ChecklistServiceGetDailyChecklistDetectorsResult = await AOL_ChecklistService.GetDailyChecklistDetectors(new Query
+            dailyChecklistDetectors = await AOL_ChecklistService.GetDailyChecklistDetectors(new Query
             {
                 Filter = $@"i => i.ChecklistId.Contains(@0) || i.DetectorType.Contains(@0) || i.IdNumber.Contains(@0) || i.Location.Contains(@0) || i.O2WorkingStatus.Contains(@0) || i.LelWorkingStatus.Contains(@0) || i.Co2WorkingStatus.Contains(@0) || i.H2WorkingStatus.Contains(@0) || i.Status.Contains(@0) || i.Remark.Contains(@0) || i.DoneByName.Contains(@0) || i.Commends.Contains(@0) || i.ReviewedByName.Contains(@0)",
                 FilterParameters = new object[] { search },
             });
-            dailyChecklistDetectors = aOL_ChecklistServiceGetDailyChecklistDetectorsResult;
         }
         protected override async System.Threading.Tasks.Task OnInitializedAsync()
         {
-            var aOL_ChecklistServiceGetDailyChecklistDetectorsResult = await AOL_ChecklistService.GetDailyChecklistDetectors(new Query
+            dailyChecklistDetectors = await AOL_ChecklistService.GetDailyChecklistDetectors(new Query
             {
                 Filter = $@"i => i.ChecklistId.Contains(@0) || i.DetectorType.Contains(@0) || i.IdNumber.Contains(@0) || i.Location.Contains(@0) || i.O2WorkingStatus.Contains(@0) || i.LelWorkingStatus.Contains(@0) || i.Co2WorkingStatus.Contains(@0) || i.H2WorkingStatus.Contains(@0) || i.Status.Contains(@0) || i.Remark.Contains(@0) || i.DoneByName.Contains(@0) || i.Commends.Contains(@0) || i.ReviewedByName.Contains(@0)",
                 FilterParameters = new object[] { search },
             });
-            dailyChecklistDetectors = aOL_ChecklistServiceGetDailyChecklistDetectorsResult;
         }
         protected async System.Threading.Tasks.Task ShowPending()
         {
 
-            var result = await AOL_ChecklistService.GetDailyChecklistDetectors(new Query
+            dailyChecklistDetectors = await AOL_ChecklistService.GetDailyChecklistDetectors(new Query
             {
                 Filter = @"i => i.Status == ""Pending""",
             });
-            dailyChecklistDetectors = result;
 
             await grid0.GoToPage(0);
         }

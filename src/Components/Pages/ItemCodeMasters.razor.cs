@@ -56,12 +56,11 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            var lanraVex_InventoryServiceGetItemCodeMastersResult = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query
+            itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query
             {
                 Filter = $@"i => ({StockCondition()}) && (i.ItemCode.Contains(@0) || i.ItemName.Contains(@0) || i.Category.Contains(@0) || i.SubCategory.Contains(@0) || i.WarehouseLocation.Contains(@0) || i.Make.Contains(@0) || i.ModelNumber.Contains(@0) || i.Specification.Contains(@0) || i.Uom.Contains(@0) || i.Vendor.Contains(@0) || i.ServiceLife.Contains(@0) || i.WarrantyPeriod.Contains(@0) || i.Criticality.Contains(@0) || i.Barcode.Contains(@0) || i.QrCode.Contains(@0) || i.ItemStatus.Contains(@0) || i.IsActive.Contains(@0) || i.CustomField1.Contains(@0) || i.CustomField2.Contains(@0) || i.CustomField3.Contains(@0) || i.CustomField4.Contains(@0) || i.CustomField5.Contains(@0) || i.Plant.Contains(@0) || i.Department.Contains(@0) || i.LastPo.Contains(@0) || i.Remarks.Contains(@0))",
                 FilterParameters = new object[] { search },
             });
-            itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult;
         }
         private string StockCondition() => filter switch
         {
@@ -92,24 +91,20 @@ namespace BriviTro.Components.Pages
 
             if (string.IsNullOrEmpty(_filter))
             {
-                var lanraVex_InventoryServiceGetItemCodeMastersResult = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"true" });
-                itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult;
+                itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"true" });
             }
             else
             {
                 switch (_filter)
                 {
                     case "instock":
-                        var lanraVex_InventoryServiceGetItemCodeMastersResult0 = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > (i.MinStock ?? 0)" });
-                        itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult0;
+                        itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > (i.MinStock ?? 0)" });
                         break;
                     case "lowstock":
-                        var lanraVex_InventoryServiceGetItemCodeMastersResult1 = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > 0 && (i.StockQuantity ?? 0) <= (i.MinStock ?? 0)" });
-                        itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult1;
+                        itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > 0 && (i.StockQuantity ?? 0) <= (i.MinStock ?? 0)" });
                         break;
                     case "outofstock":
-                        var lanraVex_InventoryServiceGetItemCodeMastersResult2 = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) == 0" });
-                        itemCodeMasters = lanraVex_InventoryServiceGetItemCodeMastersResult2;
+                        itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) == 0" });
                         break;
                 }
             }
@@ -130,8 +125,8 @@ namespace BriviTro.Components.Pages
             {
                 if (await DialogService.Confirm("Are you sure you want to delete this record?") == true)
                 {
-                    var lanraVex_InventoryServiceDeleteItemCodeMasterResult = await LANRAVEX_InventoryService.DeleteItemCodeMaster(itemCodeMaster.Id);
-                    if (lanraVex_InventoryServiceDeleteItemCodeMasterResult != null)
+                    var deleteResult = await LANRAVEX_InventoryService.DeleteItemCodeMaster(itemCodeMaster.Id);
+                    if (deleteResult != null)
                     {
                         await grid0.Reload();
                     }

@@ -33,8 +33,7 @@ namespace BriviTro.Components.Pages
         protected override async Task OnInitializedAsync()
         {
             DbProjects = await LANRAVEX_ProjectService.GetProjectsMasters(new Query());
-            var result = await LANRAVEX_ProjectService.GetProjectsMasters(new Query { Filter = "true" });
-            projectsMasters = result;
+            projectsMasters = await LANRAVEX_ProjectService.GetProjectsMasters(new Query { Filter = "true" });
             CalculateCounts();
         }
 

@@ -126,8 +126,7 @@ namespace BriviTro.Components.Pages
                 }
             }
 
-            var projectsMasterResult = await AOL_ProjectService.GetProjectsMasters(new Query { Filter = filterCondition });
-            projectsMasters = projectsMasterResult;
+            projectsMasters = await AOL_ProjectService.GetProjectsMasters(new Query { Filter = filterCondition });
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {
