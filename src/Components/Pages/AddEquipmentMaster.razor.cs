@@ -167,7 +167,7 @@ namespace BriviTro.Components.Pages
         {
             builder.OpenComponent<RadzenCheckBoxList<string>>(0);
             builder.AddAttribute(1, "Data", CalibrationFrequencies);
-            builder.AddAttribute(2, "Value", (IEnumerable<string>)SelectedFrequencies);
+            builder.AddAttribute(2, "Value", SelectedFrequencies);
             builder.AddAttribute(3, "ValueChanged", EventCallback.Factory.Create<IEnumerable<string>>(this, OnFrequencyChanged));
             builder.AddAttribute(4, "Style", "width:100%;");
             builder.CloseComponent();

@@ -295,7 +295,7 @@ namespace BriviTro.Components.Pages
                     column.AddAttribute(69, "AllowPaging", true);
                     column.AddAttribute(70, "AllowSorting", true);
                     column.AddAttribute(71, "ShowPagingSummary", true);
-                    column.AddAttribute(72, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                    column.AddAttribute(72, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                     column.AddAttribute(73, "Data", auditActions);
                     column.AddAttribute(74, "PageSize", 5);
                     column.AddAttribute(75, "Columns", (RenderFragment)(columns =>

@@ -192,7 +192,7 @@ namespace BriviTro.Components.Pages
                         column.AddAttribute(55, "AllowPaging", true);
                         column.AddAttribute(56, "AllowSorting", true);
                         column.AddAttribute(57, "ShowPagingSummary", true);
-                        column.AddAttribute(58, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        column.AddAttribute(58, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         column.AddAttribute(59, "Data", auditTrails);
                         column.AddAttribute(60, "PageSize", 5);
                         column.AddAttribute(61, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<AuditTrail>>(this, EditRow));

@@ -160,7 +160,7 @@ namespace BriviTro.Components.Pages
                         column.AddAttribute(58, "AllowPaging", true);
                         column.AddAttribute(59, "AllowSorting", true);
                         column.AddAttribute(60, "ShowPagingSummary", true);
-                        column.AddAttribute(61, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        column.AddAttribute(61, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         column.AddAttribute(62, "Data", azureAdUsers);
                         column.AddAttribute(63, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<AzureAdUser>>(this, EditRow));
                         column.AddAttribute(64, "Columns", (RenderFragment)(columns =>

@@ -198,7 +198,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddComponentParameter(47, "AllowPaging", true);
                         gridColumn.AddComponentParameter(48, "AllowSorting", true);
                         gridColumn.AddComponentParameter(49, "ShowPagingSummary", true);
-                        gridColumn.AddComponentParameter(50, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddComponentParameter(50, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddComponentParameter(51, "Data", certificates);
                         gridColumn.AddComponentParameter(52, "PageSize", 5);
                         gridColumn.AddComponentParameter(121, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Certificate.Certificate>>(this, EditRow));

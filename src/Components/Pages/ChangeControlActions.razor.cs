@@ -216,7 +216,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddAttribute(67, "AllowPaging", true);
                         gridColumn.AddAttribute(68, "AllowSorting", true);
                         gridColumn.AddAttribute(69, "ShowPagingSummary", true);
-                        gridColumn.AddAttribute(70, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddAttribute(70, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddAttribute(71, "Data", changeControlActions);
                         gridColumn.AddAttribute(72, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.AOLCCF.ChangeControlAction>>(this, EditRow));
                         gridColumn.AddAttribute(73, "Columns", (RenderFragment)(columns =>

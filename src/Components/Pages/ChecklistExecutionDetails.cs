@@ -254,7 +254,7 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(4, "AllowPaging", true);
             builder.AddAttribute(5, "AllowSorting", true);
             builder.AddAttribute(6, "ShowPagingSummary", true);
-            builder.AddAttribute(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            builder.AddAttribute(7, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             builder.AddAttribute(8, "Data", checklistExecutionDetails);
             builder.AddAttribute(9, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<ChecklistExecutionDetail>>(this, EditRow));
             builder.AddAttribute(10, "Columns", (RenderFragment)BuildGridColumns);

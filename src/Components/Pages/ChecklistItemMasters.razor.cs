@@ -219,7 +219,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddAttribute(66, "AllowPaging", true);
                         gridColumn.AddAttribute(67, "AllowSorting", true);
                         gridColumn.AddAttribute(68, "ShowPagingSummary", true);
-                        gridColumn.AddAttribute(69, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddAttribute(69, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddAttribute(70, "Data", checklistItemMasters);
                         gridColumn.AddAttribute(71, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<ChecklistItemMaster>>(this, EditRow));
                         gridColumn.AddAttribute(72, "Columns", (RenderFragment)(columns =>

@@ -208,7 +208,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddAttribute(60, "AllowPaging", true);
                         gridColumn.AddAttribute(61, "AllowSorting", true);
                         gridColumn.AddAttribute(62, "ShowPagingSummary", true);
-                        gridColumn.AddAttribute(63, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddAttribute(63, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddAttribute(64, "Data", checklistMasters);
                         gridColumn.AddAttribute(65, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<ChecklistMaster>>(this, EditRow));
                         gridColumn.AddAttribute(66, "Columns", (RenderFragment)(columns =>

@@ -204,7 +204,7 @@ namespace BriviTro.Components.Pages
                         column.AddComponentParameter(67, "AllowPaging", true);
                         column.AddComponentParameter(68, "AllowSorting", true);
                         column.AddComponentParameter(69, "ShowPagingSummary", true);
-                        column.AddComponentParameter(70, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        column.AddComponentParameter(70, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         column.AddComponentParameter(71, "Data", dailyChecklistRefrigeratorFreezerIncubators);
                         column.AddComponentParameter(72, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<DailyChecklistRefrigeratorFreezerIncubator>>(this, EditRow));
                         column.AddAttribute(73, "Columns", (RenderFragment)(columns =>

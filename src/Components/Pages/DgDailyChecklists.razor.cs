@@ -208,7 +208,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddAttribute(61, "AllowPaging", true);
                         gridColumn.AddAttribute(62, "AllowSorting", true);
                         gridColumn.AddAttribute(63, "ShowPagingSummary", true);
-                        gridColumn.AddAttribute(64, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddAttribute(64, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddAttribute(65, "Data", dgDailyChecklists);
                         gridColumn.AddAttribute(66, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<DgDailyChecklist>>(this, EditRow));
                         gridColumn.AddAttribute(67, "Columns", (RenderFragment)(columns =>

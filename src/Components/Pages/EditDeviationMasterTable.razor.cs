@@ -368,7 +368,7 @@ namespace BriviTro.Components.Pages
             builder.CloseComponent();
 
             builder.OpenComponent<RadzenDataGrid<DeviationAction>>(4);
-            builder.AddComponentParameter(5, "Data", (IEnumerable<DeviationAction>)actionPlans);
+            builder.AddComponentParameter(5, "Data", actionPlans);
             builder.AddComponentParameter(6, "Style", "margin-top:15px");
             builder.AddComponentParameter(7, "AllowPaging", true);
             builder.AddComponentParameter(8, "PageSize", 5);

@@ -319,7 +319,7 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(1, "class", "freq-container");
             builder.OpenComponent<RadzenCheckBoxList<string>>(2);
             builder.AddAttribute(3, "Data", CalibrationFrequencies);
-            builder.AddAttribute(4, "Value", (IEnumerable<string>)SelectedFrequencies);
+            builder.AddAttribute(4, "Value", SelectedFrequencies);
             builder.AddAttribute(5, "ValueChanged", EventCallback.Factory.Create<IEnumerable<string>>(this, OnFrequencyChanged));
             builder.AddAttribute(6, "Style", "width:100%;");
             builder.CloseComponent();

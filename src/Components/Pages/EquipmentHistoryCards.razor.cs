@@ -215,7 +215,7 @@ namespace BriviTro.Components.Pages
             column.AddComponentParameter(4, "AllowPaging", true);
             column.AddComponentParameter(5, "AllowSorting", true);
             column.AddComponentParameter(6, "ShowPagingSummary", true);
-            column.AddComponentParameter(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            column.AddComponentParameter(7, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             column.AddComponentParameter(8, "Data", equipmentHistoryCards);
             column.AddComponentParameter(9, "PageSize", 5);
             column.AddComponentParameter(10, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<Models.AOL_HistoryCard.EquipmentHistoryCard>>(this, EditRow));

@@ -236,7 +236,7 @@ namespace BriviTro.Components.Pages
             builder.AddAttribute(4, "AllowPaging", true);
             builder.AddAttribute(5, "AllowSorting", true);
             builder.AddAttribute(6, "ShowPagingSummary", true);
-            builder.AddAttribute(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            builder.AddAttribute(7, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             builder.AddAttribute(8, "Data", inventoryUsages);
             builder.AddAttribute(9, "PageSize", 5);
             builder.AddAttribute(10, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<InventoryUsage>>(this, EditRow));

@@ -242,7 +242,7 @@ namespace BriviTro.Components.Pages
             content.AddAttribute(3, "AllowPaging", true);
             content.AddAttribute(4, "AllowSorting", true);
             content.AddAttribute(5, "ShowPagingSummary", true);
-            content.AddAttribute(6, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            content.AddAttribute(6, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             content.AddAttribute(7, "Data", projectClosures);
             content.AddAttribute(8, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<ProjectClosure>>(this, EditRow));
             content.AddAttribute(9, "Columns", (RenderFragment)(columns =>

@@ -235,7 +235,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddComponentParameter(66, "AllowPaging", true);
                         gridColumn.AddComponentParameter(67, "AllowSorting", true);
                         gridColumn.AddComponentParameter(68, "ShowPagingSummary", true);
-                        gridColumn.AddComponentParameter(69, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddComponentParameter(69, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddComponentParameter(70, "Data", projectTasks);
                         gridColumn.AddComponentParameter(71, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.AOL_Project.ProjectTask>>(this, EditRow));
                         gridColumn.AddAttribute(72, "Columns", (RenderFragment)(columns =>

@@ -291,7 +291,7 @@ namespace BriviTro.Components.Pages
             grid.AddAttribute(4, "AllowPaging", true);
             grid.AddAttribute(5, "AllowSorting", true);
             grid.AddAttribute(6, "ShowPagingSummary", true);
-            grid.AddAttribute(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            grid.AddAttribute(7, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             grid.AddAttribute(8, "Data", projectsMasters);
             grid.AddAttribute(9, "PageSize", 5);
             grid.AddAttribute(10, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<ProjectsMaster>>(this, EditRow));

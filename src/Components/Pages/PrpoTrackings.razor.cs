@@ -294,7 +294,7 @@ namespace BriviTro.Components.Pages
                         gridColumn.AddAttribute(61, "AllowPaging", true);
                         gridColumn.AddAttribute(62, "AllowSorting", true);
                         gridColumn.AddAttribute(63, "ShowPagingSummary", true);
-                        gridColumn.AddAttribute(64, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumn.AddAttribute(64, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumn.AddAttribute(65, "Data", prpoTrackings);
                         gridColumn.AddAttribute(66, "PageSize", 5);
                         gridColumn.AddAttribute(105, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<PrpoTracking>>(this, EditRow));

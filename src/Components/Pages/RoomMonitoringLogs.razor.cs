@@ -226,7 +226,7 @@ namespace BriviTro.Components.Pages
                         gridColumnBuilder.AddComponentParameter(67, "AllowPaging", true);
                         gridColumnBuilder.AddComponentParameter(68, "AllowSorting", true);
                         gridColumnBuilder.AddComponentParameter(69, "ShowPagingSummary", true);
-                        gridColumnBuilder.AddComponentParameter(70, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        gridColumnBuilder.AddComponentParameter(70, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         gridColumnBuilder.AddComponentParameter(71, "Data", roomMonitoringLogs);
                         gridColumnBuilder.AddComponentParameter(72, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.RoomMonitoringLog>>(this, EditRow));
                         gridColumnBuilder.AddAttribute(73, "Columns", (RenderFragment)(columnsBuilder =>

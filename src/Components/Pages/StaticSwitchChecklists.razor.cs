@@ -235,7 +235,7 @@ namespace BriviTro.Components.Pages
             column.AddAttribute(4, "AllowPaging", true);
             column.AddAttribute(5, "AllowSorting", true);
             column.AddAttribute(6, "ShowPagingSummary", true);
-            column.AddAttribute(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            column.AddAttribute(7, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             column.AddAttribute(8, "Data", staticSwitchChecklists);
             column.AddAttribute(9, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist.StaticSwitchChecklist>>(this, EditRow));
             column.AddAttribute(10, "Columns", (RenderFragment)BuildColumns);

@@ -221,7 +221,7 @@ namespace BriviTro.Components.Pages
                         column.AddAttribute(59, "AllowPaging", true);
                         column.AddAttribute(60, "AllowSorting", true);
                         column.AddAttribute(61, "ShowPagingSummary", true);
-                        column.AddAttribute(62, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+                        column.AddAttribute(62, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
                         column.AddAttribute(63, "Data", tickets);
                         column.AddAttribute(64, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_TICKET.Ticket>>(this, EditRow));
                         column.AddAttribute(65, "Columns", (RenderFragment)(columns => BuildColumns(columns)));

@@ -260,7 +260,7 @@ namespace BriviTro.Components.Pages
             column.AddComponentParameter(5, "AllowPaging", true);
             column.AddComponentParameter(6, "AllowSorting", true);
             column.AddComponentParameter(7, "ShowPagingSummary", true);
-            column.AddComponentParameter(8, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            column.AddComponentParameter(8, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             column.AddComponentParameter(9, "Data", tickets);
             column.AddAttribute(10, "Columns", (RenderFragment)(columns =>
             {

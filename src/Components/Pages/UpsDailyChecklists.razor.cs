@@ -236,7 +236,7 @@ namespace BriviTro.Components.Pages
             builder.AddComponentParameter(4, "AllowPaging", true);
             builder.AddComponentParameter(5, "AllowSorting", true);
             builder.AddComponentParameter(6, "ShowPagingSummary", true);
-            builder.AddComponentParameter(7, "PageSizeOptions", (IEnumerable<int>)new int[] { 5, 10, 20, 30 });
+            builder.AddComponentParameter(7, "PageSizeOptions", new int[] { 5, 10, 20, 30 });
             builder.AddComponentParameter(8, "Data", upsDailyChecklists);
             builder.AddComponentParameter(9, "RowDoubleClick", EventCallback.Factory.Create<DataGridRowMouseEventArgs<BriviTro.Models.LANRAVEX_Checklist2.UpsDailyChecklist>>(this, EditRow));
             builder.AddAttribute(10, "Columns", (RenderFragment)BuildColumns);
