@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.JSInterop;
 using Radzen;
+using System.Linq.Dynamic.Core;
 using Radzen.Blazor;
 
 namespace BriviTro.Components.Pages
@@ -105,20 +106,21 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            auditActions = await AOL_AuditActionsService.GetAuditActions(new Query
+            auditActions = (await AOL_AuditActionsService.GetAuditActions(new Query
             {
                 Filter = $@"i => i.Organization.Contains(@0) || i.Site.Contains(@0) || i.ResponsiblePerson.Contains(@0) || i.ResponsibleSso.Contains(@0) || i.ActionTitle.Contains(@0) || i.AuditType.Contains(@0) || i.AuditTypeGroup.Contains(@0) || i.ActionType.Contains(@0) || i.ActionCategory.Contains(@0) || i.ActionCategoryGroup.Contains(@0) || i.ContractorName.Contains(@0) || i.ObservationType.Contains(@0) || i.PotentialIncidentModality.Contains(@0) || i.ImmediateCause.Contains(@0) || i.NatureOfRisk.Contains(@0) || i.Specifics.Contains(@0) || i.WorldRegion.Contains(@0) || i.Country.Contains(@0) || i.SubSite.Contains(@0) || i.Zone.Contains(@0) || i.Area.Contains(@0) || i.RiskCategory.Contains(@0) || i.ClosureCategory.Contains(@0) || i.Observation.Contains(@0) || i.Action.Contains(@0) || i.MultipleEmailCc.Contains(@0) || i.Auditor.Contains(@0) || i.ContactPhone.Contains(@0) || i.WorkInProgressNotes.Contains(@0) || i.ClosureComment.Contains(@0) || i.ClosedBy.Contains(@0) || i.ActionStatus.Contains(@0) || i.DueDateRequestApprover.Contains(@0) || i.ClosureVerificationStatus.Contains(@0) || i.ClosureVerificationBy.Contains(@0) || i.ClosureVerificationComment.Contains(@0) || i.Caparequired.Contains(@0) || i.InvestigationDetails.Contains(@0) || i.RootCause.Contains(@0) || i.EffectivityInformation.Contains(@0) || i.Reference.Contains(@0) || i.ReferenceId.Contains(@0) || i.UpdateHistory.Contains(@0)",
                 FilterParameters = new object[] { search },
-            });
-            if (filter == "Open" || filter == "Closed")
-                auditActions = auditActions.Where(i => i.ActionStatus == filter);
-            else if (filter == "Overdue")
-                auditActions = auditActions.Where(i => i.ClosureDueDate < DateTime.Today && i.ActionStatus != "Closed");
+            })).Where(StatusFilter());
         }
         protected IEnumerable<BriviTro.Models.AOL_AuditActions.AuditAction> auditActions;
 
         protected RadzenDataGrid<BriviTro.Models.AOL_AuditActions.AuditAction> grid0;
         protected override async System.Threading.Tasks.Task OnInitializedAsync()
+        {
+            auditActions = await AOL_AuditActionsService.GetAuditActions(new Query { Filter = StatusFilter() });
+        }
+
+        private string StatusFilter()
         {
             var auditActionsReadFilter = "true";
             if (!string.IsNullOrEmpty(filter))
@@ -137,7 +139,7 @@ namespace BriviTro.Components.Pages
                 }
             }
 
-            auditActions = await AOL_AuditActionsService.GetAuditActions(new Query { Filter = auditActionsReadFilter });
+            return auditActionsReadFilter;
         }
         protected async System.Threading.Tasks.Task AddButtonClick(MouseEventArgs args)
         {

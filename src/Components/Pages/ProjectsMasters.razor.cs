@@ -9,6 +9,7 @@ using Radzen;
 using Radzen.Blazor;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -103,9 +104,14 @@ namespace BriviTro.Components.Pages
             await grid0.GoToPage(0);
 
             var projectsMasterResult = await AOL_ProjectService.GetProjectsMasters(new Query { Filter = @$"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.ProjectCode.Contains(@0) || i.ProjectCategory.Contains(@0) || i.Location.Contains(@0) || i.RequestingDepartment.Contains(@0) || i.RequestedBy.Contains(@0) || i.ProjectOwner.Contains(@0) || i.Description.Contains(@0) || i.Justification.Contains(@0) || i.VendorName.Contains(@0) || i.Currency.Contains(@0) || i.CapexOpex.Contains(@0) || i.GxpType.Contains(@0) || i.ChangeControlNumber.Contains(@0) || i.ProjectType.Contains(@0) || i.ProjectStatus.Contains(@0) || i.Priority.Contains(@0) || i.OverallCompletionStatus.Contains(@0) || i.DelayFlag.Contains(@0) || i.DelayReason.Contains(@0) || i.RiskLevel.Contains(@0) || i.RiskSummary.Contains(@0) || i.CreatedBy.Contains(@0) || i.UpdatedBy.Contains(@0) || i.AdditionalField1.Contains(@0) || i.AdditionalField2.Contains(@0) || i.AdditionalField3.Contains(@0)", FilterParameters = new object[] { search }});
-            projectsMasters = filter is "Pending" or "Completed" or "Delayed" ? projectsMasterResult.Where(i => i.ProjectStatus == filter) : projectsMasterResult;
+            projectsMasters = projectsMasterResult.Where(StatusFilter());
         }
         protected override async Task OnInitializedAsync()
+        {
+            projectsMasters = await AOL_ProjectService.GetProjectsMasters(new Query { Filter = StatusFilter() });
+        }
+
+        private string StatusFilter()
         {
             string filterCondition = "true"; // default: no filter → show all
 
@@ -126,7 +132,7 @@ namespace BriviTro.Components.Pages
                 }
             }
 
-            projectsMasters = await AOL_ProjectService.GetProjectsMasters(new Query { Filter = filterCondition });
+            return filterCondition;
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {

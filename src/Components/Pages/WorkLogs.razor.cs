@@ -68,32 +68,20 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            workLogs = await AOL_WORKService.GetWorkLogs(new Query()
+            workLogs = FilterByCategoryAndUser(await AOL_WORKService.GetWorkLogs(new Query()
             {
                 Filter = $@"i => i.WorkType.Contains(@0) || i.WorkCategory.Contains(@0) || i.WorkDescription.Contains(@0) || i.WorkStatus.Contains(@0) || i.UpdatedBy.Contains(@0) || i.BeforeFileName.Contains(@0) || i.AfterFileName.Contains(@0) || i.ExtraInput1.Contains(@0) || i.ExtraInput2.Contains(@0) || i.ExtraInput3.Contains(@0)", 
                 FilterParameters = new object[] { search }
-            });
-
-            // Keep category and user filters from the query string
-            if (!string.IsNullOrWhiteSpace(filter) && filter.ToLower() != "all")
-            {
-                workLogs = workLogs
-                    .Where(x => !string.IsNullOrWhiteSpace(x.WorkCategory) &&
-                                x.WorkCategory.ToLower().Contains(filter.ToLower()));
-            }
-
-            if (!string.IsNullOrWhiteSpace(user))
-            {
-                workLogs = workLogs
-                    .Where(x => !string.IsNullOrWhiteSpace(x.UpdatedBy) &&
-                                x.UpdatedBy == user);
-            }
+            }));
         }
 
         protected override async Task OnInitializedAsync()
         {
-            workLogs = await AOL_WORKService.GetWorkLogs();
+            workLogs = FilterByCategoryAndUser(await AOL_WORKService.GetWorkLogs());
+        }
 
+        private IEnumerable<BriviTro.Models.LANRAVEX_WORK.WorkLog> FilterByCategoryAndUser(IEnumerable<BriviTro.Models.LANRAVEX_WORK.WorkLog> workLogs)
+        {
             // Filter by category if provided
             if (!string.IsNullOrWhiteSpace(filter) && filter.ToLower() != "all")
             {
@@ -109,6 +97,8 @@ namespace BriviTro.Components.Pages
                     .Where(x => !string.IsNullOrWhiteSpace(x.UpdatedBy) &&
                                 x.UpdatedBy == user);
             }
+
+            return workLogs;
         }
 
         protected async Task AddButtonClick(MouseEventArgs args)
