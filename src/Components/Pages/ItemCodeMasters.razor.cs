@@ -71,43 +71,7 @@ namespace BriviTro.Components.Pages
         };
         protected override async Task OnInitializedAsync()
         {
-            string _filter = null;
-
-            switch (filter)
-            {
-                case "instock":
-                    _filter = "instock";
-                    break;
-                case "lowstock":
-                    _filter = "lowstock";
-                    break;
-                case "outofstock":
-                    _filter = "outofstock";
-                    break;
-                default:
-                    _filter = null;
-                    break;
-            }
-
-            if (string.IsNullOrEmpty(_filter))
-            {
-                itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"true" });
-            }
-            else
-            {
-                switch (_filter)
-                {
-                    case "instock":
-                        itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > (i.MinStock ?? 0)" });
-                        break;
-                    case "lowstock":
-                        itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) > 0 && (i.StockQuantity ?? 0) <= (i.MinStock ?? 0)" });
-                        break;
-                    case "outofstock":
-                        itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => (i.StockQuantity ?? 0) == 0" });
-                        break;
-                }
-            }
+            itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => {StockCondition()}" });
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {

@@ -116,28 +116,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            switch (filter)
-            {
-                case "prapproved":
-                    var prapprovedResult = await AOL_PRPOService.GetPrpoTrackings(new Query { Filter = @"i => i.PrreleaseDate != null" });
-                    prpoTrackings = prapprovedResult.ToList();
-                    break;
-
-                case "poreleased":
-                    var poreleasedResult = await AOL_PRPOService.GetPrpoTrackings(new Query { Filter = @"i => !string.IsNullOrEmpty(i.Ponumber)" });
-                    prpoTrackings = poreleasedResult.ToList();
-                    break;
-
-                case "popending":
-                    var popendingResult = await AOL_PRPOService.GetPrpoTrackings(new Query { Filter = @"i => string.IsNullOrEmpty(i.Ponumber)" });
-                    prpoTrackings = popendingResult.ToList();
-                    break;
-
-                default:
-                    var defaultResult = await AOL_PRPOService.GetPrpoTrackings(new Query { Filter = @"true" });
-                    prpoTrackings = defaultResult.ToList();
-                    break;
-            }
+            prpoTrackings = (await AOL_PRPOService.GetPrpoTrackings(new Query { Filter = $@"i => {StatusFilter()}" })).ToList();
         }
 
 
