@@ -110,9 +110,12 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
     [Fact]
     public async Task ListSearchDeleteAndExport()
     {
-        var doomed = Service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-099", ProjectName = "Delete me" }).Result;
+        var doomed = Service.CreateChangeControlMaster(new ChangeControlMaster { CcfNumber = "CCF-2024-099", ProjectName = "Delete me", DqaReviewComments = "Vendor audit pending" }).Result;
         var dialog = Render<RadzenDialog>();
         var page = Render<ChangeControlMasters>();
+
+        page.Find("input[aria-label='Search by all string columns']").Input("Vendor audit");
+        Assert.Equal(new[] { "CCF-2024-099" }, Cells(page, 2));
 
         page.Find("input[aria-label='Search by all string columns']").Input("Cleanroom");
         Assert.Equal(new[] { ThisYear + "007" }, Cells(page, 2));

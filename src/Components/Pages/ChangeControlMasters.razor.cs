@@ -121,7 +121,8 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            var baseResult = await AOLCCFService.GetChangeControlMasters(new Query
+            // A search has read its own (wider) result into changeControlMasters: the type filter below narrows that
+            var baseResult = changeControlMasters ?? await AOLCCFService.GetChangeControlMasters(new Query
             {
                 Filter = $@"i => i.CcfNumber.Contains(@0) || i.Site.Contains(@0) || i.InitiationDepartment.Contains(@0) || i.ProjectName.Contains(@0) || i.ReferenceNumber.Contains(@0) || i.DocumentTitle.Contains(@0) || i.ChangeRelatedTo.Contains(@0) || i.ChangeCategory.Contains(@0) || i.ExistingProcedure.Contains(@0) || i.ProposedChange.Contains(@0) || i.ChangeReason.Contains(@0) || i.LinkedDeviationCapa.Contains(@0) || i.InitiatorName.Contains(@0) || i.WorkflowStatus.Contains(@0)",
                 FilterParameters = new object[] { search },
