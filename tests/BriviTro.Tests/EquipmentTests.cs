@@ -269,13 +269,17 @@ public class EquipmentTests : IClassFixture<EquipmentTests.Factory>
         ctx.Services.AddScoped<SecurityService>();
         ctx.AddAuthorization();
 
-        ctx.Render<EquipmentScanOpen>();
+        var dialog = ctx.Render<RadzenDialog>();
+        _ = dialog.InvokeAsync(() => ctx.Services.GetRequiredService<DialogService>().OpenAsync<EquipmentScanOpen>("Scan QR Code"));
 
-        Assert.Single(ctx.JSInterop.Invocations["startLiveQrScanner"]);
+        dialog.WaitForAssertion(() => Assert.Single(ctx.JSInterop.Invocations["startLiveQrScanner"]));
+        dialog.Find("button.rz-button").Click();
+        dialog.WaitForAssertion(() => Assert.Single(ctx.JSInterop.Invocations["stopLiveQrScanner"]));
         var client = factory.CreateClient();
         Assert.Contains("jsQR", await client.GetStringAsync("/js/jsQR.js"));
         var app = await client.GetStringAsync("/js/app.js");
         Assert.Contains("window.startLiveQrScanner", app);
+        Assert.Contains("window.stopLiveQrScanner", app);
         Assert.Contains("/equipment-scan/", app);
         Assert.Contains("js/jsQR.js", File.ReadAllText(Path.Combine(AppFactory.ContentRoot, "App.razor")));
     }

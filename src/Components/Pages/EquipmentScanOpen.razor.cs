@@ -7,7 +7,7 @@ using Radzen.Blazor;
 namespace BriviTro.Components.Pages;
 
 
-public class EquipmentScanOpen : ComponentBase
+public class EquipmentScanOpen : ComponentBase, IAsyncDisposable
 {
 
     [Inject] protected IJSRuntime JSRuntime { get; set; }
@@ -47,6 +47,12 @@ public class EquipmentScanOpen : ComponentBase
     void Close()
     {
         DialogService.Close();
+    }
+
+    // Closed by its button or the title's X: the camera and the scan loop stop with the dialog
+    public async ValueTask DisposeAsync()
+    {
+        await JS.InvokeVoidAsync("stopLiveQrScanner");
     }
 
     

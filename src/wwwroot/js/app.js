@@ -48,6 +48,7 @@ let qrVideo, qrCanvas, qrCtx;
 let qrScanning = true;
 
 window.startLiveQrScanner = async function () {
+    qrScanning = true;
     qrVideo = document.getElementById("video");
     qrCanvas = document.createElement("canvas");
     qrCtx = qrCanvas.getContext("2d", { willReadFrequently: true });
@@ -95,6 +96,12 @@ function qrScanLoop() {
     // throttle the scan
     setTimeout(qrScanLoop, 250);
 }
+
+// the dialog closed without a scan: end the loop and the camera
+window.stopLiveQrScanner = function () {
+    qrScanning = false;
+    qrStopCamera();
+};
 
 function qrStopCamera() {
     if (qrVideo?.srcObject) {
