@@ -180,10 +180,15 @@ WHERE TRY_CAST(POItemNo AS INT) IS NULL
         var mergeSql = @"
 MERGE PRPO_Tracking AS target
 USING (
-    SELECT *,
-           TRY_CAST(POItemNo AS INT) AS POItemNo_Int,
-           TRY_CAST(PRItem AS INT) AS PRItem_Int
-    FROM PRPO_Tracking_Staging
+    SELECT *
+    FROM (
+        SELECT *,
+               TRY_CAST(POItemNo AS INT) AS POItemNo_Int,
+               TRY_CAST(PRItem AS INT) AS PRItem_Int,
+               ROW_NUMBER() OVER (PARTITION BY PONumber, TRY_CAST(POItemNo AS INT) ORDER BY PONumber) AS rn
+        FROM PRPO_Tracking_Staging
+    ) x
+    WHERE rn = 1
 ) AS source
 ON target.PONumber = source.PONumber
 AND target.POItemNo = source.POItemNo_Int
