@@ -276,7 +276,12 @@ public class InventoryTests : BunitContext, IClassFixture<InventoryTests.Factory
 
         Assert.Contains("/export/AOL_PRPO/prpotrackings/excel(fileName='PrpoTrackings')?", Navigation.Uri);
         using var workbook = await Download(Navigation.Uri);
-        Assert.Equal(new[] { "PR100", "PR101" }, workbook.Worksheet(1).Column(5).CellsUsed().Skip(1).Select(c => c.GetString()).Order());
+        Assert.Equal(new[] { "PR101" }, workbook.Worksheet(1).Column(5).CellsUsed().Skip(1).Select(c => c.GetString()));
+        var searched = RenderWithFilter<PrpoTrackings>("all");
+        searched.Find("input[aria-label='Search by all string columns']").Input("Acme");
+        searched.Find(".rz-splitbutton button").Click();
+        using var found = await Download(Navigation.Uri);
+        Assert.Equal(new[] { "PR100" }, found.Worksheet(1).Column(5).CellsUsed().Skip(1).Select(c => c.GetString()));
         var csv = await factory.CreateClient().GetStringAsync("/export/AOL_PRPO/prpotrackings/csv(fileName='Lines')?$filter=" + Uri.EscapeDataString("i => i.Ponumber == null") + "&$select=Prnumber,VendorName");
         Assert.Equal(new[] { "\"Prnumber\",\"VendorName\"", "\"PR101\",\"Beta Supplies\"" }, csv.Trim().Split('\n').Select(l => l.Trim()));
     }

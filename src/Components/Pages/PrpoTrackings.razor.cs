@@ -46,6 +46,7 @@ namespace BriviTro.Components.Pages
         protected SecurityService Security { get; set; }
 
         protected string search = "";
+        protected Query listQuery;
 
         private static readonly (string Property, string Title)[] dataColumns = new[]
         {
@@ -100,7 +101,7 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            prpoTrackings = await AOL_PRPOService.GetPrpoTrackings(new Query() { Filter = $@"i => ({StatusFilter()}) && (i.CostCenter.Contains(@0) || i.CostCenterDesc.Contains(@0) || i.Wbselement.Contains(@0) || i.ProjectName.Contains(@0) || i.Prnumber.Contains(@0) || i.PurGroup.Contains(@0) || i.Ponumber.Contains(@0) || i.MaterialNo.Contains(@0) || i.Pocurrency.Contains(@0) || i.LongText.Contains(@0) || i.MaterialShortText.Contains(@0) || i.Uom.Contains(@0) || i.TrackingNo.Contains(@0) || i.VendorName.Contains(@0) || i.Grnnumber.Contains(@0) || i.InvoiceNo.Contains(@0) || i.Plant.Contains(@0) || i.DelIndicator.Contains(@0) || i.VendorNo.Contains(@0) || i.BrandName.Contains(@0) || i.Requisitioner.Contains(@0) || i.OrderPriceUnit.Contains(@0))", FilterParameters = new object[] { search } });
+            prpoTrackings = await AOL_PRPOService.GetPrpoTrackings(listQuery = new Query() { Filter = $@"i => ({StatusFilter()}) && (i.CostCenter.Contains(@0) || i.CostCenterDesc.Contains(@0) || i.Wbselement.Contains(@0) || i.ProjectName.Contains(@0) || i.Prnumber.Contains(@0) || i.PurGroup.Contains(@0) || i.Ponumber.Contains(@0) || i.MaterialNo.Contains(@0) || i.Pocurrency.Contains(@0) || i.LongText.Contains(@0) || i.MaterialShortText.Contains(@0) || i.Uom.Contains(@0) || i.TrackingNo.Contains(@0) || i.VendorName.Contains(@0) || i.Grnnumber.Contains(@0) || i.InvoiceNo.Contains(@0) || i.Plant.Contains(@0) || i.DelIndicator.Contains(@0) || i.VendorNo.Contains(@0) || i.BrandName.Contains(@0) || i.Requisitioner.Contains(@0) || i.OrderPriceUnit.Contains(@0))", FilterParameters = new object[] { search } });
         }
 
         private string StatusFilter()
@@ -116,7 +117,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            prpoTrackings = (await AOL_PRPOService.GetPrpoTrackings(new Query { Filter = $@"i => {StatusFilter()}" })).ToList();
+            prpoTrackings = (await AOL_PRPOService.GetPrpoTrackings(listQuery = new Query { Filter = $@"i => {StatusFilter()}" })).ToList();
         }
 
 
@@ -159,7 +160,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_PRPOService.ExportPrpoTrackingsToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -170,7 +171,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_PRPOService.ExportPrpoTrackingsToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
