@@ -171,17 +171,20 @@ public class CertificatesTests : IClassFixture<CertificatesTests.Factory>
     [Fact]
     public async Task ExportButtonOfThePageGivesExcelAndCsv()
     {
-        await SetCertificates(Row("Calibration", "pump calibration"));
+        await SetCertificates(Row("Calibration", "pump calibration"), Row("Insurance", "fire cover"));
         using var scope = factory.Services.CreateScope();
         using var ctx = PageContext(scope);
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
         var page = ctx.Render<Certificates>();
+        page.Find("input[aria-label='Search by all string columns']").Input("Calibration");
 
         page.Find(".rz-splitbutton button").Click();
         Assert.Contains("/export/lanravex_certificate/certificates/excel(fileName='Certificates')?", navigation.Uri);
         page.FindAll(".rz-splitbutton li").Single(li => li.TextContent.Trim() == "CSV").Click();
         Assert.Contains("/export/lanravex_certificate/certificates/csv(fileName='Certificates')?", navigation.Uri);
-        Assert.Contains("\"pump calibration\"", await factory.CreateClient().GetStringAsync(new Uri(navigation.Uri).PathAndQuery));
+        var csv = await factory.CreateClient().GetStringAsync(new Uri(navigation.Uri).PathAndQuery);
+        Assert.Contains("\"pump calibration\"", csv);
+        Assert.DoesNotContain("fire cover", csv);
     }
 
     [Fact]

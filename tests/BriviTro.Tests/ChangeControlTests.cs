@@ -122,9 +122,7 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
 
         page.Find(".rz-splitbutton button").Click();
         Assert.Contains("export/aolccf/changecontrolmasters/excel(fileName='ChangeControlMasters')", Navigation.Uri);
-        var excel = await factory.CreateClient().GetAsync(new Uri(Navigation.Uri).PathAndQuery);
-        using var workbook = new XLWorkbook(await excel.Content.ReadAsStreamAsync());
-        Assert.Contains(workbook.Worksheet(1).CellsUsed(), c => c.GetString() == "Cleanroom");
+        Assert.Equal(new[] { ThisYear + "007" }, await factory.ExportedColumn(Navigation.Uri, "CcfNumber"));
 
         page.Find("input[aria-label='Search by all string columns']").Input("Delete me");
         page.Find("button.rz-danger").Click();

@@ -179,7 +179,7 @@ public class DeviationsTests : IClassFixture<DeviationsTests.Factory>
         var sheet = workbook.Worksheet(1);
         Assert.Equal("DeviationMasterTables.xlsx", excel.Content.Headers.ContentDisposition.FileName);
         Assert.Equal(("Id", "DeviationNumber"), (sheet.Cell(1, 1).GetString(), sheet.Cell(1, 2).GetString()));
-        Assert.Equal(new[] { "DEV-1", "DEV-2" }, new[] { sheet.Cell(2, 2).GetString(), sheet.Cell(3, 2).GetString() });
+        Assert.Equal(new[] { "DEV-1" }, sheet.Column(2).CellsUsed().Skip(1).Select(c => c.GetString()));
         Assert.Equal("\"Id\",\"DeviationNumber\",\"Site\"", csv[0].Trim());
         Assert.EndsWith(",\"DEV-2\",\"Bengalore\"", csv[2].Trim());
         page.WaitForAssertion(() => Assert.Equal(new[] { "DEV-2" }, scope.ServiceProvider.GetRequiredService<AOL_DeviationContext>().DeviationMasterTables.AsNoTracking().Select(d => d.DeviationNumber)));

@@ -158,7 +158,7 @@ public class InventoryTests : BunitContext, IClassFixture<InventoryTests.Factory
 
         Assert.Contains("/export/AOL_Inventory/itemcodemasters/excel(fileName='ItemCodeMasters')?", Navigation.Uri);
         using var workbook = await Download(Navigation.Uri);
-        Assert.Equal("ItemCode", workbook.Worksheet(1).Cell(1, 1).GetString());
+        Assert.Equal(new[] { "ItemCode", "X-1" }, workbook.Worksheet(1).Column(1).CellsUsed().Select(c => c.GetString()));
         var csv = await factory.CreateClient().GetStringAsync("/export/AOL_Inventory/itemcodemasters/csv(fileName='Items')?$filter=" + Uri.EscapeDataString("i => i.ItemCode == \"X-1\""));
         Assert.Equal(2, csv.Trim().Split('\n').Length);
         Assert.Contains("\"Exported\"", csv);

@@ -42,18 +42,19 @@ namespace BriviTro.Components.Pages
         protected SecurityService Security { get; set; }
 
         protected string search = "";
+        protected Query listQuery;
 
         protected async Task Search(ChangeEventArgs args)
         {
             search = $"{args.Value}";
             await grid0.GoToPage(0);
 
-            auditTrails = await Audit_TrailService.GetAuditTrails(new Query { Filter = $@"i => i.EntryId.Contains(@0) || i.ActionType.Contains(@0) || i.FieldName.Contains(@0) || i.OldValue.Contains(@0) || i.NewValue.Contains(@0) || i.ChangedBy.Contains(@0) || i.UserRole.Contains(@0) || i.ElectronicSignature.Contains(@0) || i.ReasonForChange.Contains(@0) || i.SystemName.Contains(@0) || i.MachineName.Contains(@0) || i.IpAddress.Contains(@0)", FilterParameters = new object[] { search } });
+            auditTrails = await Audit_TrailService.GetAuditTrails(listQuery = new Query { Filter = $@"i => i.EntryId.Contains(@0) || i.ActionType.Contains(@0) || i.FieldName.Contains(@0) || i.OldValue.Contains(@0) || i.NewValue.Contains(@0) || i.ChangedBy.Contains(@0) || i.UserRole.Contains(@0) || i.ElectronicSignature.Contains(@0) || i.ReasonForChange.Contains(@0) || i.SystemName.Contains(@0) || i.MachineName.Contains(@0) || i.IpAddress.Contains(@0)", FilterParameters = new object[] { search } });
         }
 
         protected override async Task OnInitializedAsync()
         {
-            auditTrails = await Audit_TrailService.GetAuditTrails(new Query { Filter = $@"i => i.EntryId.Contains(@0) || i.ActionType.Contains(@0) || i.FieldName.Contains(@0) || i.OldValue.Contains(@0) || i.NewValue.Contains(@0) || i.ChangedBy.Contains(@0) || i.UserRole.Contains(@0) || i.ElectronicSignature.Contains(@0) || i.ReasonForChange.Contains(@0) || i.SystemName.Contains(@0) || i.MachineName.Contains(@0) || i.IpAddress.Contains(@0)", FilterParameters = new object[] { search } });
+            auditTrails = await Audit_TrailService.GetAuditTrails(listQuery = new Query { Filter = $@"i => i.EntryId.Contains(@0) || i.ActionType.Contains(@0) || i.FieldName.Contains(@0) || i.OldValue.Contains(@0) || i.NewValue.Contains(@0) || i.ChangedBy.Contains(@0) || i.UserRole.Contains(@0) || i.ElectronicSignature.Contains(@0) || i.ReasonForChange.Contains(@0) || i.SystemName.Contains(@0) || i.MachineName.Contains(@0) || i.IpAddress.Contains(@0)", FilterParameters = new object[] { search } });
         }
 
         protected async Task AddButtonClick(MouseEventArgs args)
@@ -92,7 +93,7 @@ namespace BriviTro.Components.Pages
             {
                 await Audit_TrailService.ExportAuditTrailsToCSV(new Query()
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -103,7 +104,7 @@ namespace BriviTro.Components.Pages
             {
                 await Audit_TrailService.ExportAuditTrailsToExcel(new Query()
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

@@ -22,13 +22,14 @@ namespace BriviTro.Components.Pages
         protected IEnumerable<BriviTro.Models.LANRAVEX_Azure_User.AzureAdUser> azureAdUsers;
         protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Azure_User.AzureAdUser> grid0;
         protected string search = "";
+        protected Query listQuery;
 
         protected async Task Search(ChangeEventArgs args)
         {
             search = $"{args.Value}";
             await grid0.GoToPage(0);
 
-            azureAdUsers = await AOL_Azure_UserService.GetAzureAdUsers(new Query
+            azureAdUsers = await AOL_Azure_UserService.GetAzureAdUsers(listQuery = new Query
             {
                 Filter = $@"i => i.DisplayName.Contains(@0) || i.Email.Contains(@0) || i.UserPrincipalName.Contains(@0) || i.MobilePhone.Contains(@0) || i.Department.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -37,7 +38,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            azureAdUsers = await AOL_Azure_UserService.GetAzureAdUsers(new Query
+            azureAdUsers = await AOL_Azure_UserService.GetAzureAdUsers(listQuery = new Query
             {
                 Filter = $@"i => i.DisplayName.Contains(@0) || i.Email.Contains(@0) || i.UserPrincipalName.Contains(@0) || i.MobilePhone.Contains(@0) || i.Department.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -55,7 +56,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_Azure_UserService.ExportAzureAdUsersToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -66,7 +67,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_Azure_UserService.ExportAzureAdUsersToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

@@ -29,6 +29,7 @@ namespace BriviTro.Components.Pages
         protected IEnumerable<BriviTro.Models.LANRAVEX_Certificate.Certificate> certificates;
         protected RadzenDataGrid<BriviTro.Models.LANRAVEX_Certificate.Certificate> grid0;
         protected string search = "";
+        protected Query listQuery;
 
         protected async Task Search(ChangeEventArgs args)
         {
@@ -36,12 +37,12 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            certificates = await AOL_CertificateService.GetCertificates(new Query { Filter = @$"i => i.CertificateId.Contains(@0) || i.EquipmentId.Contains(@0) || i.InstrumentId.Contains(@0) || i.Title.Contains(@0) || i.DocumentType.Contains(@0) || i.DocumentName.Contains(@0) || i.Status.Contains(@0) || i.UploadedBy.Contains(@0) || i.Remarks.Contains(@0)" , FilterParameters = new object[] { search } });
+            certificates = await AOL_CertificateService.GetCertificates(listQuery = new Query { Filter = @$"i => i.CertificateId.Contains(@0) || i.EquipmentId.Contains(@0) || i.InstrumentId.Contains(@0) || i.Title.Contains(@0) || i.DocumentType.Contains(@0) || i.DocumentName.Contains(@0) || i.Status.Contains(@0) || i.UploadedBy.Contains(@0) || i.Remarks.Contains(@0)" , FilterParameters = new object[] { search } });
         }
 
         protected override async Task OnInitializedAsync()
         {
-            certificates = await AOL_CertificateService.GetCertificates(new Query { Filter = $@"i => i.CertificateId.Contains(@0) || i.EquipmentId.Contains(@0) || i.InstrumentId.Contains(@0) || i.Title.Contains(@0) || i.DocumentType.Contains(@0) || i.DocumentName.Contains(@0) || i.Status.Contains(@0) || i.UploadedBy.Contains(@0) || i.Remarks.Contains(@0)", FilterParameters = new object[] { search } });
+            certificates = await AOL_CertificateService.GetCertificates(listQuery = new Query { Filter = $@"i => i.CertificateId.Contains(@0) || i.EquipmentId.Contains(@0) || i.InstrumentId.Contains(@0) || i.Title.Contains(@0) || i.DocumentType.Contains(@0) || i.DocumentName.Contains(@0) || i.Status.Contains(@0) || i.UploadedBy.Contains(@0) || i.Remarks.Contains(@0)", FilterParameters = new object[] { search } });
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {
@@ -78,7 +79,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_CertificateService.ExportCertificatesToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -89,7 +90,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_CertificateService.ExportCertificatesToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

@@ -42,6 +42,7 @@ namespace BriviTro.Components.Pages
 
         protected RadzenDataGrid<BriviTro.Models.AOLCCF.ChangeControlAction> grid0;
         protected string search = "";
+        protected Query listQuery;
 
         private static readonly (string Property, string Title)[] gridColumns =
         {
@@ -73,11 +74,11 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            changeControlActions = await AOLCCFService.GetChangeControlActions(new Query { Filter = $@"i => i.CcfNumber.Contains(@0) || i.ActionDescription.Contains(@0) || i.ResponsibleDepartment.Contains(@0) || i.ResponsiblePerson.Contains(@0) || i.AttachmentFileName.Contains(@0) || i.ActionStatus.Contains(@0) || i.AcceptedBy.Contains(@0) || i.AcceptanceStatus.Contains(@0) || i.AcceptanceRemarks.Contains(@0) || i.ApproverName.Contains(@0) || i.ApprovalRole.Contains(@0) || i.ApprovalStatus.Contains(@0) || i.ApprovalComments.Contains(@0)", FilterParameters = new object[] { search } });
+            changeControlActions = await AOLCCFService.GetChangeControlActions(listQuery = new Query { Filter = $@"i => i.CcfNumber.Contains(@0) || i.ActionDescription.Contains(@0) || i.ResponsibleDepartment.Contains(@0) || i.ResponsiblePerson.Contains(@0) || i.AttachmentFileName.Contains(@0) || i.ActionStatus.Contains(@0) || i.AcceptedBy.Contains(@0) || i.AcceptanceStatus.Contains(@0) || i.AcceptanceRemarks.Contains(@0) || i.ApproverName.Contains(@0) || i.ApprovalRole.Contains(@0) || i.ApprovalStatus.Contains(@0) || i.ApprovalComments.Contains(@0)", FilterParameters = new object[] { search } });
         }
         protected override async Task OnInitializedAsync()
         {
-            changeControlActions = await AOLCCFService.GetChangeControlActions(new Query { Filter = $@"i => i.CcfNumber.Contains(@0) || i.ActionDescription.Contains(@0) || i.ResponsibleDepartment.Contains(@0) || i.ResponsiblePerson.Contains(@0) || i.AttachmentFileName.Contains(@0) || i.ActionStatus.Contains(@0) || i.AcceptedBy.Contains(@0) || i.AcceptanceStatus.Contains(@0) || i.AcceptanceRemarks.Contains(@0) || i.ApproverName.Contains(@0) || i.ApprovalRole.Contains(@0) || i.ApprovalStatus.Contains(@0) || i.ApprovalComments.Contains(@0)", FilterParameters = new object[] { search } });
+            changeControlActions = await AOLCCFService.GetChangeControlActions(listQuery = new Query { Filter = $@"i => i.CcfNumber.Contains(@0) || i.ActionDescription.Contains(@0) || i.ResponsibleDepartment.Contains(@0) || i.ResponsiblePerson.Contains(@0) || i.AttachmentFileName.Contains(@0) || i.ActionStatus.Contains(@0) || i.AcceptedBy.Contains(@0) || i.AcceptanceStatus.Contains(@0) || i.AcceptanceRemarks.Contains(@0) || i.ApproverName.Contains(@0) || i.ApprovalRole.Contains(@0) || i.ApprovalStatus.Contains(@0) || i.ApprovalComments.Contains(@0)", FilterParameters = new object[] { search } });
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {
@@ -112,12 +113,12 @@ namespace BriviTro.Components.Pages
         {
             if(args?.Value == "csv")
             {
-                await AOLCCFService.ExportChangeControlActionsToCSV(new Query() { Filter = $"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}", OrderBy = $"{grid0.Query.OrderBy}", Expand = "", Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property)) }, "ChangeControlActions");
+                await AOLCCFService.ExportChangeControlActionsToCSV(new Query() { Filter = ListExport.Filter(grid0.Query.Filter, listQuery), OrderBy = $"{grid0.Query.OrderBy}", Expand = "", Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property)) }, "ChangeControlActions");
             }
 
             if (args == null || args.Value == "xlsx")
             {
-                await AOLCCFService.ExportChangeControlActionsToExcel(new Query() { Filter = $"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}", OrderBy = $"{grid0.Query.OrderBy}", Expand = "", Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property)) }, "ChangeControlActions");
+                await AOLCCFService.ExportChangeControlActionsToExcel(new Query() { Filter = ListExport.Filter(grid0.Query.Filter, listQuery), OrderBy = $"{grid0.Query.OrderBy}", Expand = "", Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property)) }, "ChangeControlActions");
             }
         }
 

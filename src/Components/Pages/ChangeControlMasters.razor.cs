@@ -18,6 +18,7 @@ namespace BriviTro.Components.Pages
     public partial class ChangeControlMasters
     {
         protected string search = "";
+        protected Query listQuery;
         protected IEnumerable<BriviTro.Models.AOLCCF.ChangeControlMaster> changeControlMasters;
 
         protected RadzenDataGrid<BriviTro.Models.AOLCCF.ChangeControlMaster> grid0;
@@ -54,7 +55,7 @@ namespace BriviTro.Components.Pages
             search = $"{args.Value}";
             await grid0.GoToPage(0);
 
-            var result = await AOLCCFService.GetChangeControlMasters(new Query
+            var result = await AOLCCFService.GetChangeControlMasters(listQuery = new Query
             {
                 Filter =
         $@"i => i.CcfNumber.Contains(@0) || 
@@ -122,7 +123,7 @@ namespace BriviTro.Components.Pages
         protected override async Task OnInitializedAsync()
         {
             // A search has read its own (wider) result into changeControlMasters: the type filter below narrows that
-            var baseResult = changeControlMasters ?? await AOLCCFService.GetChangeControlMasters(new Query
+            var baseResult = changeControlMasters ?? await AOLCCFService.GetChangeControlMasters(listQuery = new Query
             {
                 Filter = $@"i => i.CcfNumber.Contains(@0) || i.Site.Contains(@0) || i.InitiationDepartment.Contains(@0) || i.ProjectName.Contains(@0) || i.ReferenceNumber.Contains(@0) || i.DocumentTitle.Contains(@0) || i.ChangeRelatedTo.Contains(@0) || i.ChangeCategory.Contains(@0) || i.ExistingProcedure.Contains(@0) || i.ProposedChange.Contains(@0) || i.ChangeReason.Contains(@0) || i.LinkedDeviationCapa.Contains(@0) || i.InitiatorName.Contains(@0) || i.WorkflowStatus.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -217,7 +218,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOLCCFService.ExportChangeControlMastersToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -228,7 +229,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOLCCFService.ExportChangeControlMastersToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

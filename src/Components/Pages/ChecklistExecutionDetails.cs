@@ -43,6 +43,7 @@ namespace BriviTro.Components.Pages
         protected SecurityService Security { get; set; }
 
         protected string search = "";
+        protected Query listQuery;
 
         protected async System.Threading.Tasks.Task Search(ChangeEventArgs args)
         {
@@ -50,7 +51,7 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            checklistExecutionDetails = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(new Query
+            checklistExecutionDetails = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(listQuery = new Query
             {
                 Filter = $@"i => i.Observation.Contains(@0) || i.Remarks.Contains(@0) || i.Completed.Contains(@0) || i.ExtraText1.Contains(@0) || i.ExtraText2.Contains(@0) || i.ExtraText3.Contains(@0) || i.ExtraText4.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -62,7 +63,7 @@ namespace BriviTro.Components.Pages
         protected RadzenDataGrid<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistExecutionDetail> grid0;
         protected override async System.Threading.Tasks.Task OnInitializedAsync()
         {
-            checklistExecutionDetails = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(new Query
+            checklistExecutionDetails = await AOL_MASTER_CHECKLISTService.GetChecklistExecutionDetails(listQuery = new Query
             {
                 Filter = $@"i => i.Observation.Contains(@0) || i.Remarks.Contains(@0) || i.Completed.Contains(@0) || i.ExtraText1.Contains(@0) || i.ExtraText2.Contains(@0) || i.ExtraText3.Contains(@0) || i.ExtraText4.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -109,7 +110,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_MASTER_CHECKLISTService.ExportChecklistExecutionDetailsToCSV(new Query
                 {
-                Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                 OrderBy = $@"{grid0.Query.OrderBy}",
                 Expand = "ChecklistExecution,ChecklistItemMaster",
                 Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? $"{c.Property} as {c.Property.Replace(".", "")}" : c.Property))
@@ -120,7 +121,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_MASTER_CHECKLISTService.ExportChecklistExecutionDetailsToExcel(new Query
                 {
-                Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                 OrderBy = $@"{grid0.Query.OrderBy}",
                 Expand = "ChecklistExecution,ChecklistItemMaster",
                 Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? $"{c.Property} as {c.Property.Replace(".", "")}" : c.Property))

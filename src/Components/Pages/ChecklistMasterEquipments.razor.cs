@@ -29,13 +29,14 @@ namespace BriviTro.Components.Pages
         protected IEnumerable<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistMasterEquipment> checklistMasterEquipments;
         protected RadzenDataGrid<BriviTro.Models.AOL_MASTER_CHECKLIST.ChecklistMasterEquipment> grid0;
         protected string search = "";
+        protected Query listQuery;
 
         protected async Task Search(ChangeEventArgs args)
         {
             search = $"{args.Value}";
             await grid0.GoToPage(0);
 
-            checklistMasterEquipments = await AOL_MASTER_CHECKLISTService.GetChecklistMasterEquipments(new Query
+            checklistMasterEquipments = await AOL_MASTER_CHECKLISTService.GetChecklistMasterEquipments(listQuery = new Query
             {
                 Filter = $@"i => i.ChecklistMaster.ChecklistNumber.Contains(@0) || i.ChecklistMaster.ChecklistName.Contains(@0) || i.EquipmentCode.Contains(@0) || i.EquipmentName.Contains(@0) || i.EquipmentType.Contains(@0) || i.Department.Contains(@0) || i.Location.Contains(@0) || i.Frequency.Contains(@0) || i.CreatedBy.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -45,7 +46,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            checklistMasterEquipments = await AOL_MASTER_CHECKLISTService.GetChecklistMasterEquipments(new Query
+            checklistMasterEquipments = await AOL_MASTER_CHECKLISTService.GetChecklistMasterEquipments(listQuery = new Query
             {
                 Filter = $@"i => i.ChecklistMaster.ChecklistNumber.Contains(@0) || i.ChecklistMaster.ChecklistName.Contains(@0) || i.EquipmentCode.Contains(@0) || i.EquipmentName.Contains(@0) || i.EquipmentType.Contains(@0) || i.Department.Contains(@0) || i.Location.Contains(@0) || i.Frequency.Contains(@0) || i.CreatedBy.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -90,7 +91,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_MASTER_CHECKLISTService.ExportChecklistMasterEquipmentsToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "ChecklistMaster",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -101,7 +102,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_MASTER_CHECKLISTService.ExportChecklistMasterEquipmentsToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "ChecklistMaster",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

@@ -44,13 +44,14 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
         protected string search = "";
+        protected Query listQuery;
         protected async Task Search(ChangeEventArgs args)
         {
             search = $"{args.Value}";
 
             await grid0.GoToPage(0);
 
-            deviationMasterTables = FilterByType(await AOL_DeviationService.GetDeviationMasterTables(new Query
+            deviationMasterTables = FilterByType(await AOL_DeviationService.GetDeviationMasterTables(listQuery = new Query
             {
                 Filter = @"i => i.DeviationNumber.Contains(@0) || i.Site.Contains(@0) || i.InitiatorDepartment.Contains(@0) || i.ChangeRelatedTo.Contains(@0) || i.ChangeRelatedRemark.Contains(@0) || i.ReferenceType.Contains(@0) || i.ReferenceRemark.Contains(@0) || i.DeviationDescription.Contains(@0) || i.ImmediateActionTaken.Contains(@0) || i.InitiatedBy.Contains(@0) || i.PreliminaryAssignedTo.Contains(@0) || i.PreliminaryReviewStatus.Contains(@0) || i.PreliminaryReviewedBy.Contains(@0) || i.ReviewDocumentDetails.Contains(@0) || i.EquipmentImpact.Contains(@0) || i.EquipmentImpactRemark.Contains(@0) || i.CalibrationMaintenanceCheck.Contains(@0) || i.CalibrationRemark.Contains(@0) || i.DocumentImpact.Contains(@0) || i.DocumentImpactRemark.Contains(@0) || i.AdditionalTestingRequired.Contains(@0) || i.AdditionalTestingRemark.Contains(@0) || i.ValidationImpact.Contains(@0) || i.ValidationImpactDetails.Contains(@0) || i.OthersRemark.Contains(@0) || i.RootCauseInitial.Contains(@0) || i.ImpactAssessmentBy.Contains(@0) || i.HodAssignedTo.Contains(@0) || i.HodReviewStatus.Contains(@0) || i.HodReviewedBy.Contains(@0) || i.HodComments.Contains(@0) || i.DqaAssignedTo.Contains(@0) || i.DqaReviewStatus.Contains(@0) || i.DqaReviewedBy.Contains(@0) || i.SimilarDeviation.Contains(@0) || i.SimilarDeviationReference.Contains(@0) || i.DqaComments.Contains(@0) || i.InitialCategorization.Contains(@0) || i.InvestigationRequired.Contains(@0) || i.DqaHeadName.Contains(@0) || i.RootCauseFinal.Contains(@0) || i.RiskImpactAssessment.Contains(@0) || i.InitiatorHodName.Contains(@0) || i.CftRequired.Contains(@0) || i.CftAssignedTo.Contains(@0) || i.CftReviewStatus.Contains(@0) || i.CftReviewedBy.Contains(@0) || i.CftComments.Contains(@0) || i.CapaRequired.Contains(@0) || i.CapaReviewStatus.Contains(@0) || i.CapaReviewedBy.Contains(@0) || i.InvestigationAdequate.Contains(@0) || i.FurtherInvestigationDetails.Contains(@0) || i.FurtherInvestigationReview.Contains(@0) || i.FinalCategorization.Contains(@0) || i.FinalDqaComments.Contains(@0) || i.InvestigationCapaApprovedBy.Contains(@0) || i.Extension1Required.Contains(@0) || i.Extension1Justification.Contains(@0) || i.Extension1ApprovedBy.Contains(@0) || i.Extension2Required.Contains(@0) || i.Extension2Justification.Contains(@0) || i.Extension2ApprovedBy.Contains(@0) || i.Extension3Required.Contains(@0) || i.Extension3Justification.Contains(@0) || i.Extension3ApprovedBy.Contains(@0) || i.ClosedWithinTimeline.Contains(@0) || i.FinalClosureRemark.Contains(@0) || i.ClosureBy.Contains(@0) || i.WorkflowStatus.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -147,7 +148,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_DeviationService.ExportDeviationMasterTablesToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -158,7 +159,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_DeviationService.ExportDeviationMasterTablesToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

@@ -49,6 +49,7 @@ namespace BriviTro.Components.Pages
 
         protected RadzenDataGrid<BriviTro.Models.AOL_Inventory.ItemCodeMaster> grid0;
         protected string search = "";
+        protected Query listQuery;
 
         protected async Task Search(ChangeEventArgs args)
         {
@@ -56,7 +57,7 @@ namespace BriviTro.Components.Pages
 
             await grid0.GoToPage(0);
 
-            itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query
+            itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(listQuery = new Query
             {
                 Filter = $@"i => ({StockCondition()}) && (i.ItemCode.Contains(@0) || i.ItemName.Contains(@0) || i.Category.Contains(@0) || i.SubCategory.Contains(@0) || i.WarehouseLocation.Contains(@0) || i.Make.Contains(@0) || i.ModelNumber.Contains(@0) || i.Specification.Contains(@0) || i.Uom.Contains(@0) || i.Vendor.Contains(@0) || i.ServiceLife.Contains(@0) || i.WarrantyPeriod.Contains(@0) || i.Criticality.Contains(@0) || i.Barcode.Contains(@0) || i.QrCode.Contains(@0) || i.ItemStatus.Contains(@0) || i.IsActive.Contains(@0) || i.CustomField1.Contains(@0) || i.CustomField2.Contains(@0) || i.CustomField3.Contains(@0) || i.CustomField4.Contains(@0) || i.CustomField5.Contains(@0) || i.Plant.Contains(@0) || i.Department.Contains(@0) || i.LastPo.Contains(@0) || i.Remarks.Contains(@0))",
                 FilterParameters = new object[] { search },
@@ -71,7 +72,7 @@ namespace BriviTro.Components.Pages
         };
         protected override async Task OnInitializedAsync()
         {
-            itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(new Query { Filter = $@"i => {StockCondition()}" });
+            itemCodeMasters = await LANRAVEX_InventoryService.GetItemCodeMasters(listQuery = new Query { Filter = $@"i => {StockCondition()}" });
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {
@@ -112,7 +113,7 @@ namespace BriviTro.Components.Pages
             {
                 await LANRAVEX_InventoryService.ExportItemCodeMastersToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -123,7 +124,7 @@ namespace BriviTro.Components.Pages
             {
                 await LANRAVEX_InventoryService.ExportItemCodeMastersToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter)? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $@"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

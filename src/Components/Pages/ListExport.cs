@@ -3,22 +3,17 @@ using Radzen;
 
 namespace BriviTro.Components.Pages
 {
-    // The $filter of a list's export: the grid's column filters (Radzen writes them as "x => ...") and the queries that loaded the
-    // list (its search and page filter, "i => ..." with @0, @1 parameters), joined into one lambda with the parameters written in,
+    // The $filter of a list's export: the grid's column filters (Radzen writes them as "x => ...") and the query that loaded the
+    // list (its search and page filter, "i => ..." with @0 parameters), joined into one lambda with the parameters written in,
     // so that the file holds the rows the list shows
     public static class ListExport
     {
-        public static string Filter(string gridFilter, params Query[] listQueries)
+        public static string Filter(string gridFilter, Query listQuery)
         {
-            var parts = new List<string> { Body(gridFilter) };
-            foreach (var query in listQueries.Where(q => q != null))
-            {
-                var body = Regex.Replace(Body(query.Filter), @"\bi\.", "x.");
-                for (var n = (query.FilterParameters?.Length ?? 0) - 1; n >= 0; n--)
-                    body = body.Replace($"@{n}", "\"" + $"{query.FilterParameters[n]}".Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
-                parts.Add(body);
-            }
-            return $"x => ({string.Join(") && (", parts)})";
+            var list = Regex.Replace(Body(listQuery?.Filter), @"\bi\.", "x.");
+            for (var n = (listQuery?.FilterParameters?.Length ?? 0) - 1; n >= 0; n--)
+                list = list.Replace($"@{n}", "\"" + $"{listQuery.FilterParameters[n]}".Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+            return $"x => ({Body(gridFilter)}) && ({list})";
         }
 
         private static string Body(string filter) =>

@@ -47,12 +47,13 @@ namespace BriviTro.Components.Pages
         [Inject]
         protected SecurityService Security { get; set; }
         protected string search = "";
+        protected Query listQuery;
 
         protected async Task Search(ChangeEventArgs args)
         {
             search = $"{args.Value}";
             await grid0.GoToPage(0);
-            projectApprovals = await AOL_ProjectService.GetProjectApprovals(new Query
+            projectApprovals = await AOL_ProjectService.GetProjectApprovals(listQuery = new Query
             {
                 Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.TechnicalFeasibility.Contains(@0) || i.SpaceFeasibility.Contains(@0) || i.UtilityFeasibility.Contains(@0) || i.FeasibilityComments.Contains(@0) || i.TimelineEstimate.Contains(@0) || i.FeasibilityStatus.Contains(@0) || i.DeptApprovedBy.Contains(@0) || i.EngApprovedBy.Contains(@0) || i.QaApprovedBy.Contains(@0) || i.SafetyApprovedBy.Contains(@0) || i.FinanceApprovedBy.Contains(@0) || i.MgmtApprovedBy.Contains(@0) || i.ApprovalStatus.Contains(@0) || i.RejectionReason.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -64,7 +65,7 @@ namespace BriviTro.Components.Pages
         protected RadzenDataGrid<BriviTro.Models.AOL_Project.ProjectApproval> grid0;
         protected override async Task OnInitializedAsync()
         {
-            projectApprovals = await AOL_ProjectService.GetProjectApprovals(new Query
+            projectApprovals = await AOL_ProjectService.GetProjectApprovals(listQuery = new Query
             {
                 Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.TechnicalFeasibility.Contains(@0) || i.SpaceFeasibility.Contains(@0) || i.UtilityFeasibility.Contains(@0) || i.FeasibilityComments.Contains(@0) || i.TimelineEstimate.Contains(@0) || i.FeasibilityStatus.Contains(@0) || i.DeptApprovedBy.Contains(@0) || i.EngApprovedBy.Contains(@0) || i.QaApprovedBy.Contains(@0) || i.SafetyApprovedBy.Contains(@0) || i.FinanceApprovedBy.Contains(@0) || i.MgmtApprovedBy.Contains(@0) || i.ApprovalStatus.Contains(@0) || i.RejectionReason.Contains(@0)",
                 FilterParameters = new object[] { search },
@@ -111,7 +112,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_ProjectService.ExportProjectApprovalsToCSV(new Query
 {
-                    Filter = $"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -122,7 +123,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_ProjectService.ExportProjectApprovalsToExcel(new Query
 {
-                    Filter = $"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))

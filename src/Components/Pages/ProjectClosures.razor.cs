@@ -42,13 +42,14 @@ namespace BriviTro.Components.Pages
         protected SecurityService Security { get; set; }
 
         protected string search = "";
+        protected Query listQuery;
         protected async Task Search(ChangeEventArgs args)
         {
             search = $"{args.Value}";
 
             await grid0.GoToPage(0);
 
-            projectClosures = await AOL_ProjectService.GetProjectClosures(new Query { Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.ClosureSummary.Contains(@0) || i.LessonsLearned.Contains(@0) || i.ManagerApprovedBy.Contains(@0) || i.ClosureStatus.Contains(@0) || i.ProjectRating.Contains(@0) || i.ClientFeedback.Contains(@0) || i.AdditionalField2.Contains(@0) || i.AdditionalField3.Contains(@0)", FilterParameters = new object[] { search } });
+            projectClosures = await AOL_ProjectService.GetProjectClosures(listQuery = new Query { Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.ClosureSummary.Contains(@0) || i.LessonsLearned.Contains(@0) || i.ManagerApprovedBy.Contains(@0) || i.ClosureStatus.Contains(@0) || i.ProjectRating.Contains(@0) || i.ClientFeedback.Contains(@0) || i.AdditionalField2.Contains(@0) || i.AdditionalField3.Contains(@0)", FilterParameters = new object[] { search } });
         }
         protected IEnumerable<ProjectClosure> projectClosures;
 
@@ -56,7 +57,7 @@ namespace BriviTro.Components.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            projectClosures = await AOL_ProjectService.GetProjectClosures(new Query { Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.ClosureSummary.Contains(@0) || i.LessonsLearned.Contains(@0) || i.ManagerApprovedBy.Contains(@0) || i.ClosureStatus.Contains(@0) || i.ProjectRating.Contains(@0) || i.ClientFeedback.Contains(@0) || i.AdditionalField2.Contains(@0) || i.AdditionalField3.Contains(@0)", FilterParameters = new object[] { search } });
+            projectClosures = await AOL_ProjectService.GetProjectClosures(listQuery = new Query { Filter = $@"i => i.ProjectId.Contains(@0) || i.ProjectTitle.Contains(@0) || i.ClosureSummary.Contains(@0) || i.LessonsLearned.Contains(@0) || i.ManagerApprovedBy.Contains(@0) || i.ClosureStatus.Contains(@0) || i.ProjectRating.Contains(@0) || i.ClientFeedback.Contains(@0) || i.AdditionalField2.Contains(@0) || i.AdditionalField3.Contains(@0)", FilterParameters = new object[] { search } });
         }
         protected async Task AddButtonClick(MouseEventArgs args)
         {
@@ -100,7 +101,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_ProjectService.ExportProjectClosuresToCSV(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
@@ -111,7 +112,7 @@ namespace BriviTro.Components.Pages
             {
                 await AOL_ProjectService.ExportProjectClosuresToExcel(new Query
                 {
-                    Filter = $@"{(string.IsNullOrEmpty(grid0.Query.Filter) ? "true" : grid0.Query.Filter)}",
+                    Filter = ListExport.Filter(grid0.Query.Filter, listQuery),
                     OrderBy = $"{grid0.Query.OrderBy}",
                     Expand = "",
                     Select = string.Join(",", grid0.ColumnsCollection.Where(c => c.GetVisible() && !string.IsNullOrEmpty(c.Property)).Select(c => c.Property.Contains(".") ? c.Property + " as " + c.Property.Replace(".", "") : c.Property))
