@@ -7,7 +7,7 @@ using Radzen.Blazor;
 namespace BriviTro.Components.Pages;
 
 
-public class EquipmentScanOpen : ComponentBase
+public class EquipmentScanOpen : ComponentBase, IAsyncDisposable
 {
 
     [Inject] protected IJSRuntime JSRuntime { get; set; }
@@ -35,7 +35,7 @@ public class EquipmentScanOpen : ComponentBase
         __builder.CloseComponent();
         __builder.CloseElement();
         __builder.AddMarkupContent(9, "\r\n\r\n\r\n\r\n\r\n<script src=\"https://cdn.jsdelivr.net/npm/jsqr/dist/jsQR.js\"></script>\r\n\r\n");
-        __builder.AddMarkupContent(10, "<script>\r\n    let video, canvas, ctx;\r\n    let scanning = true;\r\n\r\n    window.startLiveQrScanner = async function () {\r\n\r\n        video = document.getElementById(\"video\");\r\n\r\n        canvas = document.createElement(\"canvas\");\r\n        ctx = canvas.getContext(\"2d\", { willReadFrequently: true });\r\n\r\n        const stream = await navigator.mediaDevices.getUserMedia({\r\n            video: {\r\n                facingMode: \"environment\",\r\n                width: { ideal: 1280 },\r\n                height: { ideal: 720 }\r\n            }\r\n        });\r\n\r\n        video.srcObject = stream;\r\n        await video.play();\r\n\r\n        // 🔴 IMPORTANT: wait for autofocus\r\n        setTimeout(scanLoop, 1200);\r\n    };\r\n\r\n    function scanLoop() {\r\n        if (!scanning) return;\r\n\r\n        if (video.readyState !== video.HAVE_ENOUGH_DATA) {\r\n            requestAnimationFrame(scanLoop);\r\n            return;\r\n        }\r\n\r\n        const vw = video.videoWidth;\r\n        const vh = video.videoHeight;\r\n\r\n        // ✅ scan CENTER only\r\n        const scanSize = Math.min(vw, vh) * 0.6;\r\n        const sx = (vw - scanSize) / 2;\r\n        const sy = (vh - scanSize) / 2;\r\n\r\n        canvas.width = scanSize;\r\n        canvas.height = scanSize;\r\n\r\n        ctx.drawImage(video, sx, sy, scanSize, scanSize, 0, 0, scanSize, scanSize);\r\n\r\n        const imageData = ctx.getImageData(0, 0, scanSize, scanSize);\r\n\r\n        const code = jsQR(imageData.data, scanSize, scanSize, {\r\n            inversionAttempts: \"attemptBoth\"\r\n        });\r\n\r\n        if (code && code.data) {\r\n            scanning = false;\r\n            stopCamera();\r\n\r\n            const equipmentNo = code.data.trim();\r\n\r\n           window.location.href = `/equipment-scan/${equipmentNo}`;\r\n\r\n           \r\n            return;\r\n        }\r\n\r\n        // ✅ throttle scan (VERY IMPORTANT)\r\n        setTimeout(scanLoop, 250);\r\n    }\r\n\r\n    function stopCamera() {\r\n        if (video?.srcObject) {\r\n            video.srcObject.getTracks().forEach(t => t.stop());\r\n        }\r\n    }\r\n</script>");
+        __builder.AddMarkupContent(10, "<script>\r\n    let video, canvas, ctx;\r\n    let scanning = true;\r\n\r\n    window.startLiveQrScanner = async function () {\r\n        scanning = true;\r\n\r\n        video = document.getElementById(\"video\");\r\n\r\n        canvas = document.createElement(\"canvas\");\r\n        ctx = canvas.getContext(\"2d\", { willReadFrequently: true });\r\n\r\n        const stream = await navigator.mediaDevices.getUserMedia({\r\n            video: {\r\n                facingMode: \"environment\",\r\n                width: { ideal: 1280 },\r\n                height: { ideal: 720 }\r\n            }\r\n        });\r\n\r\n        video.srcObject = stream;\r\n        await video.play();\r\n\r\n        // 🔴 IMPORTANT: wait for autofocus\r\n        setTimeout(scanLoop, 1200);\r\n    };\r\n\r\n    function scanLoop() {\r\n        if (!scanning) return;\r\n\r\n        if (video.readyState !== video.HAVE_ENOUGH_DATA) {\r\n            requestAnimationFrame(scanLoop);\r\n            return;\r\n        }\r\n\r\n        const vw = video.videoWidth;\r\n        const vh = video.videoHeight;\r\n\r\n        // ✅ scan CENTER only\r\n        const scanSize = Math.min(vw, vh) * 0.6;\r\n        const sx = (vw - scanSize) / 2;\r\n        const sy = (vh - scanSize) / 2;\r\n\r\n        canvas.width = scanSize;\r\n        canvas.height = scanSize;\r\n\r\n        ctx.drawImage(video, sx, sy, scanSize, scanSize, 0, 0, scanSize, scanSize);\r\n\r\n        const imageData = ctx.getImageData(0, 0, scanSize, scanSize);\r\n\r\n        const code = jsQR(imageData.data, scanSize, scanSize, {\r\n            inversionAttempts: \"attemptBoth\"\r\n        });\r\n\r\n        if (code && code.data) {\r\n            scanning = false;\r\n            stopCamera();\r\n\r\n            const equipmentNo = code.data.trim();\r\n\r\n           window.location.href = `/equipment-scan/${equipmentNo}`;\r\n\r\n           \r\n            return;\r\n        }\r\n\r\n        // ✅ throttle scan (VERY IMPORTANT)\r\n        setTimeout(scanLoop, 250);\r\n    }\r\n\r\n    // the dialog closed without a scan: end the loop and the camera\r\n    window.stopLiveQrScanner = function () {\r\n        scanning = false;\r\n        stopCamera();\r\n    };\r\n\r\n    function stopCamera() {\r\n        if (video?.srcObject) {\r\n            video.srcObject.getTracks().forEach(t => t.stop());\r\n        }\r\n    }\r\n</script>");
     }
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
@@ -47,6 +47,12 @@ public class EquipmentScanOpen : ComponentBase
     void Close()
     {
         DialogService.Close();
+    }
+
+    // Closed by its button or the title's X: the camera and the scan loop stop with the dialog
+    public async ValueTask DisposeAsync()
+    {
+        await JS.InvokeVoidAsync("stopLiveQrScanner");
     }
 
     
