@@ -65,14 +65,6 @@ public class AppFactory : WebApplicationFactory<Program>
         return client;
     }
 
-    // one column of the Excel file that a list's Export button sends the browser to, below its header
-    public async Task<string[]> ExportedColumn(string uri, string header)
-    {
-        using var workbook = new ClosedXML.Excel.XLWorkbook(await CreateClient().GetStreamAsync(new Uri(uri).PathAndQuery));
-        var sheet = workbook.Worksheet(1);
-        return sheet.Column(sheet.Row(1).CellsUsed().Single(c => c.GetString() == header).Address.ColumnNumber).CellsUsed().Skip(1).Select(c => c.GetString()).ToArray();
-    }
-
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);

@@ -122,7 +122,8 @@ public class ChangeControlTests : BunitContext, IClassFixture<ChangeControlTests
 
         page.Find(".rz-splitbutton button").Click();
         Assert.Contains("export/aolccf/changecontrolmasters/excel(fileName='ChangeControlMasters')", Navigation.Uri);
-        Assert.Equal(new[] { ThisYear + "007" }, await factory.ExportedColumn(Navigation.Uri, "CcfNumber"));
+        using var workbook = new XLWorkbook(await factory.CreateClient().GetStreamAsync(new Uri(Navigation.Uri).PathAndQuery));
+        Assert.Equal(new[] { "CcfNumber", ThisYear + "007" }, workbook.Worksheet(1).Column(2).CellsUsed().Select(c => c.GetString()));
 
         page.Find("input[aria-label='Search by all string columns']").Input("Delete me");
         page.Find("button.rz-danger").Click();
